@@ -1,0 +1,8 @@
+namespace Module.Tutorial
+{
+    enum TutorialEventID
+    {
+        TutorialViewOpen = 0,
+        CloseButtonClick = 0x1
+    }
+}
