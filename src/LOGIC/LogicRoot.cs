@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+
+using UnityEngine;
+
+using Base.TOOL;
+using COMMON;
+using ValnoRex;
+
+namespace LOGIC
+{
+    /// <summary>
+    /// The program's entry: hosts the always-on systems and the current module's system, switches
+    /// modules on the logic events and starts at the menu.
+    /// </summary>
+    public class LogicRoot : U3DSingleton<LogicRoot>
+    {
+        private readonly List<ISystem> mServices = new List<ISystem>();
+        private ISystem mCurrentSystem = null;
+        private ModuleType mCurrentModule = ModuleType.MT_Logo;
+        private bool mHasModule = false;
+
+        public ModuleType CurrentModule
+        {
+            get { return mCurrentModule; }
+        }
+
+        private void Awake()
+        {
+            if (!IsSingle)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            DontDestroyOnLoad(gameObject);
+            BRIRERELThreading.Initialize();
+
+            EventMachine.Register(CommonEventID.Event_Logic_EnterModule, OnEnterModule);
+            EventMachine.Register(CommonEventID.Event_Logic_EnterMenu, OnEnterMenu);
+            EventMachine.Register(CommonEventID.Event_Logic_FirmwareUpgrade, OnFirmwareUpgrade);
+        }
+
+        private void Start()
+        {
+            foreach (ISystem service in mServices)
+            {
+                service.start();
+            }
+            EnterModule(ModuleType.MT_Menu);
+        }
+
+        private void Update()
+        {
+            for (int i = 0; i < mServices.Count; i++)
+            {
+                mServices[i].update();
+            }
+            if (mCurrentSystem != null)
+            {
+                mCurrentSystem.update();
+            }
+        }
+
+        private void OnDestroy()
+        {
+            if (!IsSingle)
+            {
+                return;
+            }
+            EventMachine.Unregister(CommonEventID.Event_Logic_EnterModule, OnEnterModule);
+            EventMachine.Unregister(CommonEventID.Event_Logic_EnterMenu, OnEnterMenu);
+            EventMachine.Unregister(CommonEventID.Event_Logic_FirmwareUpgrade, OnFirmwareUpgrade);
+        }
+
+        /// <summary>
+        /// The system that runs a module; a module without one only shows its view.
+        /// </summary>
+        private static ISystem CreateSystem(ModuleType type)
+        {
+            switch (type)
+            {
+                default:
+                    return null;
+            }
+        }
+
+        private void EnterModule(ModuleType type)
+        {
+            if (mHasModule)
+            {
+                if (mCurrentSystem != null)
+                {
+                    mCurrentSystem.stop();
+                }
+                else
+                {
+                    EventMachine.SendEvent(CommonEventID.Event_UIView_Close, mCurrentModule);
+                }
+            }
+
+            mHasModule = true;
+            mCurrentModule = type;
+            mCurrentSystem = CreateSystem(type);
+            if (mCurrentSystem != null)
+            {
+                mCurrentSystem.start();
+            }
+            else
+            {
+                EventMachine.SendEvent(CommonEventID.Event_UIView_Open, type);
+            }
+            EventMachine.SendEvent(CommonEventID.Event_Logic_StateEnter, type);
+        }
+
+        private void OnEnterModule(params object[] args)
+        {
+            EnterModule((ModuleType)args[0]);
+        }
+
+        private void OnEnterMenu(params object[] args)
+        {
+            EnterModule(ModuleType.MT_Menu);
+        }
+
+        private void OnFirmwareUpgrade(params object[] args)
+        {
+            EnterModule(ModuleType.MT_FirmwareUpgrade);
+        }
+    }
+}
