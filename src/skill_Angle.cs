@@ -13,7 +13,7 @@ public class skill_Angle : MonoBehaviour {
         {
             if (mController == null)
             {
-                mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.SIMULATOR : ConnectMode.CONNENT);
+                mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             }
             return mController;
         }

@@ -117,7 +117,7 @@ namespace BRIREREL
 
 			m_SetEvent.ResetSubType(eventSubType);
 
-			if (paramValue.EncodeType == BRIRERELParamValueType.Json)
+			if (paramValue.EncodeType == BRIRERELParamValueType.String)
 			{
 				var value = paramValue.Encode();
 				BRIRERELUnityBridge.Instance().SendEvent(m_SetEvent, value, (ulong)sequenceNumber);
@@ -137,6 +137,16 @@ namespace BRIREREL
 			}
 		}
 
+		public void SetValueForKey(BRIRERELKeys key, BRIRERELParamValue paramValue)
+		{
+			SetValueForKey(key, paramValue, null);
+		}
+
+		public void performAction(BRIRERELKeys key)
+		{
+			performAction(key, (Action<BRIRERELResult>)null);
+		}
+
 		public void performAction(BRIRERELKeys key, Action<BRIRERELResult> callback)
 		{
 			if(!BRIRERELKeyHelper.HasAccessType(key, KeyAccessType.AccessType_Action))
@@ -151,6 +161,15 @@ namespace BRIREREL
 			uint eventSubType = BRIRERELKeyHelper.GetKeyValueByKey(key);
 			m_ActionEvent.ResetSubType(eventSubType);
 			BRIRERELUnityBridge.Instance().SendEvent(m_ActionEvent, IntPtr.Zero, (ulong)sequenceNumber);
+		}
+
+		/// <summary>
+		/// Generic so that performAction(key, null) still means "no callback" rather than being
+		/// ambiguous with this overload.
+		/// </summary>
+		public void performAction<T>(BRIRERELKeys key, T paramValue) where T : BRIRERELParamValue
+		{
+			performAction(key, paramValue, null);
 		}
 
 		public void performAction(BRIRERELKeys key, BRIRERELParamValue paramValue, Action<BRIRERELResult> callback)
@@ -168,7 +187,7 @@ namespace BRIREREL
 				throw new Exception("Perform Action Error: Parameter Type Error");
 			}
 
-			if(paramValue.EncodeType == BRIRERELParamValueType.Json)
+			if(paramValue.EncodeType == BRIRERELParamValueType.String)
 			{
                 string value = "";
                 if (paramValue != null)
@@ -233,6 +252,16 @@ namespace BRIREREL
 			m_SetEvent.ResetSubType(eventSubType);
 			BRIRERELUnityBridge.Instance().SendEvent(m_SetEvent, jsonValue, (ulong)sequenceNumber);
 
+		}
+
+		public void SetValueForKey(BRIRERELKeys key, long value)
+		{
+			SetValueForKey(key, value, null);
+		}
+
+		public void performAction(BRIRERELKeys key, long value)
+		{
+			performAction(key, value, null);
 		}
 
 		public void performAction(BRIRERELKeys key, long value, Action<BRIRERELResult> callback)

@@ -240,6 +240,39 @@ namespace BRIREREL {
         GimbalReset=2,
         GimbalAngle=3
     }
+
+    /// <summary>
+    /// How a task request treats the running task: FINE runs the request, IMMEDIATE cancels the
+    /// running task at once.
+    /// </summary>
+    public enum BRIRERELTaskStopType {
+        FINE = 0,
+        IMMEDIATE = 1
+    }
+
+    /// <summary>
+    /// Player ids in a game. The ids of a game with two teams: team 0 (red) takes 0..7 and team 1
+    /// (blue) 8..15 (16 / team count per team). The game props come after the 16 players.
+    /// </summary>
+    public enum BRIRERELPlayerType {
+        Red1 = 0,
+        Red2 = 1,
+        Red3 = 2,
+        Red4 = 3,
+        Blue1 = 8,
+        Blue2 = 9,
+        Blue3 = 10,
+        Blue4 = 11,
+        TrafficLight = 16,
+        Front = 17
+    }
+
+    /// <summary>
+    /// Buff ids as carried by BRIRERELBuffInfoParamValue.buffID; None marks an empty slot.
+    /// </summary>
+    public static class BRIRERELBuffType {
+        public const ushort None = 0;
+    }
     
     public enum BRIRERELVideoKeys {
         RenderNextFrame,
@@ -275,11 +308,12 @@ namespace BRIREREL {
     }
 
     /// <summary>
-    /// Value 2 is skipped, and UNKNOWN is 0xffff, which is 65535.
+    /// FINISH is 2, between IN_PROGRESS and FAILED; UNKNOWN is 0xffff, which is 65535.
     /// </summary>
     public enum GimbalCalibrationStatus{
         IDLE = 0,
         IN_PROGRESS = 1,
+        FINISH = 2,
         FAILED = 3,
         UNKNOWN = 0xffff
     }
@@ -459,7 +493,8 @@ namespace BRIREREL {
         GetMicroPhoneEnabled = 27,
         RequestMicroPhonePermission = 28,
         ListenUserTakeScreenshot = 29,
-        OpenAppSettingsView = 30
+        OpenAppSettingsView = 30,
+        MobileNetworkType = 31
     }
 
     public enum BRIRERELOpenAppSettingPage

@@ -223,13 +223,13 @@ public class BRIRERELConnectionController : MonoBehaviour
         // Same Close-free startup sequence as RestartDeviceConnection: the condition IP and port
         // must be set before Startup is sent.
         BRIRERELUnityEvent e = new BRIRERELUnityEvent();
-        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.SetConditionIP);
+        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.SetWiFiIP);
         BRIRERELUnityBridge.Instance().SendEvent (e, RM_SW_DEFAULT_SERVER_IP);
         
-        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.SetPort);
+        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.SetWiFiPort);
         BRIRERELUnityBridge.Instance().SendEvent (e, 10607ul);
 
-        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.Startup);
+        e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.Open);
         BRIRERELUnityBridge.Instance().SendEvent (e);
 
         // The UDP server only starts after the connection is configured, so a broadcast cannot
@@ -387,18 +387,18 @@ public class BRIRERELConnectionController : MonoBehaviour
     private void RestartDeviceConnection(string host)
     {
         BRIRERELUnityEvent e = new BRIRERELUnityEvent();
-        e.Reset(BRIRERELUnityEventType.Connection, (uint) BRIRERELUnityEventConnSubType.Close);
+        e.Reset(BRIRERELUnityEventType.Connection, (uint) BRIRERELConnectionKeys.Close);
         BRIRERELUnityBridge.Instance().SendEvent (e);
         
         if (!String.IsNullOrEmpty(host))
         {
-            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.SetConditionIP);
+            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.SetWiFiIP);
             BRIRERELUnityBridge.Instance().SendEvent (e, host);
 
-            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.SetPort);
+            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.SetWiFiPort);
             BRIRERELUnityBridge.Instance().SendEvent (e, 10607ul);
 
-            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELUnityEventConnSubType.Startup);
+            e.Reset (BRIRERELUnityEventType.Connection, (UInt32)BRIRERELConnectionKeys.Open);
             BRIRERELUnityBridge.Instance().SendEvent (e);
         }
         

@@ -301,7 +301,7 @@ namespace BRIREREL
             UpdateOfflineActivateStatus(BRIRERELOfflineActivateStatus.OfflineActivateSendResult,"GamePad: Send Activate Result To Device, SN = " + sn);
             Debug.Log("[RDK] GamePad: UpdateActivationSettings SN = " + sn + " ActivateTime = " + activatetime + " IsActivated = " + activated);
             BRIRERELGamePadActivationSettingsParamValue settings = new BRIRERELGamePadActivationSettingsParamValue();
-            settings.ActivateTime = activatetime;
+            settings.ActivateTime = (uint)activatetime;
             settings.IsActivated = activated;
             settings.SerialNumber = sn;
             // The HTTP response listeners are notified before the device write, whatever its
@@ -402,7 +402,7 @@ namespace BRIREREL
             // number is not blocked.
             service.Destroy();
             mHttpServices.Remove(service);
-            if (error == BRIRERELHttpError.SUCCEEDED) {
+            if (error == BRIRERELHttpError.None) {
 
                 if (string.IsNullOrEmpty(message)) {
                     Debug.Log("[RDK] GamePad: Server Activation Response Error: Result = null  SN = " + service.Tag);

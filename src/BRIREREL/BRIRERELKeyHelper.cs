@@ -102,7 +102,7 @@ namespace BRIREREL
         }
 
         private static Dictionary<uint, BRIRERELKeys> mKeyMap = new Dictionary<uint, BRIRERELKeys>();
-        private static KeyPropertyAttribute[] mAttributes = new KeyPropertyAttribute[(int)BRIRERELKeys.Max];
+        private static KeyPropertyAttribute[] mAttributes = new KeyPropertyAttribute[(int)BRIRERELKeys.BRIRERELKeysCount];
         private static bool mKeyLoaded = false;
 
         private static void LoadKeyAttributes()
@@ -112,9 +112,9 @@ namespace BRIREREL
                 return;
             }
 
-            // Every value from BRIRERELKeyNone up to Max is visited by name. Keys at or above Max
-            // are never loaded, and mAttributes is sized by Max.
-            for (BRIRERELKeys key = BRIRERELKeys.BRIRERELKeyNone; key < BRIRERELKeys.Max; ++key)
+            // Every value from BRIRERELKeyNone up to BRIRERELKeysCount is visited by name, and
+            // mAttributes is sized by BRIRERELKeysCount.
+            for (BRIRERELKeys key = BRIRERELKeys.BRIRERELKeyNone; key < BRIRERELKeys.BRIRERELKeysCount; ++key)
             {
                 BRIRERELKeys realKey = key;
                 MemberInfo[] memInfo = typeof(BRIRERELKeys).GetMember(realKey.ToString());

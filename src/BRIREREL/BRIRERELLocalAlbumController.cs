@@ -67,10 +67,10 @@ namespace BRIREREL
 
             mThumbnailFile = mBaseFile + "Thumb" + Path.DirectorySeparatorChar;
 
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELUnityEventLocalAblumSubType.BaseFile);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELLocalAblumKeys.Path);
             BRIRERELUnityBridge.Instance().SendEvent(e, mBaseFile);
             
-            e.ResetSubType((uint) BRIRERELUnityEventLocalAblumSubType.ThumbnailFile);
+            e.ResetSubType((uint) BRIRERELLocalAblumKeys.ThumbnailPath);
             BRIRERELUnityBridge.Instance().SendEvent(e, mThumbnailFile);
             
             BRIRERELUnityBridge.Instance().RegisterEventHandler(this, BRIRERELUnityEventType.LocalAblum);
@@ -84,7 +84,7 @@ namespace BRIREREL
         {
             if (e.Type == BRIRERELUnityEventType.LocalAblum)
             {
-                if (e.SubType == (uint)BRIRERELUnityEventLocalAblumSubType.BaseFileChanged)
+                if (e.SubType == (uint)BRIRERELLocalAblumKeys.FileUpdates)
                 {
                     string fileName = "";
                     if (ptr != IntPtr.Zero)
@@ -93,7 +93,7 @@ namespace BRIREREL
                         Debug.Log("download call back fileName: " + fileName);
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityEventLocalAblumSubType.RecordTimeChanged)
+                else if (e.SubType == (uint)BRIRERELLocalAblumKeys.RecordTime)
                 {
                     if (ptr != IntPtr.Zero)
                     {
@@ -106,7 +106,7 @@ namespace BRIREREL
                         });
                     }
                 }
-                else if(e.SubType == (uint) BRIRERELUnityEventLocalAblumSubType.NewFileAdded)
+                else if(e.SubType == (uint) BRIRERELLocalAblumKeys.FetchThumbnailSuceed)
                 {
                     BRIRERELThreading.DispatchOnMainThread(() =>
                     {
@@ -115,7 +115,7 @@ namespace BRIREREL
                         COMMON.EventMachine.SendEvent(COMMON.CommonEventID.Event_FetchThumbnailSuceed);
                     });
                 }
-                else if(e.SubType == (uint) BRIRERELUnityEventLocalAblumSubType.OriginFileDownSucceed)
+                else if(e.SubType == (uint) BRIRERELLocalAblumKeys.FetchOriginPhotoSucceed)
                 {
                     string name = "";
                     if (ptr != IntPtr.Zero)
@@ -124,7 +124,7 @@ namespace BRIREREL
                         InvokeFetchOriginNotificationWithResult(true, name);
                     }
                 }
-                else if(e.SubType == (uint) BRIRERELUnityEventLocalAblumSubType.OriginFileDownFailed)
+                else if(e.SubType == (uint) BRIRERELLocalAblumKeys.FetchOriginPhotoFailed)
                 {
                     string name = "";
                     if (ptr != IntPtr.Zero)
@@ -153,19 +153,19 @@ namespace BRIREREL
         }
         public void StartRecording()
         {
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELUnityEventLocalAblumSubType.StartRecord);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELLocalAblumKeys.StartRecording);
             BRIRERELUnityBridge.Instance().SendEvent(e);
         }
 
         public void StopRecording()
         {
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELUnityEventLocalAblumSubType.StopRecord);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELLocalAblumKeys.StopRecording);
             BRIRERELUnityBridge.Instance().SendEvent(e);
         }
 
         public void StartTakePhoto()
         {
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELUnityEventLocalAblumSubType.StartTakePhoto);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELLocalAblumKeys.StartTakePhoto);
             BRIRERELUnityBridge.Instance().SendEvent(e);
         }
         
@@ -197,7 +197,7 @@ namespace BRIREREL
             // callback, and a second request for the same name replaces the earlier callback.
             if (!string.IsNullOrEmpty(entiy.fileName) && !File.Exists(entiy.filePath))
             {
-				BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELUnityEventLocalAblumSubType.OriginFileDown);
+				BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.LocalAblum, (uint) BRIRERELLocalAblumKeys.LoadOriginal);
                 BRIRERELUnityBridge.Instance().SendEvent(e, entiy.fileName);
                 
                 if(callback != null)

@@ -46,7 +46,7 @@ namespace BRIREREL
         {
             if (e.Type == BRIRERELUnityEventType.NativeFunctions)
             {
-                if (e.SubType == (uint)BRIRERELUnityNativeFunction.ApplicationStatusUpdated)
+                if (e.SubType == (uint)BRIRERELNativeFunctionKeys.APPStatus)
                 {
                     // The status arrives as a 32-bit int. Values not listed below fall to default
                     // and are dropped.
@@ -80,11 +80,11 @@ namespace BRIREREL
                             break;
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.UpdateMobileNetworkType)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.MobileNetworkType)
                 {
 
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.UpdateWiFiSSIDList)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.RefreshWiFiList)
                 {
                     // The text is read from the pointer now and captured as a string, so the
                     // dispatched action never touches data.
@@ -112,7 +112,7 @@ namespace BRIREREL
                         }
                     });
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.ConnectToWiFi)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.WLANWiFiSelection)
                 {
                     if (data != IntPtr.Zero)
                     {
@@ -131,7 +131,7 @@ namespace BRIREREL
                         });
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.ShowOpenFileDialog)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.ShowOpenFileDialog)
                 {
                     if (data != IntPtr.Zero)
                     {
@@ -166,8 +166,8 @@ namespace BRIREREL
                         }
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.ShowSaveFileDialog ||
-                    e.SubType == (uint)BRIRERELUnityNativeFunction.SaveToLocalAlbum)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.ShowSaveFileDialog ||
+                    e.SubType == (uint)BRIRERELNativeFunctionKeys.SaveToLocalAlbum)
                 {
                     if (data != IntPtr.Zero)
                     {
@@ -186,7 +186,7 @@ namespace BRIREREL
                         ValnoRex.BRIRERELThreading.DispatchOnMainThread(() => { ShowWindow(); });
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.ShowShareFile)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.ShareFile)
                 {
                     // Share results are dropped when nobody subscribes. No ShowWindow here,
                     // because ShowShareFile does not hide the window.
@@ -200,7 +200,7 @@ namespace BRIREREL
                         }
                     }
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.RequestMicroPhonePermission)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.RequestMicroPhonePermission)
                 {
                     int granted = Marshal.ReadInt32(data);
                     Debug.Log("RequestMicroPhonePermission:" + granted);
@@ -210,7 +210,7 @@ namespace BRIREREL
                         OnRequestMicroPhonePermissionCallback?.Invoke(granted == 1);
                     });
                 }
-                else if (e.SubType == (uint)BRIRERELUnityNativeFunction.ListenUserTakeScreenshot)
+                else if (e.SubType == (uint)BRIRERELNativeFunctionKeys.ListenUserTakeScreenshot)
                 {
                     Debug.Log("[RDK]: Recv User Take Screenshot");
                     if (OnUserTakeScreenshot != null)
@@ -248,25 +248,25 @@ namespace BRIREREL
 
         public string GetWebviewUserAgent()
         {
-            BRIRERELUnityEvent eventGetUA = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetWebviewUA);
+            BRIRERELUnityEvent eventGetUA = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.UserAgent);
             return BRIRERELUnityBridge.Instance().GetStringValueWithEvent(eventGetUA);
         }
 
         public string GetBuildVersion()
         {
-            BRIRERELUnityEvent eventGetBuildVersion = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetBuildVersion);
+            BRIRERELUnityEvent eventGetBuildVersion = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.BuildVersion);
             return BRIRERELUnityBridge.Instance().GetStringValueWithEvent(eventGetBuildVersion);
         }
 
         public string GetCountryCodeFromSIM()
         {
-            BRIRERELUnityEvent eventGetCountry = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetCountryFromSIM);
+            BRIRERELUnityEvent eventGetCountry = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.CountryCodeFromSIM);
             return BRIRERELUnityBridge.Instance().GetStringValueWithEvent(eventGetCountry);
         }
 
         public bool GetIsMobileSupport5G()
         {
-            BRIRERELUnityEvent eventGetIs5G = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetIsMobileSupport5G);
+            BRIRERELUnityEvent eventGetIs5G = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.IsSurports5G);
             var result = BRIRERELUnityBridge.Instance().GetStringValueWithEvent(eventGetIs5G);
             // Native returns a count as text. Any value above zero means true, e.g. "0" gives
             // false and "2" gives true. Non-numeric or null text throws.
@@ -295,7 +295,7 @@ namespace BRIREREL
 
         public void SetBrightness(int brightness)
         {
-            BRIRERELUnityEvent evSetBrightness = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.SetBrightness);
+            BRIRERELUnityEvent evSetBrightness = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.SetBrightness);
             // The int is cast to ulong, so a negative brightness wraps, e.g. -1 becomes
             // 18446744073709551615.
             BRIRERELUnityBridge.Instance().SendEvent(evSetBrightness, (ulong)brightness, 0);
@@ -303,7 +303,7 @@ namespace BRIREREL
 
         public void PerformWiFiSelection(string strInfo)
         {
-            BRIRERELUnityEvent evPerformWiFiSelection = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ConnectToWiFi);
+            BRIRERELUnityEvent evPerformWiFiSelection = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.WLANWiFiSelection);
             // The outcome comes back later as a ConnectToWiFi event and is delivered through
             // OnWLANWiFiSelectedCallback.
             BRIRERELUnityBridge.Instance().SendEvent(evPerformWiFiSelection, strInfo, 0);
@@ -311,14 +311,14 @@ namespace BRIREREL
 
         public bool GetEthernetConnectivity()
         {
-            BRIRERELUnityEvent evGetEthernetConnectivity = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetEthernetConnectivity);
+            BRIRERELUnityEvent evGetEthernetConnectivity = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.EthernetConnectivity);
             // Only exactly 1 counts as connected.
             return BRIRERELUnityBridge.Instance().GetIntValueWithEvent(evGetEthernetConnectivity) == 1;
         }
 
         public void RefreshWiFiList()
         {
-            BRIRERELUnityEvent eventGetSSIDList = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.UpdateWiFiSSIDList);
+            BRIRERELUnityEvent eventGetSSIDList = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.RefreshWiFiList);
             // Fire-and-forget. The list arrives later as an UpdateWiFiSSIDList event and is raised
             // through OnWLANWiFiListUpdated.
             BRIRERELUnityBridge.Instance().SendEvent(eventGetSSIDList);
@@ -328,7 +328,7 @@ namespace BRIREREL
         {
             // Synchronous, unlike RefreshWiFiList. An empty reply yields a new empty list instead
             // of parsing.
-            BRIRERELUnityEvent eventGetCurSSIDList = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.GetCurrentConnectableWiFiList);
+            BRIRERELUnityEvent eventGetCurSSIDList = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.GetWiFiList);
             var jsonResult = BRIRERELUnityBridge.Instance().GetStringValueWithEvent(eventGetCurSSIDList);
             if (!string.IsNullOrEmpty(jsonResult))
             {
@@ -340,13 +340,13 @@ namespace BRIREREL
 
         public void ShowWindow()
         {
-            BRIRERELUnityEvent eventShowWindow = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ShowRDKWindowToDesktop);
+            BRIRERELUnityEvent eventShowWindow = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.ShowWindow);
             BRIRERELUnityBridge.Instance().SendEvent(eventShowWindow);
         }
 
         public void HideWindow()
         {
-            BRIRERELUnityEvent eventHideWindow = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.HideRDKWindowFromDesktop);
+            BRIRERELUnityEvent eventHideWindow = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.HideWindow);
             BRIRERELUnityBridge.Instance().SendEvent(eventHideWindow);
         }
 
@@ -360,26 +360,26 @@ namespace BRIREREL
             // The window is hidden before the dialog opens and shown again from OnEventCallback
             // when a terminal result arrives.
             HideWindow();
-            BRIRERELUnityEvent eventShowOpenFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ShowOpenFileDialog);
+            BRIRERELUnityEvent eventShowOpenFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.ShowOpenFileDialog);
             BRIRERELUnityBridge.Instance().SendEvent(eventShowOpenFile, fileType, 0);
         }
 
         public void ShowSaveFileDialog(string filePath)
         {
             HideWindow();
-            BRIRERELUnityEvent eventShowSaveFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ShowSaveFileDialog);
+            BRIRERELUnityEvent eventShowSaveFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.ShowSaveFileDialog);
             BRIRERELUnityBridge.Instance().SendEvent(eventShowSaveFile, filePath, 0);
         }
 
         public void ShowShareFile(string filePath)
         {
-            BRIRERELUnityEvent eventShowShareFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ShowShareFile);
+            BRIRERELUnityEvent eventShowShareFile = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.ShareFile);
             BRIRERELUnityBridge.Instance().SendEvent(eventShowShareFile, filePath, 0);
         }
 
         public void SaveToLocalAlbum(string filePath)
         {
-            BRIRERELUnityEvent eventShowSaveAlbum = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.SaveToLocalAlbum);
+            BRIRERELUnityEvent eventShowSaveAlbum = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.SaveToLocalAlbum);
             BRIRERELUnityBridge.Instance().SendEvent(eventShowSaveAlbum, filePath, 0);
         }
 
@@ -395,7 +395,7 @@ namespace BRIREREL
 
         public void RequestMicroPhonePermission()
         {
-            BRIRERELUnityEvent eventRequestMic = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.RequestMicroPhonePermission);
+            BRIRERELUnityEvent eventRequestMic = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.RequestMicroPhonePermission);
             BRIRERELUnityBridge.Instance().SendEvent(eventRequestMic);
         }
 
@@ -403,7 +403,7 @@ namespace BRIREREL
         {
             // The flag travels as 1 or 0 in the ulong argument.
             ulong isListen = listen ? 1UL : 0UL;
-            BRIRERELUnityEvent eventListenScreenshot = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnityNativeFunction.ListenUserTakeScreenshot);
+            BRIRERELUnityEvent eventListenScreenshot = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.ListenUserTakeScreenshot);
             BRIRERELUnityBridge.Instance().SendEvent(eventListenScreenshot, isListen, 0);
         }
 

@@ -100,8 +100,8 @@ namespace BRIREREL
         }
         public BRIRERELParamValue(string value)
         {
-            // This constructor and the long one leave EncodeType at its default enum value, not
-            // String.
+            // This constructor and the long one leave EncodeType at its default enum value,
+            // String, so the value is sent as its JSON text.
             Value = value;
         }
         public BRIRERELParamValue(long value)

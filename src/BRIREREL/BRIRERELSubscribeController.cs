@@ -40,7 +40,7 @@ namespace BRIREREL
             mSubscribeGyroRotationRate = false;
             mGyroReferenceMap = new Dictionary<BRIRERELRemoteSubscribeGyroInfoType, bool>();
 
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.LOCAL_SIMULATOR : ConnectMode.WEBSOCKET_SERVER);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
 
             StartListen();
            
@@ -173,7 +173,7 @@ namespace BRIREREL
         }
         public void OnEventCallback(BRIRERELUnityEvent e, IntPtr ptr, int length, ulong tag)
         {
-            if(e.SubType == (uint)BRIRERELUnityNativeFunction.UdateAcceleratorInfo)
+            if(e.SubType == (uint)BRIRERELNativeFunctionKeys.AcceleromaterInfoPush)
             {
                 string rlt = "";
                 if(ptr != IntPtr.Zero)

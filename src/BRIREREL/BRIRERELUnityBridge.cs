@@ -197,6 +197,14 @@ namespace BRIREREL
         {
             UnitySendEventWithString(e.GetCode(), data, tag);
         }
+        public void SendEvent(BRIRERELUnityEvent e, ulong data)
+        {
+            UnitySendEventWithNumber(e.GetCode(), data, 0);
+        }
+        public void SendEvent(BRIRERELUnityEvent e, string data)
+        {
+            UnitySendEventWithString(e.GetCode(), data, 0);
+        }
         #endregion
         #region GetValue
         public string GetStringValueWithEvent(BRIRERELUnityEvent e)

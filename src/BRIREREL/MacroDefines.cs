@@ -258,6 +258,10 @@ namespace BRIREREL
         /// 跨平台激活
         /// </summary>
         CrossActivate = 12,
+        /// <summary>
+        /// 设置APP版本后缀
+        /// </summary>
+        SetPhoneAppVersionSurfix = 13,
     }
 
     /// <summary>

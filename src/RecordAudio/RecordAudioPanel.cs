@@ -127,7 +127,7 @@ namespace RecordAudio
             mRecordAudioBtn.OnDragAction += OnDrag;
             mScrollRectDragProxy.OnDragAction += OnDragTest;
             InitView();
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Net);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotConnect, this);
             // Runs the connection handler once with the current state, because the listener only
             // fires on later changes.
@@ -200,7 +200,7 @@ namespace RecordAudio
             mRecordAudioBtn.OnDragAction -= OnDrag;
             mScrollRectDragProxy.OnDragAction -= OnDragTest;
             BRIRERELCommandController.Instance().StopListening(this);
-            ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Net).RemoveListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotConnect, this);
+            ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).RemoveListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotConnect, this);
             StopSoundFile(mPlaySoundID);
         }
 

@@ -32,7 +32,7 @@ namespace RobotStandIn
     /// app's shared buffer, and reports connected after the Connection Startup event. Each command it
     /// is told is printed on stderr as "robot: &lt;key&gt; &lt;value&gt;" and kept in Received.
     /// </summary>
-    public static class Robot
+    public static partial class Robot
     {
         /// <summary>Size of the buffer the app hands in for synchronous reads.</summary>
         public const int SharedBufferSize = 2048;
@@ -73,7 +73,17 @@ namespace RobotStandIn
                 Shim.Attach();
                 sAttached = true;
             }
+            AttachWiFi();
+            AttachFirmware();
+            AttachMedia();
+            AttachGamePad();
         }
+
+        // Each area of the robot that answers more than keys adds its handlers in its own file.
+        static partial void AttachWiFi();
+        static partial void AttachFirmware();
+        static partial void AttachMedia();
+        static partial void AttachGamePad();
 
         /// <summary>Unregisters the robot from the shim and puts it back to its power-on state.</summary>
         public static void Detach()
@@ -712,49 +722,11 @@ namespace RobotStandIn
 
         #region Connection
 
-        /// <summary>Subtype numbers of the Connection event (read from the app's enum when it has one).</summary>
+        /// <summary>Subtype numbers of the Connection event.</summary>
         private static class ConnectionStep
         {
-            private static bool sResolved;
-            private static uint sStartup = 0;
-            private static uint sClose = 1;
-
-            public static uint Startup
-            {
-                get { Resolve(); return sStartup; }
-            }
-
-            public static uint Close
-            {
-                get { Resolve(); return sClose; }
-            }
-
-            private static void Resolve()
-            {
-                if (sResolved)
-                {
-                    return;
-                }
-                KeyCatalog catalog = KeyCatalog.Current;
-                if (catalog == null)
-                {
-                    return;
-                }
-                sResolved = true;
-                Type steps = catalog.Source.Assembly.GetType(catalog.Source.Namespace + ".BRIRERELUnityEventConnSubType", false)
-                    ?? catalog.Source.Assembly.GetType("BRIRERELUnityEventConnSubType", false);
-                if (steps != null && steps.IsEnum)
-                {
-                    if (Enum.IsDefined(steps, "Startup"))
-                    {
-                        sStartup = Convert.ToUInt32(Enum.Parse(steps, "Startup"));
-                    }
-                    if (Enum.IsDefined(steps, "Close"))
-                    {
-                        sClose = Convert.ToUInt32(Enum.Parse(steps, "Close"));
-                    }
-                }
-            }
+            public const uint Startup = 0;
+            public const uint Close = 1;
         }
 
         private static bool OnConnection(BridgeEvent e, List<Emission> outbox)

@@ -45,7 +45,7 @@ namespace BRIREREL.Activation
             BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation);
             string version = Application.version;
 
-            e.ResetSubType((uint)BRIRERELActivationEventSubTypes.SetPhoneAppVersion);
+            e.ResetSubType((uint)BRIRERELActivationEventSubTypes.SetAppVersion);
             BRIRERELUnityBridge.Instance().SendEvent(e, version);
 
             e.ResetSubType((uint)BRIRERELActivationEventSubTypes.SetPhoneAppVersionSurfix);
@@ -89,7 +89,7 @@ namespace BRIREREL.Activation
 
             m_CurrentActivationResult = null;
 
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.SendSerialNumberToServerMessage);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.StartActivate);
             BRIRERELUnityBridge.Instance().SendEvent(e);
         }
 
@@ -134,7 +134,7 @@ namespace BRIREREL.Activation
             errorCode = RMActivationErrorCode.None;
             isRobotActivateCompleted = true;
             isServerActivateCompleted = true;
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.PlatformCancelActivation);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.CancelActivate);
             BRIRERELUnityBridge.Instance().SendEvent(e, (string)null);
 
             Debug.Log(BRIRERELConstant.RDK_LOG_TAG + "RobotActivation: Cancel Activate... ");
@@ -371,7 +371,7 @@ namespace BRIREREL.Activation
             }
 
             Debug.Log(BRIRERELConstant.RDK_LOG_TAG + "RobotActivation: Send activation Result to robot = " + result);
-            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.SendActivationMessageToRobot);
+            BRIRERELUnityEvent e = new BRIRERELUnityEvent(BRIRERELUnityEventType.Activation, (uint)BRIRERELActivationEventSubTypes.SetActivationResult);
             BRIRERELUnityBridge.Instance().SendEvent(e, result);
         }
 

@@ -9,6 +9,7 @@ using Base.AppService;
 using BRIREREL.CountryCode;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Base.TOOL;
 
 namespace BRIREREL.Features
 {

@@ -126,9 +126,9 @@ namespace Base.CONTROL
                     Debuger.Log("BRIRERELRobomasterSystemTaskStatus task: " + param.taskId + " percent: " + param.percent + " status: " + param.status);
                     if (param != null)
                     {
-                        // Any non-Executing status of a chassis position task clears the flag, so
+                        // Any status but Runing of a chassis position task clears the flag, so
                         // SendUnderpanStop no longer sends a cancel.
-                        if (param.status != BRIRERELTaskStatus.Executing && param.taskId == BRIRERELTaskType.ChassisPosition)
+                        if (param.status != BRIRERELTaskStatus.Runing && param.taskId == BRIRERELTaskType.ChassisPosition)
                         {
                             isUnderpanPositionMove = false;
                         }
@@ -815,14 +815,14 @@ namespace Base.CONTROL
                         BRIRERELScratchStateParamValue param = result.Value as BRIRERELScratchStateParamValue;
                         if (param != null)
                         {
-                            // Executing records the running script key and Valid clears it. Other
+                            // Executing records the running script key and Idle clears it. Other
                             // states leave it unchanged. The custom-skill flag is recomputed on
                             // every push.
                             if (param.state == BRIRERELScratchState.Executing)
                             {
                                 mRunningSkillId = param.key;
                             }
-                            else if (param.state == BRIRERELScratchState.Valid)
+                            else if (param.state == BRIRERELScratchState.Idle)
                             {
                                 mRunningSkillId = null;
                             }
@@ -1889,13 +1889,7 @@ namespace Base.CONTROL
                 WSController.Broadcast("Connection Lost");
 
             }
-            // From here all four axes are forced to 0, whatever came from the socket bridge or the
-            // timeout check. Every packed channel is therefore sent as the neutral 1024.
             lv = -lv;
-            lv = 0;
-            lh = 0;
-            rv = 0;
-            rh = 0;
             // Assigning the property sends the gimbal-mode command on every call, not just when
             // the mode changes.
             GimbalControlMode = 0;
@@ -2145,10 +2139,9 @@ namespace Base.CONTROL
         /// <param name="speed">速度范围-330～+330，单位：degree/s</param>
         public override void SendGimbalSpeedPose(int speed, int axis)
         {
-            BRIRERELLongParamValue flagParam = new BRIRERELLongParamValue(1);
             // Speed rotation is enabled before the speed is sent. SendStopGimbal undoes this in
             // the reverse order: zero speed first, then disable.
-            BRIRERELCommandController.Instance().performAction(BRIRERELKeys.BRIRERELGimbalSpeedRotationEnabled, flagParam);
+            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELGimbalSpeedRotationEnabled, new BRIRERELBoolParamValue(true));
             BRIRERELGimbalSpeedRotationParamValue param = new BRIRERELGimbalSpeedRotationParamValue();
             param.roll = 0;
             // The speed is in degrees per second and is sent in tenths. For example, 30 is sent as
@@ -2204,8 +2197,7 @@ namespace Base.CONTROL
             param.pitch = 0;
             param.yaw = 0;
             BRIRERELCommandController.Instance().performAction(BRIRERELKeys.BRIRERELGimbalSpeedRotation, param);
-            BRIRERELLongParamValue flagParam = new BRIRERELLongParamValue(0);
-            BRIRERELCommandController.Instance().performAction(BRIRERELKeys.BRIRERELGimbalSpeedRotationEnabled, flagParam);
+            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELGimbalSpeedRotationEnabled, new BRIRERELBoolParamValue(false));
         }
         /// <summary>
         /// 发送底盘模式
@@ -2229,7 +2221,7 @@ namespace Base.CONTROL
         {
             underpanMode = mode;
             // The chosen mode is stored so that later move and stop calls use the matching key.
-            BRIRERELKeys key = mode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELRobomasterChassisCarSpeedMode : BRIRERELKeys.BRIRERELRobomasterChassisCarIncrementMode;
+            BRIRERELKeys key = mode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELMainControllerChassisSpeedMode : BRIRERELKeys.BRIRERELMainControllerChassisFollowMode;
             uint value = 1;
             // Bit 0 is the enable flag (1). The remaining fields are the neutral offsets (35, 35,
             // 3600), which is the same encoding SendUnderpanMove uses for zero speed.
@@ -2244,7 +2236,7 @@ namespace Base.CONTROL
 
         private void SendStopUnderpanMode()
         {
-            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELRobomasterChassisCarSpeedMode : BRIRERELKeys.BRIRERELRobomasterChassisCarIncrementMode;
+            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELMainControllerChassisSpeedMode : BRIRERELKeys.BRIRERELMainControllerChassisFollowMode;
             // Bit 0 is cleared (disabled) and the neutral offsets are kept. This must match the
             // layout used in SendUnderpanMode and SendUnderpanMove.
             uint value = 0;
@@ -2256,7 +2248,7 @@ namespace Base.CONTROL
 
         public override void SendUnderpanMove(float speedX, float speedY, float speedZ)
         {
-            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELRobomasterChassisCarSpeedMode : BRIRERELKeys.BRIRERELRobomasterChassisCarIncrementMode;
+            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELMainControllerChassisSpeedMode : BRIRERELKeys.BRIRERELMainControllerChassisFollowMode;
             uint value = 1;
             // The + binds tighter than <<, so each field is (value*10 + offset) shifted. Bits 2-8
             // hold X offset by 35, so speedX 1.5 gives 15+35 = 50. The 7-bit field holds 0..127,
@@ -2291,7 +2283,7 @@ namespace Base.CONTROL
         }
         public override void SendUnderpanStop()
         {
-            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELRobomasterChassisCarSpeedMode : BRIRERELKeys.BRIRERELRobomasterChassisCarIncrementMode;
+            BRIRERELKeys key = underpanMode == UnderpanMode.UnderpanModeAngularVelocity ? BRIRERELKeys.BRIRERELMainControllerChassisSpeedMode : BRIRERELKeys.BRIRERELMainControllerChassisFollowMode;
             // First sends a neutral, disabled speed word to stop free driving.
             uint value = 0;
             value |= 35 << 2;
@@ -2361,7 +2353,7 @@ namespace Base.CONTROL
         public override void SendRunScript(string key, string sign, bool start, System.Action<bool> callback)
         {
             BRIRERELControlScratchParamValue param = new BRIRERELControlScratchParamValue();
-            param.type = start ? BRIRERELControlScratchType.Run : BRIRERELControlScratchType.Stop;
+            param.type = start ? BRIRERELControlScratchType.Start : BRIRERELControlScratchType.Stop;
             param.guid = key;
             param.sign = sign;
             BRIRERELCommandController.Instance().performAction(BRIRERELKeys.BRIRERELRobomasterSystemControlScratch, param, (result) =>
@@ -2450,7 +2442,7 @@ namespace Base.CONTROL
         public override void SendUserConfirmAutoAim(BRIRERELDetectionType type, bool isActive, System.Action<bool> callback)
         {
             Debuger.LogWarning("-------------->ConfirmFollow : " + type);
-            BRIRERELCommandController.Instance().performAction(isActive ? BRIRERELKeys.BRIRERELVisionUserConfirm : BRIRERELKeys.BRIRERELVisionUserInvalidAutoAim, new BRIRERELLongParamValue((long)type), (result) =>
+            BRIRERELCommandController.Instance().performAction(isActive ? BRIRERELKeys.BRIRERELVisionUserConfirm : BRIRERELKeys.BRIRERELVisionUserCancel, new BRIRERELLongParamValue((long)type), (result) =>
             {
                 if (result.Succeeded)
                 {
@@ -2568,9 +2560,9 @@ namespace Base.CONTROL
                 if (result.Succeeded)
                 {
                     int b = (int)result.Value.LongValue;
-                    if (b != (int)BRIRERELCameraMode.PhotoSingle)//"拍照"
+                    if (b != (int)BRIRERELCameraMode.TakePhoto)//"拍照"
                     {
-                        BRIRERELLongParamValue param = new BRIRERELLongParamValue((int)BRIRERELCameraMode.PhotoSingle);
+                        BRIRERELLongParamValue param = new BRIRERELLongParamValue((int)BRIRERELCameraMode.TakePhoto);
                         BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraMode, param, result1 =>
                         {
                             if (result1.Succeeded)
@@ -2602,9 +2594,9 @@ namespace Base.CONTROL
                 if (result.Succeeded)
                 {
                     int record = (int)result.Value.LongValue;
-                    if (record != (int)BRIRERELCameraMode.Record)//"录像"
+                    if (record != (int)BRIRERELCameraMode.RecordVideo)//"录像"
                     {
-                        BRIRERELLongParamValue param = new BRIRERELLongParamValue((int)BRIRERELCameraMode.Record);
+                        BRIRERELLongParamValue param = new BRIRERELLongParamValue((int)BRIRERELCameraMode.RecordVideo);
                         BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraMode, param, result1 =>
                         {
                             if (result1.Succeeded)

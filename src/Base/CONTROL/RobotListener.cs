@@ -1,7 +1,6 @@
 using UnityEngine;
 using BRIREREL;
 using System;
-using Base.Log;
 namespace Base.CONTROL
 {
     // 连接模式
@@ -98,4 +97,27 @@ namespace Base.CONTROL
         RobotListener Listener { get; }
     }
     
+    /// <summary>
+    /// Relays robot values to the callbacks added per key: Send calls each callback of the key
+    /// with the values, in the order they were added.
+    /// </summary>
+    public class RobotListener
+    {
+        private readonly Base.TOOL.BaseEventMachine mMachine = new Base.TOOL.BaseEventMachine();
+
+        public void Add(Enum key, Base.TOOL.BaseEventMachine.OnEvent callback)
+        {
+            mMachine.Register(key, callback);
+        }
+
+        public void Remove(Enum key, Base.TOOL.BaseEventMachine.OnEvent callback)
+        {
+            mMachine.Unregister(key, callback);
+        }
+
+        public void Send(Enum key, params object[] args)
+        {
+            mMachine.SendEvent(key, args);
+        }
+    }
 }

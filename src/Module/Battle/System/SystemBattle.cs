@@ -12,6 +12,7 @@ using NetworkTransport = UnityEngine.Networking.NetworkTransport;
 
 namespace Module.Battle.System
 {
+    using InfoShow = COMMON.InfoShow;
     public class SystemBattle : ISystem
     {
         protected CoroutineTool mCoroutineTool;
@@ -172,7 +173,7 @@ namespace Module.Battle.System
                 mRoot.mCoroutineTool.StartCoroutine(InitNat());
 
                 var page = BRIRERELAppPage.MultiPlayerLobby;
-                ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(page, BRIRERELAppScene.Normal);
+                ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(page, BRIRERELAppScene.Normal);
 
                 EventMachine.Register(BattleEventID.EventID_UI2CreateRoom, OnCreateRoom);
                 EventMachine.Register(BattleEventID.EventID_UI2EnterRoom, OnEnterRoom);
@@ -414,15 +415,15 @@ namespace Module.Battle.System
                 string mode = DataPool.FindChild("BattleData", "HostInfo", "Mode").GetValue<string>();
                 if (mode.Equals("Race"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerRoomRace, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerRoomRace, BRIRERELAppScene.Gaming);
                 }
                 else if (mode.Equals("Arena"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerRoomArena, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerRoomArena, BRIRERELAppScene.Gaming);
                 }
                 else if (mode.Equals("Team"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerRoomTeam, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerRoomTeam, BRIRERELAppScene.Gaming);
                 }
                 else
                 {
@@ -585,17 +586,17 @@ namespace Module.Battle.System
                 string mode = DataPool.FindChild("BattleData", "HostInfo", "Mode").GetValue<string>();
                 if (mode.Equals("Race"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingRace, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingRace, BRIRERELAppScene.Gaming);
                     EventMachine.SendEvent(CommonEventID.Event_Analytic, "rm_app_function_stay_duration", "battle_race", true);
                 }
                 else if (mode.Equals("Arena"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingArena, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingArena, BRIRERELAppScene.Gaming);
                     EventMachine.SendEvent(CommonEventID.Event_Analytic, "rm_app_function_stay_duration", "battle_arena", true);
                 }
                 else if (mode.Equals("Team"))
                 {
-                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingTeam, BRIRERELAppScene.Gaming);
+                    ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendCurrState(BRIRERELAppPage.MultiPlayerPlayingTeam, BRIRERELAppScene.Gaming);
                     EventMachine.SendEvent(CommonEventID.Event_Analytic, "rm_app_function_stay_duration", "battle_team", true);
                 }
                 else
@@ -608,7 +609,7 @@ namespace Module.Battle.System
                 ConfigurationManager.SetValue(0, "MultiPlayerConfigurationData", "JudgeConfiguration", "ArmorEnable", "value");
                 ConfigurationManager.SetValue(0, "MultiPlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
                 ConfigurationManager.SetValue(0, "MultiPlayerConfigurationData", "JudgeConfiguration", "StickEnable", "value");
-                ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.WIFI : ConnectMode.AOA).SendJudgeConfiguration(ConfigurationManager.GetConfigurationTable(ConfigurationType.MultiPlayer), (value) => { });
+                ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real).SendJudgeConfiguration(ConfigurationManager.GetConfigurationTable(ConfigurationType.MultiPlayer), (value) => { });
 
                 EventMachine.Register(BattleEventID.EventID_UI2EnterLobby, OnBackToLobby);
                 EventMachine.Register(BattleEventID.EventID_ReturnToRoom, OnBackToRoom);

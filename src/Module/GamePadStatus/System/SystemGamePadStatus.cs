@@ -42,7 +42,7 @@ namespace Module.GamePadStatus.System
 
         public void start()
         {
-            var mode = GlobeValue.IsSimulator ? ConnectMode.CE_TCP : ConnectMode.CE_USB;
+            var mode = GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real;
             mController = ControllerFactory.GetControl(mode);
             
             /// 遥控器连接 

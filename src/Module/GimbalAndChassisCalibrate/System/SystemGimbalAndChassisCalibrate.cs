@@ -18,7 +18,7 @@ namespace Module.GimbalAndChassisCalibrate.System
         public void start()
         {
 
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.CE_TCP: ConnectMode.CE_USB );
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal: ConnectMode.Real );
 
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotIsConnect, this);
         }

@@ -12,6 +12,7 @@ using UnityEngineEx;
 
 namespace Module.GimbalAndChassisCalibrate.View
 {
+    using InfoShow = COMMON.InfoShow;
     public enum ECalibrateStatus
     {
         EInit, //初始状态
@@ -86,7 +87,7 @@ namespace Module.GimbalAndChassisCalibrate.View
             EventMachine.SendEvent(CommonEventID.Event_MessageCenterBlackList, blackListMessageIDs);
             EventMachine.Register(CommonEventID.Event_RobotIsConnect, OnRobotIsConnect);
 
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Entity);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
 
             // Only the current-side listener is added here. The other chassis and gimbal listeners
             // are added in OnGetBRIRERELCalibrateStatus, after the first state pull reports no

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Base.TOOL;
 using COMMON;
 using DG.Tweening;
-using Module.InfoShow.ViewModel;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BRIREREL;
-using RMDEVS.Logic;
 
 namespace Module.InnerTools.View
 {

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Numerics;
 using BRIREREL;
-using BigGameFramework;
-using BigGameFramework.Utils;
 using UnityObject = UnityEngine.Object;
 using UnityEngine.Events;
 using DG.Tweening;
@@ -60,7 +58,7 @@ namespace Module.InnerTools.View
                 Debug.Log("RM: BRIRERELCameraMode " + mode.Value.IntValue);
 
                 mCameraMode = (BRIRERELCameraMode)mode.Value.IntValue;
-                if (mCameraMode == BRIRERELCameraMode.CaptureImage)
+                if (mCameraMode == BRIRERELCameraMode.TakePhoto)
                 {
                     mCameraCaptureText.color = Color.yellow;
                     mCameraVideoText.color = Color.white;
@@ -152,7 +150,7 @@ namespace Module.InnerTools.View
                         this.mCameraPhotoSize1080Text.color = Color.white;
                         this.mCameraPhotoSize720Text.color = Color.yellow;
                     }
-                    else if (temp == BRIRERELCameraPhotoSize.Photo1080x1080)
+                    else if (temp == BRIRERELCameraPhotoSize.PhotoSize1920x1080)
                     {
                         this.mCameraPhotoSize2KText.color = Color.white;
                         this.mCameraPhotoSize1080Text.color = Color.yellow;
@@ -215,7 +213,7 @@ namespace Module.InnerTools.View
 
         public void OnCaptureModeButtonClicked()
         {
-            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraMode, (long)BRIRERELCameraMode.CaptureImage, null);
+            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraMode, (long)BRIRERELCameraMode.TakePhoto, null);
         }
 
         public void OnVideoModeButtonClicked()
@@ -251,12 +249,12 @@ namespace Module.InnerTools.View
 
         public void On1080PPhotoSizeButtonClicked()
         {
-            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraPhotoSize, (long)BRIRERELCameraPhotoSize.Photo1080x1080, null);
+            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraPhotoSize, (long)BRIRERELCameraPhotoSize.PhotoSize1920x1080, null);
         }
 
         public void On2KPhotoSizeButtonClicked()
         {
-            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraPhotoSize, (long)BRIRERELCameraPhotoSize.PhotoSize2048x1536, null);
+            BRIRERELCommandController.Instance().SetValueForKey(BRIRERELKeys.BRIRERELCameraPhotoSize, (long)BRIRERELCameraPhotoSize.PhotoSize2560x1440, null);
         }
 
         public void OnMainCameraButtonClicked()

@@ -49,10 +49,10 @@ namespace Module.InnerTools.View
                     // The cast result is used without a null check, so a value of another type on
                     // this key would throw inside the callback.
                     BRIRERELArmorUnderAttackParamValue value = result.Value as BRIRERELArmorUnderAttackParamValue;
-                    // Any attack type other than Hit or Collision falls through to the last label,
-                    // so a new enum member would show as that label.
+                    // Any attack type other than Bullet or Collision falls through to the last
+                    // label, so a new enum member would show as that label.
                     string attackType = "水弹";
-                    if(value.attackType == BRIRERELArmorUnderAttackType.Hit)
+                    if(value.attackType == BRIRERELArmorUnderAttackType.Bullet)
                     {
                         attackType = "水弹";
                     }else if(value.attackType == BRIRERELArmorUnderAttackType.Collision)

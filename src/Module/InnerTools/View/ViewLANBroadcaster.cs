@@ -1,7 +1,5 @@
-using Base.UI;
 using BRIREREL;
 using System.Collections.Generic;
-using Toolkit.App;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,3 @@
-using Base.UI;
-using Base.UI.AdvancedDropdown;
-using Base.UI.Extenstion;
 using COMMON;
 using BRIREREL;
 using Module.Account;
@@ -10,6 +7,7 @@ using UnityEngine.UI;
 
 namespace Module.InnerTools.View
 {
+    using InfoShow = COMMON.InfoShow;
     public class ViewMasterBoard : UITool
     {
         public override string GetName()

@@ -2,8 +2,6 @@ using BRIREREL;
 using UnityEngine;
 using Base.TOOL;
 using BRIREREL.Features;
-using BRIREREL.Features.DataTransmission;
-using Module.InnerTools.ViewModel;
 using UnityEngine.UI;
 
 namespace Module.InnerTools.View
@@ -258,7 +256,7 @@ namespace Module.InnerTools.View
         }
         //不使用配对方式查询SSID
         public void OnSSIDLogEnableButtonClicked() {
-            BRIRERELUnityEvent evt = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELUnitySystemEventNativeFunction.LogOnScreenEnable);
+            BRIRERELUnityEvent evt = new BRIRERELUnityEvent(BRIRERELUnityEventType.NativeFunctions, (uint)BRIRERELNativeFunctionKeys.EnableLog);
             BRIRERELUnityBridge.Instance().SendEvent(evt);
         }
         #endregion

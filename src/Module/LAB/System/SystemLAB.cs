@@ -84,7 +84,7 @@ namespace Module.LAB.System
             EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_LAB);
 
             // The simulator uses the emulator control; otherwise the AP connection is used.
-            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Emulator : ConnectMode.Ap);
+            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mController.SendCurrState(BRIRERELAppPage.Lab, BRIRERELAppScene.Coding);
 
             U3DSingleton<Virtual.VirtualControlManager>.Instance.Init();

@@ -76,7 +76,7 @@ namespace Module.LAB.View
             }
             else
             {
-                DateTime dateTime = System.DateTime.Now;
+                DateTime dateTime = global::System.DateTime.Now;
                 // Parts are joined without padding, so the title's length varies with the date.
                 TittleText.text = dateTime.Year.ToString() + dateTime.Month.ToString() + dateTime.Day.ToString();
             }

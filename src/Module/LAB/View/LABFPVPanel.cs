@@ -35,7 +35,7 @@ namespace Module.LAB.View
         void Awake()
         {
             mController = ControllerFactory.GetControl(
-                GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Wifi);
+                GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             _JoystickPanel = transform.Find("JoystickPanel");
             _firePanel = transform.Find("FirePanel");
             _JoystickPanel.gameObject.SetActive(false);
@@ -189,8 +189,8 @@ namespace Module.LAB.View
         private void OnIsScratchRunning(params object[] args)
         {
             BRIRERELScratchState state = (BRIRERELScratchState)args[0];
-            // Any scratch state other than SCRATCH_STOP counts as running.
-            if(state == BRIRERELScratchState.SCRATCH_STOP)
+            // Any scratch state other than Idle counts as running.
+            if(state == BRIRERELScratchState.Idle)
             {
                 isRuningBlock = false;
             }

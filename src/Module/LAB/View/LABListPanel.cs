@@ -1,7 +1,5 @@
 using COMMON;
 using BRIREREL;
-using BRIREREL.EditorTool;
-using BRIREREL.GameEditor.Scratch;
 using Base.TOOL;
 using DG.Tweening;
 using Module.LAB.Virtual;

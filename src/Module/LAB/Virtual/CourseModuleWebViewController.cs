@@ -684,7 +684,7 @@ namespace Module.LAB.Virtual
         private string LocalWebAddress()
         {
             // The route fragment is part of the combined path, so the file URL ends in #/guide.
-            var htmlPath = System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/workbench.html#/guide");
+            var htmlPath = global::System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/workbench.html#/guide");
             return "file://" + htmlPath; ;
         }
 

@@ -61,7 +61,7 @@ namespace Module.LAB.Virtual
         /// </summary>
         private void LoadUrl()
         {
-            var htmlPath = System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/lead.html#/Feedback");
+            var htmlPath = global::System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/lead.html#/Feedback");
             string url = "file://" + htmlPath;
             m_webView.LoadURL(url);
         }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Base.TOOL;
 
 namespace Module.LAB.Virtual
 {

@@ -27,7 +27,7 @@ namespace Module.Menu.System
             string version = Application.version;
             EventMachine.SendEvent(MenuEventID.Event_UpdateVersion, version);
 
-            ConnectMode mode = GlobeValue.IsSimulator ? ConnectMode.ConnectModeSimulator : ConnectMode.ConnectModeRMA;
+            ConnectMode mode = GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real;
             mController = ControllerFactory.GetControl(mode);
             mController.SendCurrState(BRIRERELAppPage.Main, BRIRERELAppScene.Normal);
             BRIRERELFunctionEnableParamValue param = new BRIRERELFunctionEnableParamValue();
@@ -63,7 +63,7 @@ namespace Module.Menu.System
             if (state != CheckingState.CheckSuccece)
             {
                 //插拔数据线的情况下，查询版本会一直失败
-                ConnectMode connectMode = GlobeValue.IsSimulator ? ConnectMode.ConnectModeSimulator : ConnectMode.ConnectModeRMA;
+                ConnectMode connectMode = GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real;
                 // The query fails when a cable is unplugged. A connected robot shows "00.00.00", a
                 // disconnected one shows "N/A".
                 if (ControllerFactory.GetControl(connectMode).IsConnect())

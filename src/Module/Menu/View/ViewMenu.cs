@@ -15,6 +15,7 @@ using System;
 
 namespace Module.Menu.View
 {
+    using InfoShow = COMMON.InfoShow;
     public class ViewMenu : UIView
     {
         /// <summary>

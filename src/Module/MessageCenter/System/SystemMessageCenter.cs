@@ -62,7 +62,7 @@ namespace Module.MessageCenter.System
             // The message table must be loaded before any listener can fire, because MessageEntity
             // reads the shared scopeValues.
             LoadMessageTable();
-            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.ConnectModeSimulator : ConnectMode.ConnectModeRMA);
+            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mController.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotIsConnect, this);
             mController.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemExceptions, OnRobomasterSystemExceptions, this);
             mController.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemWorkingDevices, OnRobomasterSystemWorkingDevices, this);

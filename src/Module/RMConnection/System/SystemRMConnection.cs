@@ -43,7 +43,7 @@ namespace Module.RMConnection.System
         {
             // Picks the simulator or real control from the global flag; the same choice must be
             // made in stop's counterpart, since listeners are removed from this instance.
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Real);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobomasterSystemConnection, this);
             // Two listeners share the connection key: one keeps state and analytics, the other
             // only shows the success toast, so each can be removed separately.

@@ -38,7 +38,7 @@ namespace Module.RMConnection.View
 
         private void Awake()
         {
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Real);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mRMConnected = transform.Find("Connecting").gameObject;
             mRMDisconnected = transform.Find("Disconnected").gameObject;
             mRobotBatteryImage = transform.Find("Connecting/Battery/BatteryBg/BatteryImage").GetComponent<Image>();

@@ -13,6 +13,7 @@ using Debug = UnityEngine.Debug;
 
 namespace Module.RMConnection.View
 {
+    using InfoShow = COMMON.InfoShow;
     //安卓端／IOS端
     public class ViewRMConnectionMobile : UIView
     {
@@ -241,7 +242,7 @@ namespace Module.RMConnection.View
             PasswordInputField = transform.Find("ModePage/StationPanel/Step1/IntroText/WifiInfoText/PasswordInputField").GetComponent<InputField>();
             QRCodeImage = transform.Find("ModePage/StationPanel/Step1/IntroText/WifiInfoText/QRCodeImage").GetComponent<Image>();
 
-            mControl = Base.CONTROL.ControllerFactory.GetControl(GlobeValue.IsSimulator ? Base.CONTROL.ConnectMode.SIMULATOR : Base.CONTROL.ConnectMode.Normal);
+            mControl = Base.CONTROL.ControllerFactory.GetControl(GlobeValue.IsSimulator ? Base.CONTROL.ConnectMode.UnReal : Base.CONTROL.ConnectMode.Real);
 
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotConnect, this);
             IsConnect = mControl.IsConnect();

@@ -7,7 +7,6 @@ using Base.TOOL;
 using COMMON;
 using DG.Tweening;
 using BRIREREL;
-using BRIREREL.Native;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -67,7 +66,7 @@ namespace Module.RMConnection.View {
             ConnectPop = transform.Find("ModePage/APPanel/ConnectPop").gameObject;
 
             mControl = ControllerFactory.GetControl(
-                GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Control);
+                GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobotConnect, this);
             IsConnect = mControl.IsConnect();
 

@@ -12,6 +12,7 @@ using BRIRERELPlayerPrefs = COMMON.BRIRERELPlayerPrefs;
 
 namespace Module.Setting.System
 {
+    using InfoShow = COMMON.InfoShow;
     /// <summary>
     /// Loads settings and language at startup and keeps controller sensitivity, camera clock and
     /// usage-data consent in step with the robot.
@@ -55,7 +56,7 @@ namespace Module.Setting.System
 
             Languages.LoadLanguageFile();
 
-            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? ConnectMode.Test : ConnectMode.Normal);
+            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             // A sensitivity setting of 100 maps to 2.0; for example 50 sends 1.0 to the gamepad.
             int MaxSensitivity = 2;
             SettingManager.SetValue(MaxSensitivity, "Control", "Controller");

@@ -17,7 +17,7 @@ namespace Module.Setting.View
 
         void Awake()
         {
-            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? COMMON.ConnectMode.Test : COMMON.ConnectMode.Normal);
+            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
         }
 
         void OnDestroy()

@@ -34,7 +34,7 @@ namespace Module.Setting.View
             mImage = transform.Find("Image").GetComponent<RectTransform>();
             mReticle = transform.Find("Image/Reticle").GetComponent<RectTransform>();
             mReticleImage = transform.Find("Image/Reticle").GetComponent<Image>();
-            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? ConnectMode.Test : ConnectMode.Normal);
+            mControl = ControllerFactory.GetControl(COMMON.GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
         }
         
         void OnEnable()

@@ -54,7 +54,7 @@ namespace Module.Setting.View
 
             // The same connect mode choice is made in ViewSettingConnect, so both views talk to
             // the same kind of controller.
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator?ConnectMode.TCPMode:ConnectMode.USBMode);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator?ConnectMode.UnReal:ConnectMode.Real);
             BRIRERELFunctionEnableParamValue parame = new BRIRERELFunctionEnableParamValue();
             // The off-control function is disabled for as long as settings are open, and OnDestroy
             // turns it back on with the same request.

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 
 namespace Module.Setting.View
 {
+    using InfoShow = COMMON.InfoShow;
     /// <summary>
     /// 连接页面
     /// </summary>
@@ -26,7 +27,7 @@ namespace Module.Setting.View
         #region Unity回调
         private void Awake()
         {
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.TCPMode : ConnectMode.USBMode);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             // Two handlers are registered on the connection key: one refreshes the panels and the
             // other clears the channel list on disconnect.
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobomasterConnection, this);

@@ -11,6 +11,7 @@ using DG.Tweening;
 //控制
 namespace Module.Setting.View
 {
+    using InfoShow = COMMON.InfoShow;
     /// <summary>
     /// Settings page for control options. Every choice is written to SettingManager or
     /// ConfigurationManager, chassis and gamepad values are sent to the robot through mControl, and
@@ -104,7 +105,7 @@ namespace Module.Setting.View
             mHandheldVibrateNode = mContent.Find("HandheldVibrateNode").gameObject;
 
             // The simulator talks over TCP. Otherwise the BL connect mode is used.
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.TCP : ConnectMode.BL);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
 
             // Handlers are registered before the connection state is requested below, so that a
             // reply raised during SendEvent is not missed.
@@ -177,8 +178,8 @@ namespace Module.Setting.View
 
             //移动速度设置
             BRIRERELAppPage mState = mControl.GetCurrState();
-            // Chassis speed settings are shown only when no page is active or in single player.
-            if (mState == BRIRERELAppPage.None || mState == BRIRERELAppPage.SinglePlayer)
+            // Chassis speed settings are shown only on the main page or in single player.
+            if (mState == BRIRERELAppPage.Main || mState == BRIRERELAppPage.SinglePlayer)
             {
                 mContent.Find("MoveSpeedNode").gameObject.SetActive(true);
             }
@@ -781,7 +782,7 @@ namespace Module.Setting.View
             {
                 transform.Find("Viewport/Content").Find("WaterGunModeNode/TapToggle").GetComponent<TapToggle>().SetType(0);
             }
-            else if (mCurrentGunFireModeParamValue.type == BRIRERELGunType.Analog)
+            else if (mCurrentGunFireModeParamValue.type == BRIRERELGunType.WaterGun)
             {
                 transform.Find("Viewport/Content").Find("WaterGunModeNode/TapToggle").GetComponent<TapToggle>().SetType(1);
             }

@@ -68,7 +68,7 @@ namespace Module.Setting.View
             mMessageParent = transform.Find("StateInfoView/Viewport/Content").transform;
             // The simulator and the WiFi connection share the same control interface; only the
             // mode decides which one is returned.
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.SIM : ConnectMode.WIFI);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemExceptions, OnGetSysteExceptions, this);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemWorkingDevices, OnGetWorkingDevices, this);
             COMMON.EventMachine.Register(CommonEventID.Event_RobotIsConnect, OnRobomasterConnection);

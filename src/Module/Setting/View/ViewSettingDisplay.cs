@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Base.CONTROL;
 using Base.DEVICE;
 using Base.TOOL;
-using Base.UI;
 using COMMON;
 using DG.Tweening;
 using BRIREREL;
@@ -38,7 +37,7 @@ namespace Module.Setting.View
 		{
 			Transform container = transform.Find("Viewport/Content");
 			//设备监听添加
-			mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.ControllerPort);
+			mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
 		    // This listener is registered with this view as owner and is removed in OnDestroy.
 		    // Keep the two calls paired so callbacks never reach a destroyed view.
 		    mControl.AddListener(BRIRERELKeys.BRIRERELCameraVideoFormat, OnVideoResolutionCallback, this);
@@ -85,9 +84,9 @@ namespace Module.Setting.View
 			transform.Find("Viewport/Content/FPVGimbalScaleNode/SwitchButton").GetComponent<Toggle>().isOn = FPVGimbalScaleEnable;
 			//机器人主色调
 			BRIRERELAppPage currPage = mControl.GetCurrState();
-			// Robot colour can only be changed from the top page or single-player. The row is
+			// Robot colour can only be changed from the main page or single-player. The row is
 			// hidden everywhere else.
-			if(currPage == BRIRERELAppPage.Top || currPage == BRIRERELAppPage.SinglePlayer)
+			if(currPage == BRIRERELAppPage.Main || currPage == BRIRERELAppPage.SinglePlayer)
 			{
 				container.Find("RobotColorNode").gameObject.SetActive(true);
 			}else{
@@ -415,7 +414,7 @@ namespace Module.Setting.View
 			List<string> resolutions = WindowModeSetting.GetAvailableWindowSize();
 			// The index refers to the list captured when the prompt opened, not a list rebuilt
 			// later.
-			System.Action<int> OnClick = (int type) => {
+			global::System.Action<int> OnClick = (int type) => {
 				string resolution = resolutions[type];
 				WindowModeSetting.SetWindowModeResolution(resolution);
 				SettingManager.SetValue(resolution, new string[] { "Display", "WindowSize" });

@@ -9,6 +9,7 @@ using BRIREREL;
 
 namespace Module.Setting.View
 {
+    using InfoShow = COMMON.InfoShow;
     public class ViewSettingSystem : MonoBehaviour
     {
         private IControl mControl;
@@ -61,7 +62,7 @@ namespace Module.Setting.View
             info.Add("value", (isRobotInfoToggled ? 1 : 0).ToString());
             EventMachine.SendEvent(COMMON.CommonEventID.Event_AnalyticEventWithDict, "rm_app_setting_function_value", info);
 
-            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.Simulator : ConnectMode.Robomaster);
+            mControl = ControllerFactory.GetControl(GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real);
 
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobomasterConnection, this);
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemFirmwareVersion, OnFirmwareVersion, this);
@@ -91,9 +92,9 @@ namespace Module.Setting.View
 
             Transform content = transform.Find("Viewport/Content");
 
-            // The firmware version row is shown only on the boot and single player pages.
+            // The firmware version row is shown only on the main and single player pages.
             BRIRERELAppPage currState = mControl.GetCurrState();
-            if (currState == BRIRERELAppPage.BRIRERELBoot || currState == BRIRERELAppPage.SinglePlayer)
+            if (currState == BRIRERELAppPage.Main || currState == BRIRERELAppPage.SinglePlayer)
             {
                 (content.Find("FirmwareVersionNode")).gameObject.SetActive(true);
             }
@@ -334,7 +335,7 @@ namespace Module.Setting.View
             Transform content = transform.Find("Viewport/Content");
             // Simplified Chinese uses its own voice label rather than the generic language label.
             // OnSpeakerLanguageType uses the same rule.
-            if (brirerelLanguageType == BRIRERELLanguageType.zhHans)
+            if (brirerelLanguageType == BRIRERELLanguageType.zh)
             {
                 (content.Find("DeviceLanguageNode/CurrentLan")).GetComponent<Text>().text = Languages.GetTextByKey("setting_system_voice_cn_btn");
             }
@@ -537,7 +538,7 @@ namespace Module.Setting.View
                 // the preselection necessary; both must change if this filter changes.
                 if (tId != BRIRERELLanguageType.zhHant) // skip zhHant
                 {
-                    if (tId == BRIRERELLanguageType.zhHans)
+                    if (tId == BRIRERELLanguageType.zh)
                     {
                         strs.Add(Languages.GetTextByKey("setting_system_voice_cn_btn"));
                     }
@@ -561,7 +562,7 @@ namespace Module.Setting.View
                 mControl.SendDeviceSpeakerLanguage(langType);
                 CurrentSystemSpeakerLanguageID = type;
                 Transform content = transform.Find("Viewport/Content");
-                if (langType == BRIRERELLanguageType.zhHans)
+                if (langType == BRIRERELLanguageType.zh)
                 {
                     (content.Find("DeviceLanguageNode/CurrentLan")).GetComponent<Text>().text = Languages.GetTextByKey("setting_system_voice_cn_btn");
                 }

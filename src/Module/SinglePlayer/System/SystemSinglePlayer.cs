@@ -9,6 +9,7 @@ using UnityEngine;
 
 namespace Module.SinglePlayer.System
 {
+    using InfoShow = COMMON.InfoShow;
     public class SystemSinglePlayer : ISystem
     {
         // 枚举状态
@@ -24,7 +25,7 @@ namespace Module.SinglePlayer.System
         /// <summary>
         /// The connection mode is chosen once, when the field is initialised.
         /// </summary>
-        private ConnectMode mode = GlobeValue.IsSimulator ? ConnectMode.SIMULATOR : ConnectMode.USB;
+        private ConnectMode mode = GlobeValue.IsSimulator ? ConnectMode.UnReal : ConnectMode.Real;
 
         // 维护的状态机
         protected StateMachine<SystemSinglePlayer> mStateMachine;

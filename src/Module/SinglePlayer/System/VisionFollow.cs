@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using BRIREREL;
 using LOGIC;
 using UnityEngine.UI;
-using VIEW;
 
 namespace Module.SinglePlayer.System
 {
@@ -31,7 +30,7 @@ namespace Module.SinglePlayer.System
         void Start()
         {
             // The simulator uses the test controller, so the same flow runs without hardware.
-            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator?ConnectMode.Test:ConnectMode.Normal);
+            mController = ControllerFactory.GetControl(GlobeValue.IsSimulator?ConnectMode.UnReal:ConnectMode.Real);
             mController.SendDetectionEnable(BRIRERELDetectionType.HumanTracking);
 
             // Health is locked while following runs; OnDestroy releases it only when the

@@ -1,0 +1,23 @@
+using Newtonsoft.Json;
+
+namespace BRIREREL
+{
+    /// <summary>
+    /// A rectangle the vision module found in the video image: centre and size, as fractions of
+    /// the image.
+    /// </summary>
+    public class BRIRERELVisionRect
+    {
+        [JsonProperty]
+        public float X { get; set; }
+
+        [JsonProperty]
+        public float Y { get; set; }
+
+        [JsonProperty]
+        public float Width { get; set; }
+
+        [JsonProperty]
+        public float Height { get; set; }
+    }
+}
