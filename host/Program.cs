@@ -2,7 +2,10 @@ using System;
 
 using UnityEngine;
 
+using BRIREREL;
+
 using LOGIC;
+using RobotStandIn;
 using UI;
 
 /// <summary>
@@ -18,13 +21,21 @@ public static class Program
     }
 
     /// <summary>
-    /// The first scene's objects: the UI root canvas and the logic root.
+    /// The first scene's objects: the logic root, the UI root canvas and the robot bridge, with the
+    /// robot stand-in attached to the bridge's native library.
     /// </summary>
     public static void Boot()
     {
+        Robot.Attach();
+        new GameObject("LogicRoot").AddComponent<LogicRoot>();
         GameObject canvas = new GameObject("UIViewRoot", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
         canvas.AddComponent<UIViewRoot>();
-        new GameObject("LogicRoot").AddComponent<LogicRoot>();
+
+        GameObject bridge = new GameObject("BRIRERELBridge");
+        bridge.AddComponent<BRIRERELUnityBridge>();
+        bridge.AddComponent<BRIRERELCommandController>();
+        bridge.AddComponent<BRIRERELControllerManager>();
+        bridge.AddComponent<BRIRERELConnectionController>();
         EngineLoop.Step();
     }
 }

@@ -138,6 +138,15 @@ public class BRIRERELFirmwareUpgradeController : BRIRERELEventHandler
     }
 
     /// <summary>
+    /// 请求设备的固件配置(CFG), 设备以CFG字符串和获取状态回应
+    /// </summary>
+    public void SendGetFirmwareCfg()
+    {
+        var e = new BRIRERELUnityEvent(BRIRERELUnityEventType.FirmwareUpgrade, (uint)BRIRERELFirmwareUpgradeSubTypes.BRIRERELFirmwareUpgradeFirmwareCfgString);
+        BRIRERELUnityBridge.Instance().SendEvent(e);
+    }
+
+    /// <summary>
     /// 发送开始升级固件的命令
     /// </summary>
     /// <param name="path">升级包所在路径.</param>

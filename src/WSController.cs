@@ -77,7 +77,7 @@ public static class WSController
             // Reply format is "pitch yaw yawOpposite" plus a newline, for example "10 -45 135\n".
             server.Send(pitch.ToString() + " " + yaw.ToString() + " " + yawOpposite.ToString() + "\n", e.UID);
             
-            Base.CONTROL.RealController.Instance.SendUnderpanMove(0, 0, 0);
+            Base.CONTROL.RealController.Instance.SendPose(lv, lh, rv, rh, true, true);
         }
         catch
         {

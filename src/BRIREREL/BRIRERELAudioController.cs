@@ -262,10 +262,10 @@ namespace BRIREREL
                 lock (@lock)
                 {
                     // Blocks come from mCacheData when it has any, otherwise 960-float arrays are
-                    // made.
+                    // made; only the length - 1 samples received are written.
                     AudioData audioData = GetAudioDataStructFromCache();
                     GetNativeArrayToAudioData(audioData, ptr, length);
-                    outputAudioSamples.Write(audioData.mData);
+                    outputAudioSamples.Write(audioData.mData[..(length - 1)]);
                     AudioLog("OnEventCallback: audioData Index = " + audioData.mIndex + ", " + length.ToString() + ", " + DateTime.UtcNow.Ticks.ToString() + ", " + outputAudioSamples.Available().ToString());
                     mCurrReceivedIndex = audioData.mIndex;
                     // A gap in the sequence only writes a log entry; nothing is reordered or

@@ -20,9 +20,9 @@ public class BRIRERELConnectionController : MonoBehaviour
 
     /// <summary>
     /// Address the robot uses on its own access point; the connection falls back here whenever no
-    /// better robot IP is known.
+    /// better robot IP is known. Read from the ROBOT_ADDRESS setting (this machine by default).
     /// </summary>
-    static readonly string RM_SW_DEFAULT_SERVER_IP      = "192.168.2.1";
+    static readonly string RM_SW_DEFAULT_SERVER_IP      = Environment.GetEnvironmentVariable("ROBOT_ADDRESS") ?? "127.0.0.1";
     static readonly string RM_CONNECTION_APPID_KEY      = "RM_CONNECTION_APP_ID_KEY";
     static readonly string RM_CONNECTED_DEVICE_ID_KEY   = "RM_CONNECTED_DEVICE_ID_KEY";
 

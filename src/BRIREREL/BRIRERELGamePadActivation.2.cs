@@ -337,9 +337,9 @@ namespace BRIREREL
                 }
                 else
                 {
-                    OnActivateResult(true, "GamePad Activate Failed, Error = " + resut.ErrorDesc);
+                    OnActivateResult(false, "GamePad Activate Failed, Error = " + resut.ErrorDesc);
                     Debug.Log("[RDK] GamePad: UpdateActivationSettings Failed: " + resut.ErrorDesc );
-                    UpdateOfflineActivateStatus(BRIRERELOfflineActivateStatus.OfflineActivateSuccess,"GamePad: Activate Failed, SN = " + sn + " Error:" + resut.ErrorDesc);
+                    UpdateOfflineActivateStatus(BRIRERELOfflineActivateStatus.OfflineActivateFailed,"GamePad: Activate Failed, SN = " + sn + " Error:" + resut.ErrorDesc);
                 }
             });
 

@@ -26,6 +26,9 @@ namespace BRIREREL
         // 视频时长
         public int Duration { get; private set; }
 
+        // 文件名带有时长
+        public bool HasDuration { get; private set; }
+
         // 文件名
         public string FileName { get; private set; }
 
@@ -45,7 +48,7 @@ namespace BRIREREL
                 int.TryParse(fileDetail[3], out returnValue);
                 Type = returnValue;
                 returnValue = 0;
-                int.TryParse(fileDetail[4], out returnValue);
+                HasDuration = int.TryParse(fileDetail[4], out returnValue);
                 Duration = returnValue;
             }
         }
@@ -240,12 +243,12 @@ namespace BRIREREL
                         else
                         {
                             entity.filePath = mBaseFile + name + ".mp4";
-                            // Videos are only listed when the .mp4 exists. A zero or unparsed
-                            // duration deletes both the video and its thumbnail, so a bad name
-                            // loses the file.
+                            // Videos are only listed when the .mp4 exists. A name that gives a
+                            // zero duration (a recording that failed) deletes both the video and
+                            // its thumbnail; a name without a duration is listed.
                             if(File.Exists(entity.filePath)) 
                             {
-                                if (entity.videoLength <= 0)
+                                if (fileInfo.HasDuration && entity.videoLength <= 0)
                                 {
                                     File.Delete(entity.filePath);
                                     File.Delete(entity.thumbnailPath);

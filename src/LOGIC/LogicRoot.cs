@@ -33,6 +33,13 @@ namespace LOGIC
             }
             DontDestroyOnLoad(gameObject);
             BRIRERELThreading.Initialize();
+            mServices.Add(new SystemVersionCheck());
+            mServices.Add(new Module.Setting.System.SystemSetting());
+            mServices.Add(new Module.Account.System.SystemAccount());
+            mServices.Add(new Module.MessageCenter.System.SystemMessageCenter());
+            mServices.Add(new Module.FirmwareUpgrade.System.SystemFirmwareUpgrade());
+            mServices.Add(new Module.RMConnection.System.SystemRMConnection());
+            mServices.Add(new Module.GamePadStatus.System.SystemGamePadStatus());
 
             EventMachine.Register(CommonEventID.Event_Logic_EnterModule, OnEnterModule);
             EventMachine.Register(CommonEventID.Event_Logic_EnterMenu, OnEnterMenu);
@@ -78,6 +85,10 @@ namespace LOGIC
         {
             switch (type)
             {
+                case ModuleType.MT_Menu:
+                    return new Module.Menu.System.SystemMenu();
+                case ModuleType.MT_SinglePlayer:
+                    return new Module.SinglePlayer.System.SystemSinglePlayer();
                 default:
                     return null;
             }

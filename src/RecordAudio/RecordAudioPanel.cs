@@ -405,8 +405,12 @@ namespace RecordAudio
         public void OnPlayLoopAudio()
         {
             mPopBtnRoot.SetActive(false);
-            // mSelectItemIndex is only set when an item starts playing from the list, so a loop
-            // request before that uses index -1.
+            // mSelectItemIndex is only set when an item starts playing from the list; before that
+            // no clip is chosen and there is nothing to loop.
+            if (mSelectItemIndex < 0)
+            {
+                return;
+            }
             PlayRecordAudio(GetFileName(mSelectItemIndex), true);
         }
         #endregion
@@ -928,7 +932,7 @@ namespace RecordAudio
         {
             if (mOpusDecoder == null)
             {
-                mOpusDecoder = OpusDecoder.Create(mSamplingRate,1);
+                mOpusDecoder = new OpusDecoder(mSamplingRate,1);
             }
             // Each packet decodes to exactly mFrameSize samples, 960 at 48000 Hz mono, which is 20
             // ms of audio.

@@ -93,6 +93,13 @@ namespace RobotStandIn
             state["BRIRERELRobomasterSystemGunCoolDown"] = 0;
             state["BRIRERELRobomasterSystemTotalMileage"] = 0;
             state["BRIRERELRobomasterSystemTotalDrivingTime"] = 0;
+            // Every module of the standard build answers (video link, camera, chassis, battery,
+            // 4 ESCs, gimbal, blaster, 6 armors); no faults.
+            state["BRIRERELRobomasterSystemWorkingDevices"] = new JObject
+            {
+                ["list"] = new JArray(0x100, 0x104, 0x300, 0x30a, 0x314, 0x315, 0x316, 0x317, 0x400, 0x1700, 0x1801, 0x1802, 0x1803, 0x1804, 0x1805, 0x1806),
+            };
+            state["BRIRERELRobomasterSystemExceptions"] = new JObject { ["list"] = new JArray() };
 
             // Main controller and chassis: stopped, app control off.
             state["BRIRERELMainControllerVirtualStickEnabled"] = 0;

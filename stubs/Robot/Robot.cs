@@ -49,7 +49,7 @@ namespace RobotStandIn
         private static readonly List<RobotCommand> sReceived = new List<RobotCommand>();
         private static readonly Dictionary<string, int> sFailures = new Dictionary<string, int>(StringComparer.Ordinal);
         private static readonly Dictionary<string, Func<string, int>> sActionHandlers = new Dictionary<string, Func<string, int>>(StringComparer.Ordinal);
-        private static readonly Dictionary<uint, Func<BridgeEvent, bool>> sEventHandlers = new Dictionary<uint, Func<BridgeEvent, bool>>();
+        private static readonly Dictionary<uint, List<Func<BridgeEvent, bool>>> sEventHandlers = new Dictionary<uint, List<Func<BridgeEvent, bool>>>();
         private static readonly Dictionary<string, Func<IntPtr, JToken>> sStructDecoders = CreateStructDecoders();
 
         private struct Emission
@@ -73,10 +73,17 @@ namespace RobotStandIn
                 Shim.Attach();
                 sAttached = true;
             }
+            AttachAreas();
+        }
+
+        private static void AttachAreas()
+        {
             AttachWiFi();
             AttachFirmware();
             AttachMedia();
             AttachGamePad();
+            AttachActivation();
+            AttachCountryCode();
         }
 
         // Each area of the robot that answers more than keys adds its handlers in its own file.
@@ -84,6 +91,8 @@ namespace RobotStandIn
         static partial void AttachFirmware();
         static partial void AttachMedia();
         static partial void AttachGamePad();
+        static partial void AttachActivation();
+        static partial void AttachCountryCode();
 
         /// <summary>Unregisters the robot from the shim and puts it back to its power-on state.</summary>
         public static void Detach()
@@ -116,6 +125,11 @@ namespace RobotStandIn
                 sFailures.Clear();
                 sActionHandlers.Clear();
                 sEventHandlers.Clear();
+            }
+            // The areas' own handlers come back with the power-on state.
+            if (IsAttached)
+            {
+                AttachAreas();
             }
         }
 
@@ -254,7 +268,9 @@ namespace RobotStandIn
         /// <summary>
         /// Extension point for the events that are not key/value (video, audio, album, firmware,
         /// activation, native functions, security): the handler gets each call of that event type and
-        /// returns true when it handled it. It runs before the robot's own handling.
+        /// returns true when it handled it. It runs before the robot's own handling. Several handlers
+        /// may share an event type: they are asked in the order added until one handles the call;
+        /// a null handler removes all of that type's handlers.
         /// </summary>
         public static void OnEvent(uint eventType, Func<BridgeEvent, bool> handler)
         {
@@ -266,7 +282,13 @@ namespace RobotStandIn
                 }
                 else
                 {
-                    sEventHandlers[eventType] = handler;
+                    List<Func<BridgeEvent, bool>> handlers;
+                    if (!sEventHandlers.TryGetValue(eventType, out handlers))
+                    {
+                        handlers = new List<Func<BridgeEvent, bool>>();
+                        sEventHandlers[eventType] = handlers;
+                    }
+                    handlers.Add(handler);
                 }
             }
         }
@@ -339,14 +361,21 @@ namespace RobotStandIn
 
         internal static void OnBridgeEvent(BridgeEvent e)
         {
-            Func<BridgeEvent, bool> handler;
+            List<Func<BridgeEvent, bool>> handlers;
             lock (sSync)
             {
-                sEventHandlers.TryGetValue(e.Type, out handler);
+                sEventHandlers.TryGetValue(e.Type, out handlers);
+                handlers = handlers != null ? new List<Func<BridgeEvent, bool>>(handlers) : null;
             }
-            if (handler != null && handler(e))
+            if (handlers != null)
             {
-                return;
+                foreach (Func<BridgeEvent, bool> handler in handlers)
+                {
+                    if (handler(e))
+                    {
+                        return;
+                    }
+                }
             }
 
             List<Emission> outbox = new List<Emission>();

@@ -93,6 +93,16 @@ namespace RobotStandIn
             sEmit(code, (IntPtr)(&copy), sizeof(long), (tag & ~(0xFFUL << 56)) | RobotEventType.TagNumber);
         }
 
+        /// <summary>Sends a data event (a block the app reads by its length, e.g. a video frame) to the app's callback; the block stays the sender's.</summary>
+        public static void EmitData(ulong code, IntPtr data, int length, ulong tag)
+        {
+            if (sEmit == null)
+            {
+                return;
+            }
+            sEmit(code, data, length, tag & ~(0xFFUL << 56));
+        }
+
         // Entry points called by the shim. An exception must not cross back into native code.
 
         [UnmanagedCallersOnly]

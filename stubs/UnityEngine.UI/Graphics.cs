@@ -262,7 +262,15 @@ namespace UnityEngine.UI
 
         public Font font
         {
-            get { return m_Font; }
+            get
+            {
+                // A placeholder's text stands for a prefab's, which has a font: it gets a blank one.
+                if (m_Font == null && gameObject != null && gameObject.mPlaceholder)
+                {
+                    m_Font = new Font();
+                }
+                return m_Font;
+            }
             set
             {
                 if (m_Font == value)

@@ -81,9 +81,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Whole frames in that time; float noise (0.4 / (1/30) = 12.0000005) is not a frame.</summary>
+        private static int Frames(float seconds)
+        {
+            return Mathf.CeilToInt(seconds / FrameTime - 0.001f);
+        }
+
         public static void Run(float seconds)
         {
-            for (int i = Mathf.CeilToInt(seconds / FrameTime); i > 0; i--)
+            for (int i = Frames(seconds); i > 0; i--)
             {
                 Step();
             }
@@ -92,7 +98,7 @@ namespace UnityEngine
         /// <summary>Steps until done() holds (checked before each frame); false if maxSeconds ran out first.</summary>
         public static bool RunUntil(Func<bool> done, float maxSeconds)
         {
-            for (int i = Mathf.CeilToInt(maxSeconds / FrameTime); i > 0; i--)
+            for (int i = Frames(maxSeconds); i > 0; i--)
             {
                 if (done())
                 {

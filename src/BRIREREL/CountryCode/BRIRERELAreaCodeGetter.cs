@@ -108,7 +108,7 @@ namespace BRIREREL.CountryCode
         // Neighbours are walked from the end of the array. Each distinct code loads its border
         // file once, and at most INT_NUM_OF_AREA (30) distinct codes are tested out of up to
         // INT_NUM_OF_NEAR_CITY (100) neighbours.
-        for (int i = num2 - 1; i > 0; i--)
+        for (int i = num2 - 1; i >= 0; i--)
         {
             string cityAc = resLevy[i].Value;
             if (!set.Contains(cityAc))
@@ -204,7 +204,7 @@ namespace BRIREREL.CountryCode
             }
             string nearCityAC = resLevy[resLevy.Length - 1].Value;
 
-            for (int i = num2 - 1; i > 0; i--)
+            for (int i = num2 - 1; i >= 0; i--)
             {
                 string cityAc = resLevy[i].Value;
                 if (!set.Contains(cityAc))

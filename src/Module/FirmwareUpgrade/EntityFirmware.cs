@@ -153,10 +153,8 @@ namespace Module.FirmwareUpgrade
                 pCfgRelease = new FirmwareRelease();
             }
             int start = content.IndexOf("<brirerel>");
-            // Checking for start <= 0 also rejects content where "<brirerel>" is at index 0, so
-            // valid CFG text must have at least one character before the tag. Anything before the
-            // tag is dropped.
-            if (start <= 0)
+            // Anything before the tag is dropped.
+            if (start < 0)
             {
                 Debug.Log("CFG 文件错误");
                 return false;
@@ -190,6 +188,7 @@ namespace Module.FirmwareUpgrade
                     pCfgRelease.version = deviceNode.Attributes["version"].Value;
                     pCfgRelease.antirollback = deviceNode.Attributes["antirollback"].Value;
                     pCfgRelease.antirollback_ext = deviceNode.Attributes["antirollback_ext"].Value;
+                    pCfgRelease.enforce = deviceNode.Attributes["enforce"].Value;
                     pCfgRelease.enforce_ext = deviceNode.Attributes["enforce_ext"].Value;
                     pCfgRelease.enforce_time = deviceNode.Attributes["enforce_time"].Value;
                     pCfgRelease.from = deviceNode.Attributes["from"].Value;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Base.TOOL;
+using BRIREREL;
 
 namespace Module.MediaLibrary
 {
@@ -52,6 +54,38 @@ namespace Module.MediaLibrary
             MediaEntities = new List<MediaEntity>();
             MediaDayLists = new List<MediaDayList>();
             MulDelMedias = new List<MediaEntity>();
+        }
+
+        /// <summary>
+        /// Takes the album's files (BRIRERELLocalAlbumController.LoadAlbumFiles): MediaEntities newest
+        /// first, by the time the thumbnail came (the original may not be loaded yet), and one
+        /// MediaDayList a day, newest day first.
+        /// </summary>
+        public void Load(List<AlbumFileEntity> files)
+        {
+            Release();
+            foreach (AlbumFileEntity file in files)
+            {
+                MediaEntity entity = new MediaEntity();
+                entity.isPic = file.isPicture;
+                entity.filePathAndName = file.filePath;
+                entity.thumbnailPathAndName = file.thumbnailPath;
+                entity.fileName = file.fileName;
+                entity.fileCreateTime = File.GetLastWriteTime(file.thumbnailPath);
+                entity.videoLength = file.videoLength;
+                MediaEntities.Add(entity);
+            }
+            MediaEntities.Sort((a, b) => b.fileCreateTime.CompareTo(a.fileCreateTime));
+            foreach (MediaEntity entity in MediaEntities)
+            {
+                if (MediaDayLists.Count == 0 || MediaDayLists[MediaDayLists.Count - 1].dayTime != entity.fileCreateTime.Date)
+                {
+                    MediaDayList day = new MediaDayList();
+                    day.dayTime = entity.fileCreateTime.Date;
+                    MediaDayLists.Add(day);
+                }
+                MediaDayLists[MediaDayLists.Count - 1].mediaList.Add(entity);
+            }
         }
     }
     public class MediaEntity

@@ -13,13 +13,6 @@ using UnityEngineEx;
 namespace Module.GimbalAndChassisCalibrate.View
 {
     using InfoShow = COMMON.InfoShow;
-    public enum ECalibrateStatus
-    {
-        EInit, //初始状态
-        EWait, //等待校准
-        EProgress, //正在校准
-        EFinish //结束校准
-    }
 
     public class ViewGimbalAndChassisCalibrate : MonoBehaviour
     {

@@ -106,11 +106,11 @@ namespace Module.InfoShow.View
         //显示信息
         private void OnInfoShow(params object[] args)
         {
-            // The args layout depends on the prompt type. Info puts the target ID at index 5,
+            // The args layout depends on the prompt type. Normal puts the target ID at index 5,
             // Select at 7, and MultiSelect at 8.
             PromptType promptType = (PromptType)args[0];
 
-            if (promptType == PromptType.Info)
+            if (promptType == PromptType.Normal)
             {
                 if ((int)args[5] != ID)
                 {

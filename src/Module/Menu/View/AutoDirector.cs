@@ -43,9 +43,7 @@ namespace Module.Menu.View
 
                 if (hit.collider.gameObject.name == "Time_robot")
                 {
-                    // The upper bound of the integer Random.Range is exclusive, so with Length-1
-                    // the last clip (18 to 18.3) is never chosen.
-                    clip curClip = mAnimClips[Random.Range(0, mAnimClips.Length-1)];
+                    clip curClip = mAnimClips[Random.Range(0, mAnimClips.Length)];
 
                     StartCoroutine(PlayTimelineClip(curClip.start, curClip.end));
                 }

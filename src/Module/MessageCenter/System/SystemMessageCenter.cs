@@ -40,10 +40,11 @@ namespace Module.MessageCenter.System
         /// 默认不想显示的消息
         /// </summary>
         List<int> NotWantToShow = new List<int>() {
-            BRIRERELKeys.BRIRERELDeviceTypeDDS,
-            BRIRERELKeys.BRIRERELDeviceTypeSoftwareInterface,
-            BRIRERELKeys.BRIRERELRobomasterSystemExceptions,
-            BRIRERELKeys.BRIRERELRobomasterSystemWorkingDevices,
+            // The key list names no BRIRERELDeviceTypeDDS or BRIRERELDeviceTypeSoftwareInterface.
+            // BRIRERELKeys.BRIRERELDeviceTypeDDS,
+            // BRIRERELKeys.BRIRERELDeviceTypeSoftwareInterface,
+            (int)BRIRERELKeyHelper.GetKeyValueByKey(BRIRERELKeys.BRIRERELRobomasterSystemExceptions),
+            (int)BRIRERELKeyHelper.GetKeyValueByKey(BRIRERELKeys.BRIRERELRobomasterSystemWorkingDevices),
             0x1012201,//Backpack
             0x6005201,
             0x6005202,
@@ -146,9 +147,8 @@ namespace Module.MessageCenter.System
                 }
 
                 ShowMessage(messageEntity);
-                // This always sends the first ID of the whole list, not the ID that was just
-                // shown, and it fires once for each newly shown code.
-                EventMachine.SendEvent(CommonEventID.Event_Exception, messageIds[0]);
+                // Fires once for each newly shown code, with that code.
+                EventMachine.SendEvent(CommonEventID.Event_Exception, messageIds[i]);
             }
             if (!HasErrorMsg && WorkingDeviceList.Count >= MaxWorkingDevicesNum)
             {
@@ -213,7 +213,7 @@ namespace Module.MessageCenter.System
                 else if (entity.MessageType == (int)MessageLevel.RM_MSG_LEVEL_OF_ERROR)
                 {
                     //error
-                    Toast.MakeResidentMessage("exception_resident_error_msg");
+                    Toast.MakeResidentMessage(Languages.GetTextByKey("exception_resident_error_msg"));
                 }
                 else
                 {
@@ -269,7 +269,7 @@ namespace Module.MessageCenter.System
             // there is no error message.
             if (WorkingDeviceList.Count < MaxWorkingDevicesNum)
             {
-                Toast.MakeResidentMessage("exception_resident_error_msg");
+                Toast.MakeResidentMessage(Languages.GetTextByKey("exception_resident_error_msg"));
             }
             else if (!HasErrorMsg)
             {

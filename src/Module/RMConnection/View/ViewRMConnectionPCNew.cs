@@ -603,7 +603,9 @@ namespace Module.RMConnection.View {
 
             string msg = FakeWiFiInfoText;
 
-            string CurSelctPassword = GetWiffPassword(CurSelctSSid);
+            // The password just entered: the stored one is written only after the robot has read
+            // this code and reported Station mode.
+            string CurSelctPassword = CurPasswordForSave;
             msg = BRIRERELConnectionController.Instance()
                 .GetQRMessage(CurSelctPassword, CurSelctSSid);
             Debug.Log("************QRMessage ssid: " + CurSelctSSid);

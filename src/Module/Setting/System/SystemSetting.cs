@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BRIRERELPlayerPrefs = COMMON.BRIRERELPlayerPrefs;
 
 namespace Module.Setting.System
 {
@@ -71,6 +70,12 @@ namespace Module.Setting.System
             mControl.AddListener(BRIRERELKeys.BRIRERELRobomasterGamePadConnection,OnGamePadConnect,this);
             mControl.AddListener(BRIRERELKeys.BRIRERELCameraIsTimeSynced, OnCameraIsTimeSynced,this);
             EventMachine.Register(CommonEventID.Event_PrivicayRequest, OnPrivacyRequest);
+            EventMachine.Register(CommonEventID.Event_ResetTutorial, OnResetTutorial);
+            // The privacy policy shows until it is accepted (ViewPrivacyPolicy.OnOKButton).
+            if (!BRIRERELPlayerPrefs.HasKey("PrivacyPolicy"))
+            {
+                GameObject.Instantiate(Resources.Load<GameObject>("ViewPrivacyPolicy"), UI.UIViewRoot.Instance.transform).name = "ViewPrivacyPolicy";
+            }
 
             EventMachine.Register(CommonEventID.Event_Logic_Logout, OnUserLogout);
             
@@ -89,6 +94,7 @@ namespace Module.Setting.System
             mControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterGamePadConnection,OnGamePadConnect,this);
             mControl.RemoveListener(BRIRERELKeys.BRIRERELCameraIsTimeSynced, OnCameraIsTimeSynced,this);
             EventMachine.Unregister(CommonEventID.Event_PrivicayRequest, OnPrivacyRequest);
+            EventMachine.Unregister(CommonEventID.Event_ResetTutorial, OnResetTutorial);
             EventMachine.Unregister(CommonEventID.Event_Logic_Logout, OnUserLogout);
         }
 
@@ -165,8 +171,28 @@ namespace Module.Setting.System
             }
         }
 
+        /// <summary>
+        /// The novice guides show again: their counters go back to 0.
+        /// </summary>
+        private void OnResetTutorial(params object[] args)
+        {
+            foreach (StatisticType type in Enum.GetValues(typeof(StatisticType)))
+            {
+                string name = type.ToString();
+                if ((name.Contains("Guide") || name.Contains("Guidance")) && !name.StartsWith("Reset"))
+                {
+                    StatisticManager.Set(type, 0);
+                }
+            }
+        }
+
         private void OnPrivacyRequest(params object[] args)
         {
+            GameObject policy = GameObject.Find("UIViewRoot/ViewPrivacyPolicy");
+            if (policy != null)
+            {
+                GameObject.Destroy(policy);
+            }
             // The prompt shows once: both answers save the choice and set the key, and after that
             // this request does nothing.
             if (!BRIRERELPlayerPrefs.HasKey("PrivicayRequest"))

@@ -27,6 +27,7 @@ namespace Module.Setting.View
         MyTuple<int, int> mDelta = new MyTuple<int, int>(0,0);
         private Vector2 mFPVSize;
         private Vector2 mAnchoredPos;
+        private DataCallback mReticleTypeListener;
         
         
         void Awake()
@@ -52,10 +53,11 @@ namespace Module.Setting.View
 
             IDataNode display = SettingManager.GetSettingData("Display", "ReticleType");
             SetReticleType(display.GetValue<int>());
-            display.StartListener((object i)=>
+            mReticleTypeListener = (object i)=>
             {
                 SetReticleType((int)i);
-            });
+            };
+            display.StartListener(mReticleTypeListener);
             
             IDataNode fpv = SettingManager.GetSettingData("Display", "FPVFullDisplay");
             SetFPVSize(fpv.GetValue<bool>());
@@ -72,6 +74,7 @@ namespace Module.Setting.View
         void OnDisable()
         {
             mControl.RemoveListener(BRIRERELKeys.BRIRERELCameraDigitalZoomFactor, OnRobotCameraDigitalZoomChange, this);
+            SettingManager.GetSettingData("Display", "ReticleType").StopListener(mReticleTypeListener);
             
             EventMachine.SendEvent(CommonEventID.Event_UIView_Close, ModuleType.MT_FPVTool, transform.Find("FPVNode").gameObject);
             mControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterSystemConnection, OnRobomasterConnection, this);

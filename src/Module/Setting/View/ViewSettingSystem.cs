@@ -699,8 +699,8 @@ namespace Module.Setting.View
             EventMachine.SendEvent(CommonEventID.Event_ResetTutorial);
             Toast.MakeMessage(Languages.GetTextByKey("setting_system_reset_tutorial_sucess"), ToastSheme.Sucess);
 
-            StatisticManager.Set(StatisticType.ResetNoviceGuide);
-            StatisticManager.Set(StatisticType.ResetNoviceProgram);
+            StatisticManager.Count(StatisticType.ResetNoviceGuide);
+            StatisticManager.Count(StatisticType.ResetNoviceProgram);
 
         }
 

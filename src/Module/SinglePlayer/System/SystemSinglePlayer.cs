@@ -145,11 +145,10 @@ namespace Module.SinglePlayer.System
                 }
                 else
                 {
-                    InfoShow.ShowSelectPrompt(Languages.GetTextByKey("single_device_not_connect"), () =>
+                    InfoShow.ShowSelectPrompt(Languages.GetTextByKey("single_device_not_connect") + "\n" + Languages.GetTextByKey("setting_connect_desc"), () =>
                     {
                         EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_RMConnection);
-                    }, okBtnText: Languages.GetTextByKey("common_popup_normal"), popupTitle: ""
-                    , descText: Languages.GetTextByKey("setting_connect_desc"));
+                    }, actionText: Languages.GetTextByKey("common_popup_normal"), title: "");
                     StatisticManager.Count(StatisticType.SinglePlayerNotConnected);
                 }
 

@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+using ICSharpCode.SharpZipLib.Tar;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+using Base.TOOL;
+using BRIREREL;
+using COMMON;
+using LOGIC;
+using Module.FirmwareUpgrade;
+using RobotStandIn;
+using ServerStandIn;
+
+namespace Tests
+{
+    public class FirmwareTests
+    {
+        private const string View = "UIViewRoot/ViewFirmwareUpgrade";
+        private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode";
+        private const string PowerOnVersion = "01.01.0500";
+
+        private static void Click(string path)
+        {
+            StringWriter output = new StringWriter();
+            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
+            Assert.Equal("", output.ToString());
+        }
+
+        private static string Text(string key)
+        {
+            return Languages.GetTextByKey(key);
+        }
+
+        private static string MenuFirmVersion()
+        {
+            return GameObject.Find("UIViewRoot/ViewMenu").transform.Find("FirmVersion").GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        private static string ViewText(string child)
+        {
+            return GameObject.Find(View + "/" + child).GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        private static void EnterMenu()
+        {
+            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+            EngineLoop.Run(0.2f);
+        }
+
+        private static string Cfg(string version, string md5, int size, bool enforce)
+        {
+            return "<brirerel><device id=\"" + Robot.FirmwareDeviceId + "\"><firmware>"
+                + "<release version=\"" + version + "\" antirollback=\"0\" antirollback_ext=\"\" enforce=\"" + (enforce ? 1 : 0) + "\" enforce_ext=\"\" enforce_time=\"\" from=\"server\" expire=\"\">"
+                + "<module id=\"0100\" version=\"" + version + "\" type=\"app\" group=\"main\" size=\"" + size + "\" md5=\"" + md5 + "\">main.bin</module>"
+                + "</release></firmware></device></brirerel>";
+        }
+
+        /// <summary>
+        /// Puts a release on the server: its CFG as &lt;deviceid&gt;.cfg and its package (the CFG and
+        /// &lt;version&gt;/main.bin) as &lt;deviceid&gt;_&lt;version&gt;.tar; the CFG's md5 is wrong unless goodMd5.
+        /// </summary>
+        private static void Publish(string folder, string version, bool goodMd5, bool enforce = false)
+        {
+            byte[] module = Encoding.UTF8.GetBytes("main controller firmware " + version);
+            string md5 = goodMd5 ? Convert.ToHexString(MD5.HashData(module)).ToLower() : new string('0', 32);
+            string cfg = Cfg(version, md5, module.Length, enforce);
+            File.WriteAllText(Path.Combine(folder, Robot.FirmwareDeviceId + ".cfg"), cfg);
+            using (FileStream file = File.Create(Path.Combine(folder, Robot.FirmwareDeviceId + "_" + version + ".tar")))
+            using (TarOutputStream tar = new TarOutputStream(file, Encoding.UTF8))
+            {
+                AddEntry(tar, Robot.FirmwareDeviceId + ".cfg", Encoding.UTF8.GetBytes(cfg));
+                AddEntry(tar, version + "/main.bin", module);
+            }
+        }
+
+        private static void AddEntry(TarOutputStream tar, string name, byte[] data)
+        {
+            TarEntry entry = TarEntry.CreateTarEntry(name);
+            entry.Size = data.Length;
+            tar.PutNextEntry(entry);
+            tar.Write(data, 0, data.Length);
+            tar.CloseEntry();
+        }
+
+        /// <summary>
+        /// Runs test with the robot connected and a firmware server holding what publish puts in its
+        /// folder, from the firmware page opened as the settings' firmware row opens it; then back
+        /// to the menu, the robot at its power-on firmware and the server's release the same.
+        /// </summary>
+        private static void OnFirmwarePage(Action<string> publish, Action test)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "firmware-server-" + Guid.NewGuid().ToString("N"));
+            string oldURL = Environment.GetEnvironmentVariable("ROBOT_SERVER_URL");
+            bool wasConnected = Robot.IsConnected;
+            using (FirmwareServer server = new FirmwareServer(folder))
+            {
+                try
+                {
+                    publish(folder);
+                    Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", server.BaseURL);
+                    Robot.Connect();
+                    EngineLoop.Run(0.1f);
+                    EventMachine.SendEvent(CommonEventID.Event_Logic_FirmwareUpgrade, true);
+                    test();
+                }
+                finally
+                {
+                    Robot.Set(Robot.FirmwareVersionKey, "\"" + PowerOnVersion + "\"");
+                    Publish(folder, PowerOnVersion, true);
+                    EventMachine.SendEvent(CommonEventID.Event_Logic_FirmwareUpgrade, true);
+                    EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 1f);
+                    Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", oldURL);
+                    Click(View + "/ExitButton");
+                    if (!wasConnected)
+                    {
+                        Robot.Disconnect();
+                    }
+                    EnterMenu();
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void MenuShowsTheRobotsFirmwareVersionAndNAWithoutARobot()
+        {
+            MainThread.InApp(() =>
+            {
+                bool wasConnected = Robot.IsConnected;
+                try
+                {
+                    Robot.Disconnect();
+                    EnterMenu();
+                    Assert.Equal("N/A", MenuFirmVersion());
+
+                    Robot.Connect();
+                    EnterMenu();
+                    Assert.Equal(PowerOnVersion, MenuFirmVersion());
+                    Assert.Equal(PowerOnVersion, BRIRERELPlayerPrefs.GetString(Common.FirmwareVersionKey));
+                }
+                finally
+                {
+                    if (!wasConnected)
+                    {
+                        Robot.Disconnect();
+                    }
+                    EnterMenu();
+                }
+            });
+        }
+
+        [Fact]
+        public void MenuShowsZerosWhenTheConnectedRobotsCfgQueryFails()
+        {
+            MainThread.InApp(() =>
+            {
+                bool wasConnected = Robot.IsConnected;
+                try
+                {
+                    Robot.Connect();
+                    Robot.Fail(Robot.FirmwareVersionKey, RobotError.Rejected);
+                    EnterMenu();
+                    Assert.Equal("00.00.00", MenuFirmVersion());
+                }
+                finally
+                {
+                    Robot.Fail(Robot.FirmwareVersionKey, RobotError.None);
+                    if (!wasConnected)
+                    {
+                        Robot.Disconnect();
+                    }
+                    EnterMenu();
+                }
+            });
+        }
+
+        [Fact]
+        public void NewerPackageIsDownloadedUnpackedAndSentToTheRobotAndEndsInLatestVersion()
+        {
+            MainThread.InApp(() =>
+            {
+                List<int> upload = new List<int>();
+                List<int> upgrade = new List<int>();
+                BaseEventMachine.OnEvent onUpload = args => upload.Add((int)args[0]);
+                BaseEventMachine.OnEvent onUpgrade = args => upgrade.Add((int)args[0]);
+                EventMachine.Register(FUEventID.Event_UploadProgress, onUpload);
+                EventMachine.Register(FUEventID.Event_UpgradeProgress, onUpgrade);
+                try
+                {
+                    OnFirmwarePage(folder => Publish(folder, "01.01.0600", true, true), () =>
+                    {
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_havenewcfgdown"), 1f));
+                        Assert.Equal("01.01.0600", ViewText("Version"));
+                        // An enforced newer release keeps the modules closed until the robot runs it.
+                        Assert.Equal(-1, GlobeValue.VersionComparison);
+
+                        Click(View + "/DownButton");
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_waitinstall"), 1f));
+                        Click(View + "/UpdateButton");
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 3f));
+
+                        Assert.Equal(new[] { 0, 25, 50, 75, 100 }, upload);
+                        Assert.Equal(new[] { 0, 25, 50, 75, 100 }, upgrade);
+                        Assert.Equal("01.01.0600", ViewText("Version"));
+                        Assert.Equal("{\"value\":\"01.01.0600\"}", Robot.Get(Robot.FirmwareVersionKey));
+                        Assert.Equal(0, GlobeValue.VersionComparison);
+                    });
+                }
+                finally
+                {
+                    EventMachine.Unregister(FUEventID.Event_UploadProgress, onUpload);
+                    EventMachine.Unregister(FUEventID.Event_UpgradeProgress, onUpgrade);
+                }
+            });
+        }
+
+        [Fact]
+        public void SameVersionOnTheServerSaysLatestVersionAtOnce()
+        {
+            MainThread.InApp(() =>
+            {
+                OnFirmwarePage(folder => Publish(folder, PowerOnVersion, true), () =>
+                {
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 0.2f));
+                });
+            });
+        }
+
+        [Fact]
+        public void PackageWhoseMd5DoesNotMatchIsRefused()
+        {
+            MainThread.InApp(() =>
+            {
+                OnFirmwarePage(folder => Publish(folder, "01.01.0600", false), () =>
+                {
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_havenewcfgdown"), 1f));
+                    Click(View + "/DownButton");
+                    EngineLoop.Run(0.5f);
+                    Assert.Equal(Text("firmware_upgrade_state_havenewcfgdown"), ViewText("State"));
+                    Assert.Equal(Text("firmware_upgrade_tips_package_invalid"), ViewText("Tips"));
+                    Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Firmware", Robot.FirmwareDeviceId)));
+                    Click(View + "/UpdateButton");
+                    EngineLoop.Run(0.5f);
+                    Assert.Equal("{\"value\":\"" + PowerOnVersion + "\"}", Robot.Get(Robot.FirmwareVersionKey));
+                });
+            });
+        }
+
+        [Fact]
+        public void SettingsShowTheGamePadsFirmwareVersionAndStartItsUpgrade()
+        {
+            MainThread.InApp(() =>
+            {
+                bool wasConnected = Robot.IsConnected;
+                GameObject view = null;
+                try
+                {
+                    Robot.Connect();
+                    Robot.Set("BRIRERELRobomasterGamePadConnection", "true");
+                    Robot.Set(Robot.GamePadFirmwareVersionKey, "\"01.00.0200\"");
+                    view = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ViewSettingSystem"), GameObject.Find("UIViewRoot").transform);
+                    EngineLoop.Run(0.1f);
+                    Transform node = view.transform.Find("Viewport/Content/FirmwareGamePadNode");
+                    Assert.True(node.gameObject.activeSelf);
+                    Assert.Equal("Gamepad Firmware 01.00.0200", node.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+                    Assert.True(node.Find("Status").gameObject.activeSelf);
+
+                    view.GetComponent<Module.Setting.View.ViewSettingSystem>().OnUpgradeGamePad();
+                    EngineLoop.Step();
+                    Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                    Assert.True(EngineLoop.RunUntil(() => node.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Gamepad Firmware 01.00.0300", 1f));
+                    Assert.Equal(Text("setting_system_gamepad_firmware_lastvesion"), node.Find("newStatus").GetComponent<UnityEngine.UI.Text>().text);
+                }
+                finally
+                {
+                    if (view != null)
+                    {
+                        UnityEngine.Object.Destroy(view);
+                    }
+                    Robot.Set("BRIRERELRobomasterGamePadConnection", "false");
+                    if (!wasConnected)
+                    {
+                        Robot.Disconnect();
+                    }
+                    EngineLoop.Run(0.5f);
+                }
+            });
+        }
+
+        [Fact]
+        public void CfgParserReadsAGoodCfgAndRefusesABadOne()
+        {
+            MainThread.Run(() =>
+            {
+                FirmwareRelease release = null;
+                Assert.True(FirmwareUtils.ParserCFGByContent(Cfg("01.02.0003", "abc", 12, true), "fw/", ref release));
+                Assert.Equal(Robot.FirmwareDeviceId, release.deviceid);
+                Assert.Equal("01.02.0003", release.version);
+                Assert.Equal("1", release.enforce);
+                FirmwareModule module = Assert.Single(release.mModuleList);
+                Assert.Equal("fw/01.02.0003/main.bin", module.filename);
+                Assert.Equal(12, module.size);
+                Assert.Equal("abc", module.md5);
+
+                FirmwareRelease bad = null;
+                Assert.False(FirmwareUtils.ParserCFGByContent("<release version=\"1\"/>", "", ref bad));
+                Assert.False(FirmwareUtils.ParserCFGByContent("<brirerel><device id=\"x\">", "", ref bad));
+            });
+        }
+
+        [Fact]
+        public void CompareVersionComparesTheSharedFieldsAsNumbers()
+        {
+            Assert.Equal(1, FirmwareUtils.CompareVersion("01.01.0600", "01.01.0500"));
+            Assert.Equal(-1, FirmwareUtils.CompareVersion("01.01.0500", "1.2"));
+            Assert.Equal(0, FirmwareUtils.CompareVersion("1.2", "01.02.0005"));
+            Assert.Equal(0, FirmwareUtils.CompareVersion("", "01.01.0500"));
+        }
+    }
+}

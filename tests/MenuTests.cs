@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+using Base.AppService;
+using Base.TOOL;
+using COMMON;
+using LOGIC;
+
+namespace Tests
+{
+    public class MenuTests
+    {
+        private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode";
+
+        /// <summary>
+        /// As the host's `click` command: pointer down, up and click, then one frame.
+        /// </summary>
+        private static void Click(string path)
+        {
+            StringWriter output = new StringWriter();
+            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
+            Assert.Equal("", output.ToString());
+        }
+
+        private static void Key(KeyCode key)
+        {
+            EngineConsole.Run(new StringReader("key " + key + "\n"), TextWriter.Null);
+        }
+
+        private static string TextOf(string path)
+        {
+            return GameObject.Find(path).GetComponent<Text>().text;
+        }
+
+        [Theory]
+        [InlineData("Scroll View/Viewport/Content/ButtonEnterSinglePlayer", ModuleType.MT_SinglePlayer, "ViewSinglePlayer")]
+        [InlineData("AcademyButton", ModuleType.MT_Drama, "ViewDrama")]
+        public void ModuleButtonEntersTheModuleAndEnterMenuComesBack(string button, ModuleType module, string view)
+        {
+            MainThread.InApp(() =>
+            {
+                Click("UIViewRoot/ViewMenu/" + button);
+                EngineLoop.Run(1f);
+                Assert.Equal(module, LogicRoot.Instance.CurrentModule);
+                Assert.NotNull(GameObject.Find("UIViewRoot/" + view));
+                Assert.Null(GameObject.Find("UIViewRoot/ViewMenu"));
+
+                EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+                EngineLoop.Run(0.5f);
+                Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
+                Assert.Null(GameObject.Find("UIViewRoot/" + view));
+                Assert.NotNull(GameObject.Find("UIViewRoot/ViewMenu"));
+            });
+        }
+
+        [Fact]
+        public void VersionMismatchShowsThePromptInsteadOfEnteringTheModule()
+        {
+            MainThread.InApp(() =>
+            {
+                GlobeValue.VersionComparison = -1;
+                try
+                {
+                    Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterBattle");
+                    EngineLoop.Run(1f);
+                    Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
+                    Assert.Equal(Languages.GetTextByKey("common_popup_version_mismatch_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                }
+                finally
+                {
+                    GlobeValue.VersionComparison = 0;
+                }
+                Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+                EngineLoop.Run(0.5f);
+                Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
+            });
+        }
+
+        [Fact]
+        public void PromptButtonsRunTheirCallbackAndClose()
+        {
+            MainThread.InApp(() =>
+            {
+                string calls = "";
+                COMMON.InfoShow.ShowPrompt("note", () => calls += "note-ok ");
+                EngineLoop.Step();
+                Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+                EngineLoop.Run(0.5f);
+                Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
+
+                COMMON.InfoShow.ShowSelectPrompt("ask", () => calls += "ok ", () => calls += "cancel ");
+                EngineLoop.Step();
+                Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                EngineLoop.Run(0.5f);
+                COMMON.InfoShow.ShowSelectPrompt("ask", () => calls += "ok ", () => calls += "cancel ");
+                EngineLoop.Step();
+                Click(Prompt + "/BackGroundCopy/SelectPanel/CancelButton");
+                EngineLoop.Run(0.5f);
+
+                Assert.Equal("note-ok ok cancel ", calls);
+                Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
+            });
+        }
+
+        [Fact]
+        public void EscapeOnTheMenuAsksAndConfirmingQuits()
+        {
+            MainThread.InApp(() =>
+            {
+                Key(KeyCode.Escape);
+                EngineLoop.Step();
+                Assert.Equal(Languages.GetTextByKey("menu_popup_quit_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                Assert.True(EngineLoop.QuitRequested);
+                EngineLoop.QuitRequested = false;
+                EngineLoop.Run(0.5f);
+            });
+        }
+
+        [Fact]
+        public void FunctionVersionCheckComparesTheStoredFirmwareVersion()
+        {
+            MainThread.InApp(() =>
+            {
+                bool? result = null;
+                Action<bool> ret = valid => result = valid;
+                try
+                {
+                    BRIRERELPlayerPrefs.SetString(Common.FirmwareVersionKey, "00.05.0030");
+                    EventMachine.SendEvent(CommonEventID.Event_CheckFunctionVersionIsVaild, "00.05.0028", ret);
+                    Assert.True(result);
+                    Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
+
+                    BRIRERELPlayerPrefs.SetString(Common.FirmwareVersionKey, "00.05.0027");
+                    EventMachine.SendEvent(CommonEventID.Event_CheckFunctionVersionIsVaild, "00.05.0028", ret);
+                    Assert.False(result);
+                    EngineLoop.Step();
+                    Assert.Equal(Languages.GetTextByKey("common_popup_function_version_low_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                }
+                finally
+                {
+                    BRIRERELPlayerPrefs.DeleteKey(Common.FirmwareVersionKey);
+                    COMMON.InfoShow.ClosePrompt();
+                    EngineLoop.Step();
+                }
+            });
+        }
+
+        [Fact]
+        public void ToastGoesAfterItsTimeAndResidentToastStaysUntilCleared()
+        {
+            MainThread.InApp(() =>
+            {
+                Toast.MakeMessage("hello", ToastSheme.Normal);
+                Toast.MakeResidentMessage("stay");
+                EngineLoop.Step();
+                Assert.Equal("hello", TextOf("UIViewRoot/ViewToast/Toast"));
+                Assert.Equal("stay", TextOf("UIViewRoot/ViewToast/ResidentToast"));
+
+                EngineLoop.Run(2.5f);
+                Assert.Null(GameObject.Find("UIViewRoot/ViewToast/Toast"));
+                Assert.NotNull(GameObject.Find("UIViewRoot/ViewToast/ResidentToast"));
+
+                Toast.ClearCurrentResidentMessage();
+                EngineLoop.Step();
+                Assert.Null(GameObject.Find("UIViewRoot/ViewToast/ResidentToast"));
+            });
+        }
+
+        [Fact]
+        public void SignedInAccountShowsOnTheMenuAndIsReadBackFromItsFile()
+        {
+            MainThread.InApp(() =>
+            {
+                AccountManager account = Singleton<AccountManager>.Instance;
+                try
+                {
+                    account.SetModels(new SignProfileModel { token = "t", user_id = "u" }, new DalmeriaProfileModel { name = "Ada" });
+                    Assert.Equal("Ada", TextOf("UIViewRoot/ViewMenu/customButton/Text"));
+
+                    account.LoadModelsFromFile();
+                    Assert.True(account.CheckIsLogin());
+                    Assert.Equal("Ada", account.GetCurrentUserName());
+                }
+                finally
+                {
+                    account.DeleteModelsInFileAndMemory();
+                }
+                account.LoadModelsFromFile();
+                Assert.False(account.CheckIsLogin());
+            });
+        }
+    }
+}

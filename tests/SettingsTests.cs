@@ -1,0 +1,392 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+using Base.TOOL;
+using COMMON;
+using Module.Setting.View;
+using RobotStandIn;
+
+namespace Tests
+{
+    public class SettingsTests
+    {
+        private const string Setting = "UIViewRoot/ViewSetting";
+        private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode/MultiSelect";
+        private const string FullWorkingDevices = "{\"list\":[256,260,768,778,788,789,790,791,1024,5888,6145,6146,6147,6148,6149,6150]}";
+
+        private static void Command(string line)
+        {
+            StringWriter output = new StringWriter();
+            EngineConsole.Run(new StringReader(line + "\n"), output);
+            Assert.Equal("", output.ToString());
+        }
+
+        private static void Click(string path)
+        {
+            Command("click \"" + path + "\"");
+        }
+
+        private static void Set(string path, object value)
+        {
+            Command("set \"" + path + "\" " + (value is bool ? ((bool)value ? "on" : "off") : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        private static string TextOf(string path)
+        {
+            return GameObject.Find(path).GetComponent<Text>().text;
+        }
+
+        private static void OpenSettings()
+        {
+            Robot.Attach();
+            Robot.Connect();
+            Click("UIViewRoot/ViewMenu/SettingButton");
+            EngineLoop.Run(0.5f);
+            Assert.NotNull(GameObject.Find(Setting));
+        }
+
+        private static string Tab(ESettingViewType type, string name)
+        {
+            GameObject.Find(Setting).GetComponent<ViewSetting>().OnToggleChange((int)type);
+            EngineLoop.Step();
+            return Setting + "/RightBar/" + name + "/Viewport/Content/";
+        }
+
+        private static void CloseSettings()
+        {
+            Click(Setting + "/TopBar/CloseButton");
+            EngineLoop.Run(0.5f);
+            Assert.Null(GameObject.Find(Setting));
+        }
+
+        /// <summary>
+        /// The last value the robot was told for the key (its JSON), or null.
+        /// </summary>
+        private static JToken Told(string key)
+        {
+            RobotCommand command = Robot.Received.LastOrDefault(c => c.Key == key);
+            return command.Key == null ? null : JToken.Parse(command.Json);
+        }
+
+        /// <summary>
+        /// Picks a row of the open multi-select prompt and confirms it.
+        /// </summary>
+        private static void Pick(int row)
+        {
+            Transform content = GameObject.Find(Prompt + "/Scroll View/Viewport/Content").transform;
+            for (int i = 0; content.Find("Cell" + i) != null; i++)
+            {
+                content.Find("Cell" + i).GetComponent<Toggle>().isOn = i == row;
+            }
+            Click(Prompt + "/SelectPanel/OKButton");
+            EngineLoop.Run(0.5f);
+        }
+
+        [Fact]
+        public void SettingsChangedOnTheScreenAreKeptAndTheRobotOnesReachIt()
+        {
+            MainThread.InApp(() =>
+            {
+                bool fpv = SettingManager.GetValue<bool>("Display", "FPVFullDisplay");
+                bool gyro = SettingManager.GetValue<bool>("Control", "Gyro");
+                bool gps = SettingManager.GetValue<bool>("System", "GPS");
+                int blood = ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
+                OpenSettings();
+                Robot.ClearReceived();
+
+                string display = Tab(ESettingViewType.SettingView_Display, "DisplayScrollView");
+                Set(display + "FPVFullDisplayNode/SwitchButton", !fpv);
+                Set(display + "FPVBloodNode/SwitchButton", blood != 1);
+                Set(display + "HeadLightNode/Slider", 40);
+                string control = Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
+                Set(control + "GyroNode/SwitchButton", !gyro);
+                Set(control + "MoveSpeedNode/MoveNode/MoveFNode/Slider", 2);
+                string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
+                Set(system + "GPSNode/SwitchButton", !gps);
+                CloseSettings();
+
+                Assert.Equal(40f, (float)Told("BRIRERELRobomasterSystemLeftHeadlightBrightness")["value"]);
+                Assert.Equal(2f, (float)Told("BRIRERELMainControllerMaxSpeedForward")["value"]);
+
+                // A new start reads the saved files into fresh trees.
+                SettingManager.ResetAllSetting();
+                SettingManager.LoadSettingFormXML();
+                ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
+                ConfigurationManager.LoadConfigurationFormXml();
+                Assert.Equal(!fpv, SettingManager.GetValue<bool>("Display", "FPVFullDisplay"));
+                Assert.Equal(!gyro, SettingManager.GetValue<bool>("Control", "Gyro"));
+                Assert.Equal(!gps, SettingManager.GetValue<bool>("System", "GPS"));
+                Assert.Equal(2f, SettingManager.GetValue<float>("Control", "ChassisMoveFSpeed"));
+                Assert.Equal(blood == 1 ? 0 : 1, ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value"));
+
+                SettingManager.SetValue(fpv, "Display", "FPVFullDisplay");
+                SettingManager.SetValue(gyro, "Control", "Gyro");
+                SettingManager.SetValue(gps, "System", "GPS");
+                SettingManager.SaveSettingToXML();
+                ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
+                ConfigurationManager.SaveSinglePlayerSettingToXml();
+            });
+        }
+
+        [Fact]
+        public void LanguageChangesTheLabelsAtOnceAndIsUsedAtTheNextStartAndTheRobotVoiceIsSet()
+        {
+            MainThread.InApp(() =>
+            {
+                OpenSettings();
+                Robot.ClearReceived();
+                string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
+                try
+                {
+                    Click(system + "LanguageNode");
+                    Pick((int)BRIRERELLanguageType.de);
+                    Assert.Equal("Fahren", TextOf("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer/Text"));
+                    Assert.Equal("Deutsch", TextOf(system + "LanguageNode/CurrentLan"));
+
+                    // The robot's voice list leaves out zhHant, so Japanese is its third row.
+                    Click(system + "DeviceLanguageNode");
+                    Pick(2);
+                    Assert.Equal(2, (int)Told("BRIRERELRobomasterSystemSpeakerLanguage")["value"]);
+                    Set(system + "DeviceAudioNode/Slider", 70);
+                    Assert.Equal(70, (int)Told("BRIRERELRobomasterSystemSpeakerVolumn")["value"]);
+                    CloseSettings();
+
+                    SettingManager.ResetAllSetting();
+                    SettingManager.LoadSettingFormXML();
+                    Assert.Equal("de", SettingManager.GetValue<string>("System", "Language"));
+                }
+                finally
+                {
+                    Languages.SetCurrentLanguageType(BRIRERELLanguageType.en);
+                    SettingManager.SetValue("en", "System", "Language");
+                    SettingManager.SaveSettingToXML();
+                }
+            });
+        }
+
+        [Fact]
+        public void DeviceTabListsTheRobotsFaultsAndOfflineModulesWithMileageAndDrivingTime()
+        {
+            MainThread.InApp(() =>
+            {
+                Robot.Attach();
+                Robot.Connect();
+                // The blaster (0x1700) does not answer; the chassis reports an error (level 3).
+                Robot.Set("BRIRERELRobomasterSystemWorkingDevices", FullWorkingDevices.Replace("5888,", ""));
+                Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[" + 0x0300C001 + "]}");
+                Robot.Set("BRIRERELRobomasterSystemTotalMileage", "12345");
+                Robot.Set("BRIRERELRobomasterSystemTotalDrivingTime", "600");
+                try
+                {
+                    OpenSettings();
+                    EngineLoop.Run(0.5f);
+                    string device = Setting + "/RightBar/DeviceScrollView/";
+                    List<string> rows = GameObject.Find(device + "StateInfoView/Viewport/Content").GetComponentsInChildren<DeviceMessageItem>()
+                        .Select(item => item.transform.Find("Device").GetComponent<Text>().text + ": " + item.transform.Find("Message").GetComponent<Text>().text)
+                        .ToList();
+                    Assert.Equal(new[] { "Chassis: [#1]Chassis error. Restart the robot.", "Blaster: Offline" }, rows);
+                    Assert.Equal("12.35", TextOf(device + "RobotDataPanel/MileageData/NumText"));
+                    Assert.Equal("Distance Driven(km)", TextOf(device + "RobotDataPanel/MileageData/TittleText"));
+                    Assert.Equal("10.00", TextOf(device + "RobotDataPanel/DrivingTimeData/NumText"));
+                    CloseSettings();
+                }
+                finally
+                {
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[]}");
+                    Robot.Set("BRIRERELRobomasterSystemWorkingDevices", FullWorkingDevices);
+                    Robot.Set("BRIRERELRobomasterSystemTotalMileage", "0");
+                    Robot.Set("BRIRERELRobomasterSystemTotalDrivingTime", "0");
+                }
+            });
+        }
+
+        [Fact]
+        public void NewFaultCodesShowOneToastByLevelAndAnErrorKeepsTheBannerUntilItClears()
+        {
+            MainThread.InApp(() =>
+            {
+                Robot.Attach();
+                Robot.Connect();
+                List<ToastEntity> toasts = new List<ToastEntity>();
+                List<int> relayed = new List<int>();
+                BaseEventMachine.OnEvent onToast = args => toasts.Add((ToastEntity)args[0]);
+                BaseEventMachine.OnEvent onException = args => relayed.Add((int)args[0]);
+                EventMachine.Register(CommonEventID.Event_UIView_Toast, onToast);
+                EventMachine.Register(CommonEventID.Event_Exception, onException);
+                const int overheating = 0x03004002;
+                const int error = 0x0300C001;
+                try
+                {
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[" + overheating + "]}");
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[" + overheating + "," + error + "]}");
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[" + error + "]}");
+                    EngineLoop.Step();
+                    Assert.Equal(new[] { "[#2]Chassis overheating. Let the robot cool down.", Languages.GetTextByKey("exception_resident_error_msg") }, toasts.Select(t => t.content));
+                    Assert.Equal(new[] { ToastIconType.Warning, ToastIconType.Error }, toasts.Select(t => t.iconType));
+                    Assert.True(toasts[1].isResident);
+                    Assert.Equal(new[] { overheating, error }, relayed);
+                    Assert.Equal(Languages.GetTextByKey("exception_resident_error_msg"), Toast.GetCurrentResidentMessage());
+
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[]}");
+                    EngineLoop.Step();
+                    Assert.Null(Toast.GetCurrentResidentMessage());
+                }
+                finally
+                {
+                    EventMachine.Unregister(CommonEventID.Event_UIView_Toast, onToast);
+                    EventMachine.Unregister(CommonEventID.Event_Exception, onException);
+                    Robot.Set("BRIRERELRobomasterSystemExceptions", "{\"list\":[]}");
+                }
+            });
+        }
+
+        [Fact]
+        public void ChangedGameRulesAreInTheJudgeTableSentToTheRobot()
+        {
+            MainThread.InApp(() =>
+            {
+                int blood = ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
+                OpenSettings();
+                Set(Tab(ESettingViewType.SettingView_Display, "DisplayScrollView") + "FPVBloodNode/SwitchButton", blood != 1);
+                Robot.ClearReceived();
+                // Reticle calibration sends the single-player rules to the robot.
+                Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
+                GameObject.Find(Setting + "/RightBar/ControlScrollView").GetComponent<ViewSettingControl>().OnOpenReticleSettingView();
+                EngineLoop.Step();
+
+                List<int> sent = Told("BRIRERELRobomasterSystemGameConfigList")["list"].Select(v => (int)v).ToList();
+                // Judge rules: their count, then id,value pairs; Blood calculation is 1032.
+                int judgeCount = sent[0];
+                Dictionary<int, int> judge = Enumerable.Range(0, judgeCount).ToDictionary(i => sent[1 + 2 * i], i => sent[2 + 2 * i]);
+                Assert.Equal(blood == 1 ? 0 : 1, judge[1032]);
+                Assert.Equal(180000, judge[1003]);
+                Assert.Equal(ConfigurationManager.GetConfigurationTable(ConfigurationType.SinglePlayer), string.Join(",", sent) + ",");
+
+                GameObject.Find(Setting + "/ReticleSettingView").SetActive(false);
+                Set(Setting + "/RightBar/DisplayScrollView/Viewport/Content/FPVBloodNode/SwitchButton", blood == 1);
+                CloseSettings();
+            });
+        }
+
+        [Fact]
+        public void ReticleCalibrationReadsThePointFromTheRobotAndSendsTheMovedOne()
+        {
+            MainThread.InApp(() =>
+            {
+                OpenSettings();
+                Robot.Set("BRIRERELRobomasterSystemSightBeadPosition", "{\"zoomInSightBeadPositionX\":5000,\"zoomInSightBeadPositionY\":5000,\"zoomOutSightBeadPositionX\":5000,\"zoomOutSightBeadPositionY\":5000}");
+                string control = Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
+                GameObject.Find(Setting + "/RightBar/ControlScrollView").GetComponent<ViewSettingControl>().OnOpenReticleSettingView();
+                EngineLoop.Step();
+                ReticleSettingView reticle = GameObject.Find(Setting + "/ReticleSettingView").GetComponent<ReticleSettingView>();
+                Assert.Equal("0.00", TextOf(Setting + "/ReticleSettingView/bg/X"));
+
+                reticle.OnPressD();
+                Robot.ClearReceived();
+                Click(Setting + "/ReticleSettingView/OKButton");
+                Assert.Equal("+0.01", TextOf(Setting + "/ReticleSettingView/bg/X"));
+                JToken told = Told("BRIRERELRobomasterSystemSightBeadPosition");
+                Assert.True((int)told["zoomInSightBeadPositionX"] > 5000);
+                Assert.Equal(5000, (int)told["zoomInSightBeadPositionY"]);
+
+                reticle.gameObject.SetActive(false);
+                CloseSettings();
+            });
+        }
+
+        [Fact]
+        public void WiFiPanelShowsTheRobotsNetworkAndSendsTheNewOne()
+        {
+            MainThread.InApp(() =>
+            {
+                OpenSettings();
+                string ssid = Robot.Get("BRIRERELWiFiLinkSSID");
+                string password = Robot.Get("BRIRERELWiFiLinkPassword");
+                try
+                {
+                    string connect = Tab(ESettingViewType.SettingView_Connect, "ConnectionScrollView");
+                    Click(connect + "APPanel/WifiButton");
+                    string wifi = Setting + "/WifiInfoView/";
+                    Assert.Equal((string)JToken.Parse(ssid)["value"], GameObject.Find(wifi + "Edit/SSID").GetComponent<InputField>().text);
+
+                    Robot.ClearReceived();
+                    Set(wifi + "Edit/SSID", "RMEP-study");
+                    Set(wifi + "Edit/Password", "87654321");
+                    Click(wifi + "Edit/SaveButton");
+                    Assert.Equal("RMEP-study", (string)Told("BRIRERELWiFiLinkSSID")["value"]);
+                    Assert.Equal("87654321", (string)Told("BRIRERELWiFiLinkPassword")["value"]);
+                    Assert.Contains(Robot.Received, c => c.Key == "BRIRERELWiFiLinkReboot");
+                    Assert.Null(GameObject.Find(Setting + "/WifiInfoView"));
+                    CloseSettings();
+                }
+                finally
+                {
+                    Robot.Set("BRIRERELWiFiLinkSSID", ssid);
+                    Robot.Set("BRIRERELWiFiLinkPassword", password);
+                }
+            });
+        }
+
+        [Fact]
+        public void SavedTreeLoadsBackWithItsKeysValuesAndTypes()
+        {
+            MainThread.Run(() =>
+            {
+                string file = Path.Combine(Path.GetTempPath(), "basedata-" + Guid.NewGuid() + ".xml");
+                SkillsData tree = new SkillsData();
+                tree.Key = "SkillsData";
+                tree.Value = "1.0.0";
+                SkillsData skill = tree.CreatChildData("id1", "");
+                skill.CreatChildData("type", 1);
+                skill.CreatChildData("speed", 1.5f);
+                skill.CreatChildData("scriptId", 1234567890123L);
+                skill.CreatChildData("enabled", true);
+                skill.CreatChildData("title", "a < b & \"c\"");
+                try
+                {
+                    XmlTool.EncryptSaveData(tree, file);
+                    Assert.DoesNotContain("SkillsData", File.ReadAllText(file));
+
+                    SkillsData loaded = new SkillsData();
+                    XmlTool.DecryptLoadData(ref loaded, file);
+                    Assert.Equal("1.0.0", loaded.Value);
+                    SkillsData back = loaded.FindChild("id1");
+                    Assert.Equal(new[] { "type", "speed", "scriptId", "enabled", "title" }, back.Children.Select(c => c.Key));
+                    Assert.Equal(new object[] { 1, 1.5f, 1234567890123L, true, "a < b & \"c\"" }, back.Children.Select(c => c.Value));
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+            });
+        }
+
+        [Fact]
+        public void SettingFileThatFailsToLoadIsDeletedAndTheDefaultsKept()
+        {
+            MainThread.InApp(() =>
+            {
+                string file = Common.GetStreamingAssetsPath + "/Setting.xml";
+                SettingManager.SaveSettingToXML();
+                byte[] saved = File.ReadAllBytes(file);
+                // Plain XML, not encoded as the app saves it.
+                File.WriteAllText(file, "<Data Key=\"SettingData\"><Data Key=\"Display\" Type=\"System.Int32\" Value=\"0\" /></Data>");
+                SettingManager.ResetAllSetting();
+                SettingManager.LoadSettingFormXML();
+                Assert.False(File.Exists(file));
+                Assert.Equal(1, SettingManager.GetValue<int>("Display", "ReticleType"));
+
+                File.WriteAllBytes(file, saved);
+                SettingManager.ResetAllSetting();
+                SettingManager.LoadSettingFormXML();
+            });
+        }
+    }
+}
