@@ -36,6 +36,9 @@ public static class Program
         bridge.AddComponent<BRIRERELCommandController>();
         bridge.AddComponent<BRIRERELControllerManager>();
         bridge.AddComponent<BRIRERELConnectionController>();
+        bridge.AddComponent<BRIRERELVideoController>();
+        bridge.AddComponent<BRIRERELAudioController>();
+        bridge.AddComponent<BRIRERELSubscribeController>();
         EngineLoop.Step();
     }
 }

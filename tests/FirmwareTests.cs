@@ -12,7 +12,6 @@ using Xunit;
 using Base.TOOL;
 using BRIREREL;
 using COMMON;
-using LOGIC;
 using Module.FirmwareUpgrade;
 using RobotStandIn;
 using ServerStandIn;
@@ -22,6 +21,8 @@ namespace Tests
     public class FirmwareTests
     {
         private const string View = "UIViewRoot/ViewFirmwareUpgrade";
+        private const string Setting = "UIViewRoot/ViewSetting";
+        private const string SystemTab = Setting + "/RightBar/SystemScrollView/Viewport/Content/";
         private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode";
         private const string PowerOnVersion = "01.01.0500";
 
@@ -32,25 +33,28 @@ namespace Tests
             Assert.Equal("", output.ToString());
         }
 
-        private static string Text(string key)
+        private static string Lang(string key)
         {
             return Languages.GetTextByKey(key);
         }
 
         private static string MenuFirmVersion()
         {
-            return GameObject.Find("UIViewRoot/ViewMenu").transform.Find("FirmVersion").GetComponent<UnityEngine.UI.Text>().text;
+            return GameObject.Find("UIViewRoot/ViewMenu").transform.Find("FirmVersion").GetComponent<Text>().text;
         }
 
         private static string ViewText(string child)
         {
-            return GameObject.Find(View + "/" + child).GetComponent<UnityEngine.UI.Text>().text;
+            return GameObject.Find(View + "/" + child).GetComponent<Text>().text;
         }
 
-        private static void EnterMenu()
+        /// <summary>Leaves the menu for a module and comes back, so the menu starts again.</summary>
+        private static void RestartMenu()
         {
+            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterModule, ModuleType.MT_FirmwareUpgrade);
+            EngineLoop.Run(0.1f);
             EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
-            EngineLoop.Run(0.2f);
+            EngineLoop.Run(0.1f);
         }
 
         private static string Cfg(string version, string md5, int size, bool enforce)
@@ -88,9 +92,26 @@ namespace Tests
             tar.CloseEntry();
         }
 
+        private static void OpenSystemSettings()
+        {
+            Click("UIViewRoot/ViewMenu/SettingButton");
+            EngineLoop.Run(0.5f);
+            GameObject.Find(Setting).GetComponent<Module.Setting.View.ViewSetting>().OnToggleChange((int)Module.Setting.View.ESettingViewType.SettingView_System);
+            EngineLoop.Run(0.1f);
+        }
+
+        private static void LeavePage()
+        {
+            if (GameObject.Find(View) != null)
+            {
+                Click(View + "/ExitButton");
+                EngineLoop.Run(0.1f);
+            }
+        }
+
         /// <summary>
         /// Runs test with the robot connected and a firmware server holding what publish puts in its
-        /// folder, from the firmware page opened as the settings' firmware row opens it; then back
+        /// folder, on the firmware page the settings' firmware row opens; then back
         /// to the menu, the robot at its power-on firmware and the server's release the same.
         /// </summary>
         private static void OnFirmwarePage(Action<string> publish, Action test)
@@ -98,7 +119,8 @@ namespace Tests
             string folder = Path.Combine(Path.GetTempPath(), "firmware-server-" + Guid.NewGuid().ToString("N"));
             string oldURL = Environment.GetEnvironmentVariable("ROBOT_SERVER_URL");
             bool wasConnected = Robot.IsConnected;
-            using (FirmwareServer server = new FirmwareServer(folder))
+            // Beside the other servers' stand-in when it runs, else on a port of its own.
+            using (FirmwareServer server = Servers.BaseURL != null ? new FirmwareServer(folder, new Uri(Servers.BaseURL).Port) : new FirmwareServer(folder))
             {
                 try
                 {
@@ -106,22 +128,24 @@ namespace Tests
                     Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", server.BaseURL);
                     Robot.Connect();
                     EngineLoop.Run(0.1f);
-                    EventMachine.SendEvent(CommonEventID.Event_Logic_FirmwareUpgrade, true);
+                    OpenSystemSettings();
+                    Click(SystemTab + "FirmwareVersionNode");
                     test();
                 }
                 finally
                 {
+                    LeavePage();
                     Robot.Set(Robot.FirmwareVersionKey, "\"" + PowerOnVersion + "\"");
                     Publish(folder, PowerOnVersion, true);
                     EventMachine.SendEvent(CommonEventID.Event_Logic_FirmwareUpgrade, true);
-                    EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 1f);
+                    EngineLoop.Run(0.2f);
+                    LeavePage();
                     Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", oldURL);
-                    Click(View + "/ExitButton");
                     if (!wasConnected)
                     {
                         Robot.Disconnect();
                     }
-                    EnterMenu();
+                    EngineLoop.Run(0.1f);
                     Directory.Delete(folder, true);
                 }
             }
@@ -136,11 +160,11 @@ namespace Tests
                 try
                 {
                     Robot.Disconnect();
-                    EnterMenu();
+                    RestartMenu();
                     Assert.Equal("N/A", MenuFirmVersion());
 
                     Robot.Connect();
-                    EnterMenu();
+                    RestartMenu();
                     Assert.Equal(PowerOnVersion, MenuFirmVersion());
                     Assert.Equal(PowerOnVersion, BRIRERELPlayerPrefs.GetString(Common.FirmwareVersionKey));
                 }
@@ -150,7 +174,7 @@ namespace Tests
                     {
                         Robot.Disconnect();
                     }
-                    EnterMenu();
+                    EngineLoop.Run(0.1f);
                 }
             });
         }
@@ -165,7 +189,7 @@ namespace Tests
                 {
                     Robot.Connect();
                     Robot.Fail(Robot.FirmwareVersionKey, RobotError.Rejected);
-                    EnterMenu();
+                    RestartMenu();
                     Assert.Equal("00.00.00", MenuFirmVersion());
                 }
                 finally
@@ -175,7 +199,7 @@ namespace Tests
                     {
                         Robot.Disconnect();
                     }
-                    EnterMenu();
+                    EngineLoop.Run(0.1f);
                 }
             });
         }
@@ -195,15 +219,15 @@ namespace Tests
                 {
                     OnFirmwarePage(folder => Publish(folder, "01.01.0600", true, true), () =>
                     {
-                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_havenewcfgdown"), 1f));
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_havenewcfgdown"), 1f));
                         Assert.Equal("01.01.0600", ViewText("Version"));
                         // An enforced newer release keeps the modules closed until the robot runs it.
                         Assert.Equal(-1, GlobeValue.VersionComparison);
 
                         Click(View + "/DownButton");
-                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_waitinstall"), 1f));
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_waitinstall"), 1f));
                         Click(View + "/UpdateButton");
-                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 3f));
+                        Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_lastversion"), 3f));
 
                         Assert.Equal(new[] { 0, 25, 50, 75, 100 }, upload);
                         Assert.Equal(new[] { 0, 25, 50, 75, 100 }, upgrade);
@@ -227,7 +251,7 @@ namespace Tests
             {
                 OnFirmwarePage(folder => Publish(folder, PowerOnVersion, true), () =>
                 {
-                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_lastversion"), 0.2f));
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_lastversion"), 0.2f));
                 });
             });
         }
@@ -239,11 +263,11 @@ namespace Tests
             {
                 OnFirmwarePage(folder => Publish(folder, "01.01.0600", false), () =>
                 {
-                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Text("firmware_upgrade_state_havenewcfgdown"), 1f));
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_havenewcfgdown"), 1f));
                     Click(View + "/DownButton");
                     EngineLoop.Run(0.5f);
-                    Assert.Equal(Text("firmware_upgrade_state_havenewcfgdown"), ViewText("State"));
-                    Assert.Equal(Text("firmware_upgrade_tips_package_invalid"), ViewText("Tips"));
+                    Assert.Equal(Lang("firmware_upgrade_state_havenewcfgdown"), ViewText("State"));
+                    Assert.Equal(Lang("firmware_upgrade_tips_package_invalid"), ViewText("Tips"));
                     Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Firmware", Robot.FirmwareDeviceId)));
                     Click(View + "/UpdateButton");
                     EngineLoop.Run(0.5f);
@@ -258,30 +282,27 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 bool wasConnected = Robot.IsConnected;
-                GameObject view = null;
                 try
                 {
                     Robot.Connect();
                     Robot.Set("BRIRERELRobomasterGamePadConnection", "true");
                     Robot.Set(Robot.GamePadFirmwareVersionKey, "\"01.00.0200\"");
-                    view = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ViewSettingSystem"), GameObject.Find("UIViewRoot").transform);
-                    EngineLoop.Run(0.1f);
-                    Transform node = view.transform.Find("Viewport/Content/FirmwareGamePadNode");
-                    Assert.True(node.gameObject.activeSelf);
-                    Assert.Equal("Gamepad Firmware 01.00.0200", node.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+                    OpenSystemSettings();
+                    Transform node = GameObject.Find(SystemTab + "FirmwareGamePadNode").transform;
+                    Assert.Equal("Gamepad Firmware 01.00.0200", node.Find("Name").GetComponent<Text>().text);
                     Assert.True(node.Find("Status").gameObject.activeSelf);
 
-                    view.GetComponent<Module.Setting.View.ViewSettingSystem>().OnUpgradeGamePad();
+                    Click(SystemTab + "FirmwareGamePadNode/Status");
                     EngineLoop.Step();
                     Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
-                    Assert.True(EngineLoop.RunUntil(() => node.Find("Name").GetComponent<UnityEngine.UI.Text>().text == "Gamepad Firmware 01.00.0300", 1f));
-                    Assert.Equal(Text("setting_system_gamepad_firmware_lastvesion"), node.Find("newStatus").GetComponent<UnityEngine.UI.Text>().text);
+                    Assert.True(EngineLoop.RunUntil(() => node.Find("Name").GetComponent<Text>().text == "Gamepad Firmware 01.00.0300", 1f));
+                    Assert.Equal(Lang("setting_system_gamepad_firmware_lastvesion"), node.Find("newStatus").GetComponent<Text>().text);
                 }
                 finally
                 {
-                    if (view != null)
+                    if (GameObject.Find(Setting) != null)
                     {
-                        UnityEngine.Object.Destroy(view);
+                        Click(Setting + "/TopBar/CloseButton");
                     }
                     Robot.Set("BRIRERELRobomasterGamePadConnection", "false");
                     if (!wasConnected)

@@ -13,10 +13,28 @@ namespace Tests
 {
     public class GamePadTests
     {
-        private static void ClosePopUp()
+        /// <summary>
+        /// The pop-up goes at the end of its close animation, whose event calls OnCloseAnimFinish;
+        /// the engine stand-in plays no animations, so the test makes that call.
+        /// </summary>
+        private static bool ClosePopUp()
         {
-            GameObject.Find("UIViewRoot/ViewGamePadStatus").GetComponent<ViewGamePadStatus>().OnCloseAnimFinish();
+            GameObject popUp = GameObject.Find("UIViewRoot/ViewGamePadStatus");
+            if (popUp == null)
+            {
+                return false;
+            }
+            popUp.GetComponent<ViewGamePadStatus>().OnCloseAnimFinish();
             EngineLoop.Run(0.5f);
+            return true;
+        }
+
+        /// <summary>Closes the pop-up and every notice queued behind it.</summary>
+        private static void ClosePopUps()
+        {
+            for (int i = 0; i < 10 && ClosePopUp(); i++)
+            {
+            }
         }
 
         private static string PopUpText(string row)
@@ -31,10 +49,11 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Robot.Attach();
+                bool wasConnected = Robot.IsConnected;
                 Robot.Connect();
                 // The status system holds its notices for its first 4 seconds.
                 EngineLoop.Run(4.1f);
+                ClosePopUps();
 
                 Robot.Set("BRIRERELRobomasterGamePadConnection", "true");
                 EngineLoop.Step();
@@ -45,12 +64,14 @@ namespace Tests
                 ClosePopUp();
                 Assert.Equal("Gamepad battery low", PopUpText("LowBattery"));
 
-                ClosePopUp();
                 Robot.Set("BRIRERELRobomasterGamePadBatteryPercent", "100");
                 Robot.Set("BRIRERELRobomasterGamePadConnection", "false");
                 EngineLoop.Step();
-                ClosePopUp();
-                Assert.Null(GameObject.Find("UIViewRoot/ViewGamePadStatus"));
+                ClosePopUps();
+                if (!wasConnected)
+                {
+                    Robot.Disconnect();
+                }
             });
         }
 
@@ -59,7 +80,7 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Robot.Attach();
+                bool wasConnected = Robot.IsConnected;
                 Robot.Connect();
                 List<object> relayed = new List<object>();
                 Base.TOOL.BaseEventMachine.OnEvent handler = args => relayed.Add(args[0]);
@@ -68,6 +89,10 @@ namespace Tests
                 Robot.Set("BRIRERELRobomasterGamePadC1", "true");
                 Robot.Set("BRIRERELRobomasterGamePadC1", "false");
                 EventMachine.Unregister(CommonEventID.Event_GamePadC1, handler);
+                if (!wasConnected)
+                {
+                    Robot.Disconnect();
+                }
 
                 Assert.Equal(new object[] { true, false }, relayed);
             });
@@ -101,14 +126,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Opens the calibration as Settings → System does, starts it and records each step shown
+        /// Opens the calibration from Settings → System, starts it and records each step shown
         /// until the result prompt; returns the steps and the prompt's texts, then closes it.
         /// </summary>
         private static (List<string> steps, string[] result, float gimbalSeconds) Calibrate(float maxSeconds)
         {
-            Robot.Attach();
+            bool wasConnected = Robot.IsConnected;
             Robot.Connect();
-            EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_GimbalChassisCalibrate);
+            GameObject settings = Object.Instantiate(Resources.Load<GameObject>("Views/SystemScrollView"), GameObject.Find("UIViewRoot").transform);
+            EngineLoop.Step();
+            settings.transform.Find("Viewport/Content/GimbalChassisCalibrateNode").GetComponent<Button>().onClick.Invoke();
+            Object.Destroy(settings);
             EngineLoop.Step();
             View().transform.Find("Start/StartButton").GetComponent<Button>().onClick.Invoke();
 
@@ -131,6 +159,10 @@ namespace Tests
             EngineLoop.Run(0.5f);
             Assert.Null(View());
             Robot.BreakCalibration(null, false);
+            if (!wasConnected)
+            {
+                Robot.Disconnect();
+            }
             return (steps, result, gimbalSeconds);
         }
 

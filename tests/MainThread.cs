@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Threading;
 
 using Xunit;
@@ -20,8 +21,13 @@ namespace Tests
 
         static MainThread()
         {
-            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "robot-app-tests-" + Environment.ProcessId);
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.Combine(data, "persistent"));
+            // A fresh data folder per run: the app writes its settings beside its shipped data.
+            string data = Path.Combine(Path.GetTempPath(), "robot-app-tests-" + Environment.ProcessId);
+            string shipped = Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "StreamingAssets");
+            CopyFolder(shipped, Path.Combine(data, "app", "Resources", "Data", "StreamingAssets"));
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(data, "app"));
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(data, "persistent"));
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(data, true);
             Thread thread = new Thread(() =>
             {
                 foreach (Action work in sWork.GetConsumingEnumerable())
@@ -31,6 +37,19 @@ namespace Tests
             });
             thread.IsBackground = true;
             thread.Start();
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+            foreach (string folder in Directory.GetDirectories(from))
+            {
+                CopyFolder(folder, Path.Combine(to, Path.GetFileName(folder)));
+            }
         }
 
         public static void Run(Action action)

@@ -58,6 +58,20 @@ namespace Tests
         }
 
         [Fact]
+        public void EnteringTheCurrentModuleAgainRestartsItWithANewView()
+        {
+            MainThread.InApp(() =>
+            {
+                GameObject menu = GameObject.Find("UIViewRoot/ViewMenu");
+                EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+                EngineLoop.Run(0.2f);
+                GameObject again = GameObject.Find("UIViewRoot/ViewMenu");
+                Assert.NotNull(again);
+                Assert.NotSame(menu, again);
+            });
+        }
+
+        [Fact]
         public void VersionMismatchShowsThePromptInsteadOfEnteringTheModule()
         {
             MainThread.InApp(() =>

@@ -14,6 +14,14 @@ namespace COMMON
             this.m_webViewObject = new PcWebViewObject(name, pParent);
         }
 
+        /// <summary>
+        /// The plug-in object, for the page message handlers that answer the page themselves.
+        /// </summary>
+        public WebViewObject WebViewObject
+        {
+            get { return m_webViewObject.WebViewObject; }
+        }
+
         public void Init(Action<string> cb = null, bool transparent = true, string ua = "", Action<string> err = null, Action<string> ld = null, bool enableWKWebView = false)
         {
             m_webViewObject.Init(cb, transparent, ua, err, ld, enableWKWebView);

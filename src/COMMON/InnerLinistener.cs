@@ -32,6 +32,7 @@ namespace COMMON
                     if (mTouchCount == 4)
                     {
                         mTouchCount = 0;
+                        Instantiate(Resources.Load<GameObject>("ViewInnerTools"), UI.UIViewRoot.Instance.transform);
                     }
                 }
             }

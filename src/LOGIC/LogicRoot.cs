@@ -1,9 +1,11 @@
+using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
 
 using Base.TOOL;
 using COMMON;
+using UI;
 using ValnoRex;
 
 namespace LOGIC
@@ -32,6 +34,7 @@ namespace LOGIC
                 return;
             }
             DontDestroyOnLoad(gameObject);
+            FilesHelper.FilesCopy();
             BRIRERELThreading.Initialize();
             mServices.Add(new SystemVersionCheck());
             mServices.Add(new Module.Setting.System.SystemSetting());
@@ -40,6 +43,7 @@ namespace LOGIC
             mServices.Add(new Module.FirmwareUpgrade.System.SystemFirmwareUpgrade());
             mServices.Add(new Module.RMConnection.System.SystemRMConnection());
             mServices.Add(new Module.GamePadStatus.System.SystemGamePadStatus());
+            mServices.Add(new Module.LAB.System.SystemUploadDsp());
 
             EventMachine.Register(CommonEventID.Event_Logic_EnterModule, OnEnterModule);
             EventMachine.Register(CommonEventID.Event_Logic_EnterMenu, OnEnterMenu);
@@ -89,6 +93,10 @@ namespace LOGIC
                     return new Module.Menu.System.SystemMenu();
                 case ModuleType.MT_SinglePlayer:
                     return new Module.SinglePlayer.System.SystemSinglePlayer();
+                case ModuleType.MT_LAB:
+                    return new Module.LAB.System.SystemLAB();
+                case ModuleType.MT_Battle:
+                    return new Module.Battle.System.SystemBattle();
                 default:
                     return null;
             }
@@ -106,6 +114,15 @@ namespace LOGIC
                 {
                     EventMachine.SendEvent(CommonEventID.Event_UIView_Close, mCurrentModule);
                 }
+                if (type == mCurrentModule)
+                {
+                    // The closed view goes at the end of the frame; the module starts again once
+                    // it is gone, so that its view can open anew.
+                    mHasModule = false;
+                    mCurrentSystem = null;
+                    StartCoroutine(EnterModuleAgain(type));
+                    return;
+                }
             }
 
             mHasModule = true;
@@ -120,6 +137,12 @@ namespace LOGIC
                 EventMachine.SendEvent(CommonEventID.Event_UIView_Open, type);
             }
             EventMachine.SendEvent(CommonEventID.Event_Logic_StateEnter, type);
+        }
+
+        private IEnumerator EnterModuleAgain(ModuleType type)
+        {
+            yield return new WaitWhile(() => UIViewRoot.Instance.ViewIsExist(type));
+            EnterModule(type);
         }
 
         private void OnEnterModule(params object[] args)

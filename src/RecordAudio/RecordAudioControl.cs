@@ -8,13 +8,14 @@ using COMMON;
 namespace RecordAudio
 {
     /// <summary>
-    /// The record button's recorder: pressing starts a clip, dragging up over the cancel distance
+    /// The hold-to-record button beside the clip list (RecordAudioPanel also hands it the floating
+    /// record button's long press): pressing starts a clip, dragging up over the cancel distance
     /// marks it to be dropped, releasing ends it. A clip shorter than mMinRecordTime is dropped as
     /// invalid; one that reaches the longest time ends by itself. The end is sent as
     /// Event_StopRecordAudio (how it ended, and the file of a kept clip).
     /// </summary>
     [RequireComponent(typeof(RecordAudioComponent))]
-    public class RecordAudioControl : MonoBehaviour
+    public class RecordAudioControl : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
     {
         // 录音中
         public GameObject mRecordingRoot;

@@ -53,8 +53,7 @@ namespace Virtual
                     control = VirtualControlEvent.StartPushWifiQuality;
                     break;
                 case "closeWifiSignal":
-                    // closeWifiSignal is mapped to StartPushWifiQuality here.
-                    control = VirtualControlEvent.StartPushWifiQuality;
+                    control = VirtualControlEvent.StopPushWifiQuality;
                     break;
                 case "bookCarStatus":
                     control = VirtualControlEvent.StartPushScratchState;

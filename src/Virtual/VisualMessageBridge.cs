@@ -84,4 +84,54 @@ namespace Virtual
             }
         }
     }
+
+    /// <summary>
+    /// Hands each page message with a domain to the handler of that domain: control, event,
+    /// gimbal, judge or tools. The handlers are made with the bridge, drive the page's control and
+    /// answer through its web view; Destroy removes them.
+    /// </summary>
+    public class VisualMessageBridge
+    {
+        private readonly System.Collections.Generic.Dictionary<string, VirtualMessageAbstraction> mHandlers =
+            new System.Collections.Generic.Dictionary<string, VirtualMessageAbstraction>();
+
+        public VisualMessageBridge(IControl control, WebViewObject webView)
+        {
+            Add("control", new VisualControlAbstraction(), control, webView);
+            Add("event", new VisualEventAbstraction(), control, webView);
+            Add("gimbal", new VisualGimbalAbstraction(), control, webView);
+            Add("judge", new VisualJudgeAbstraction(), control, webView);
+            Add("tools", new VisualToolsAbstraction(), control, webView);
+        }
+
+        /// <summary>
+        /// False when no handler takes the message's domain.
+        /// </summary>
+        public bool OnReceivedMessage(VirtualWebMessage msg)
+        {
+            VirtualMessageAbstraction handler;
+            if (msg.Domain == null || !mHandlers.TryGetValue(msg.Domain, out handler))
+            {
+                return false;
+            }
+            handler.OnReceivedMessage(msg);
+            return true;
+        }
+
+        public void Destroy()
+        {
+            foreach (VirtualMessageAbstraction handler in mHandlers.Values)
+            {
+                handler.OnDestroyAbstraction();
+            }
+            mHandlers.Clear();
+        }
+
+        private void Add(string domain, VirtualMessageAbstraction handler, IControl control, WebViewObject webView)
+        {
+            handler.mControl = control;
+            handler.webView = webView;
+            mHandlers[domain] = handler;
+        }
+    }
 }

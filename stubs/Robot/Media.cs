@@ -59,6 +59,7 @@ namespace RobotStandIn
         private static readonly Dictionary<uint, float> sClips = new Dictionary<uint, float>();
         private static uint sPlayingClip;
         private static float sPlayingUntil = -1f;
+        private static readonly List<string> sOriginalsAsked = new List<string>();
 
         /// <summary>True between the app's StartVideo and StopVideo.</summary>
         public static bool VideoOn
@@ -106,6 +107,7 @@ namespace RobotStandIn
                 sClips.Clear();
                 sPlayingClip = 0;
                 sPlayingUntil = -1f;
+                sOriginalsAsked.Clear();
             }
             OnEvent(RobotEventType.StartVideo, e => SetVideo(true));
             OnEvent(RobotEventType.StopVideo, e => SetVideo(false));
@@ -147,6 +149,7 @@ namespace RobotStandIn
                 SendAudioBlocks();
             }
             TellRecordTime();
+            SendOriginals();
             EndClip();
         }
 
@@ -233,7 +236,8 @@ namespace RobotStandIn
                     StopRecording();
                     return true;
                 case AlbumStep.LoadOriginal:
-                    LoadOriginal(e.Text);
+                    // Downloaded from the next frame on: the app expects the answer after its call.
+                    lock (sSync) { sOriginalsAsked.Add(e.Text ?? ""); }
                     return true;
                 default:
                     return false;
@@ -281,16 +285,30 @@ namespace RobotStandIn
             SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchThumbnailSuceed, name);
         }
 
+        private static void SendOriginals()
+        {
+            string[] asked;
+            lock (sSync)
+            {
+                asked = sOriginalsAsked.ToArray();
+                sOriginalsAsked.Clear();
+            }
+            foreach (string name in asked)
+            {
+                LoadOriginal(name);
+            }
+        }
+
         private static void LoadOriginal(string name)
         {
             byte[] data;
             lock (sSync)
             {
-                sOriginals.TryGetValue(name ?? "", out data);
+                sOriginals.TryGetValue(name, out data);
             }
             if (data == null || AlbumFolder() == null)
             {
-                SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchOriginPhotoFailed, name ?? "");
+                SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchOriginPhotoFailed, name);
                 return;
             }
             WriteAlbumFile(AlbumFolder(), name + ".jpg", data);

@@ -84,6 +84,7 @@ namespace RobotStandIn
             AttachGamePad();
             AttachActivation();
             AttachCountryCode();
+            AttachLab();
         }
 
         // Each area of the robot that answers more than keys adds its handlers in its own file.
@@ -93,6 +94,7 @@ namespace RobotStandIn
         static partial void AttachGamePad();
         static partial void AttachActivation();
         static partial void AttachCountryCode();
+        static partial void AttachLab();
 
         /// <summary>Unregisters the robot from the shim and puts it back to its power-on state.</summary>
         public static void Detach()

@@ -102,7 +102,7 @@ namespace ServerStandIn
             return answer.ToString(Newtonsoft.Json.Formatting.None);
         }
 
-        /// <summary>What the service holds at start: one current bulletin and one that has expired.</summary>
+        /// <summary>What the service holds at start: two current bulletins (one in English only) and one that has expired.</summary>
         private static List<JObject> DefaultBulletins()
         {
             return new List<JObject>
@@ -110,6 +110,8 @@ namespace ServerStandIn
                 JObject.Parse("{\"guid\":\"welcome\",\"public_time\":1700000000,\"expired_time\":4102444800," +
                     "\"en\":{\"title\":\"Welcome\",\"content\":\"Thanks for using the app.\"}," +
                     "\"cn\":{\"title\":\"欢迎\",\"content\":\"感谢使用。\"}}"),
+                JObject.Parse("{\"guid\":\"tips\",\"public_time\":1710000000,\"expired_time\":4102444800," +
+                    "\"en\":{\"title\":\"Tips\",\"content\":\"Hold the fire button for a burst.\"}}"),
                 JObject.Parse("{\"guid\":\"old-maintenance\",\"public_time\":1500000000,\"expired_time\":1500086400," +
                     "\"en\":{\"title\":\"Server maintenance\",\"content\":\"The servers were down for maintenance.\"}}"),
             };

@@ -33,8 +33,8 @@ namespace UnityEngine.Networking
         public List<GameObject> spawnPrefabs = new List<GameObject>();
         public int maxConnections = 4;
         public bool scriptCRCCheck = true;
-        public NetworkClient client;
-        public MatchInfo matchInfo;
+        [System.NonSerialized] public NetworkClient client;
+        [System.NonSerialized] public MatchInfo matchInfo;
 
         public static NetworkManager singleton { get; private set; }
         public static string networkSceneName { get; set; } = "";
@@ -195,7 +195,11 @@ namespace UnityEngine.Networking
             sStartPositionIndex = 0;
         }
 
-        /// <summary>Clients go not-ready, the scene loads, then the server and each client are told.</summary>
+        /// <summary>
+        /// Clients go not-ready, the scene loads, then the server and each client are told. Scenes
+        /// are never unloaded here, so the spawned objects that are no connection's player (the
+        /// scene's own, as a judge or a shot) go with the old scene, as the engine's unload takes them.
+        /// </summary>
         public virtual void ServerChangeScene(string newSceneName)
         {
             if (string.IsNullOrEmpty(newSceneName))
@@ -203,6 +207,7 @@ namespace UnityEngine.Networking
                 Debug.LogError("ServerChangeScene empty scene name");
                 return;
             }
+            NetworkServer.DestroySceneObjects();
             NetworkServer.SetAllClientsNotReady();
             networkSceneName = newSceneName;
             AsyncOperation loading = SceneManager.LoadSceneAsync(newSceneName);

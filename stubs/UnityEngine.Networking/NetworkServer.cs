@@ -217,6 +217,18 @@ namespace UnityEngine.Networking
             Despawn(obj);
         }
 
+        /// <summary>Destroys the spawned objects that are no connection's player.</summary>
+        internal static void DestroySceneObjects()
+        {
+            foreach (NetworkIdentity identity in sObjects.Values.ToArray())
+            {
+                if (identity != null && !Live.Any(c => c.playerControllers.Any(p => (object)p.gameObject == identity.gameObject)))
+                {
+                    Destroy(identity.gameObject);
+                }
+            }
+        }
+
         public static void DestroyPlayersForConnection(NetworkConnection conn)
         {
             foreach (PlayerController player in conn.playerControllers.ToArray())

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's input and screen: the typed-command console (click, set, key, wait, screen, quit) the start runs.
+// Stand-in for the Unity engine's input and screen: the typed-command console (click, set, key, tap, page, wait, screen, quit) the start runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,11 +15,14 @@ namespace UnityEngine
     ///   click &lt;path&gt;          pointer down, up and click on the object (bubbling up to the nearest handler, as Unity does)
     ///   set &lt;path&gt; &lt;value&gt;    Toggle on/off, Slider number, InputField text (rest of the line; onEndEdit fires), Dropdown index
     ///   key &lt;KeyCode&gt;         Input.PressKey
+    ///   tap &lt;x&gt; &lt;y&gt;          the left mouse button goes down at that screen point (pixels from the bottom left)
     ///   wait &lt;seconds&gt;        EngineLoop.Run
+    ///   page &lt;path&gt; &lt;message&gt;  the web page shown by the web view at path sends the app that message
     ///   screen               the active objects under the scene roots, with their texts and values
     ///   quit
     /// A path names objects from a scene root, e.g. UIViewRoot/ViewMenu/Settings (quote it if a
-    /// name has spaces). Blank lines and lines starting with # are skipped.
+    /// name has spaces); Name[n] is the n-th (from 0) of same-named siblings. Blank lines and
+    /// lines starting with # are skipped.
     /// </summary>
     public static class EngineConsole
     {
@@ -81,6 +84,26 @@ namespace UnityEngine
                     else
                     {
                         output.WriteLine("unknown key: " + rest.Trim());
+                    }
+                    break;
+                case "tap":
+                    string[] point = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    if (point.Length == 2 && float.TryParse(point[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                        && float.TryParse(point[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+                    {
+                        Input.mousePosition = new Vector3(x, y, 0f);
+                        Input.SetMouseButtonDown(0);
+                    }
+                    else
+                    {
+                        output.WriteLine("bad point: " + rest.Trim());
+                    }
+                    break;
+                case "page":
+                    GameObject view = Resolve(NextToken(ref rest), output);
+                    if (view != null)
+                    {
+                        view.GetComponent<WebViewObject>().SendMessageFromPage(rest.Trim());
                     }
                     break;
                 case "wait":
@@ -252,9 +275,30 @@ namespace UnityEngine
             for (int level = 0; level < names.Length; level++)
             {
                 found = null;
+                // "Name[n]" picks the n-th (from 0) of the same-named siblings, e.g. cloned templates.
+                string name = names[level];
+                int index = -1;
+                int bracket = name.LastIndexOf('[');
+                if (bracket > 0 && name.EndsWith("]") && int.TryParse(name.Substring(bracket + 1, name.Length - bracket - 2), out int n) && n >= 0)
+                {
+                    index = n;
+                    name = name.Substring(0, bracket);
+                }
+                int seen = 0;
                 foreach (Transform t in candidates)
                 {
-                    if (t != null && t.name == names[level] && (found == null || (!found.gameObject.activeSelf && t.gameObject.activeSelf)))
+                    if (t == null || t.name != name)
+                    {
+                        continue;
+                    }
+                    if (index >= 0)
+                    {
+                        if (seen++ == index)
+                        {
+                            found = t;
+                        }
+                    }
+                    else if (found == null || (!found.gameObject.activeSelf && t.gameObject.activeSelf))
                     {
                         found = t;
                     }
@@ -363,6 +407,9 @@ namespace UnityEngine
                         break;
                     case Button button:
                         parts.Add("button" + (button.interactable ? string.Empty : " disabled"));
+                        break;
+                    case WebViewObject web:
+                        parts.Add("page " + Quote(web.Url) + (web.GetVisibility() ? string.Empty : " hidden"));
                         break;
                     default:
                         PropertyInfo isOn = c.GetType().GetProperty("isOn", BindingFlags.Public | BindingFlags.Instance);

@@ -61,7 +61,7 @@ namespace UnityEngine
 
         public static string streamingAssetsPath
         {
-            get { return Folder("UNITY_STREAMING_ASSETS_PATH", Path.Combine(BaseDirectory, "StreamingAssets")); }
+            get { return Folder("UNITY_STREAMING_ASSETS_PATH", Path.Combine(dataPath, "Resources", "Data", "StreamingAssets")); }
         }
 
         public static string dataPath
@@ -74,9 +74,13 @@ namespace UnityEngine
             get { return Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0.0"; }
         }
 
+        /// <summary>
+        /// A desktop player on a Unix-like system: the app knows no Linux player, so the stand-in
+        /// reports the macOS one, and its folders follow that player's layout.
+        /// </summary>
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.LinuxPlayer; }
+            get { return RuntimePlatform.OSXPlayer; }
         }
 
         public static bool isEditor

@@ -22,6 +22,7 @@ namespace UnityEngine.Events
         {
             public Object Target;
             public MethodInfo Method;
+            public object[] Arguments;
         }
 
         private readonly List<PersistentCall> mPersistent = new List<PersistentCall>();
@@ -37,9 +38,9 @@ namespace UnityEngine.Events
             mRuntime.Clear();
         }
 
-        internal void AddPersistentListener(Object target, MethodInfo method)
+        internal void AddPersistentListener(Object target, MethodInfo method, object[] arguments = null)
         {
-            mPersistent.Add(new PersistentCall { Target = target, Method = method });
+            mPersistent.Add(new PersistentCall { Target = target, Method = method, Arguments = arguments });
         }
 
         /// <summary>A fresh event of the same type with the persistent listeners re-targeted by map.</summary>
@@ -48,7 +49,7 @@ namespace UnityEngine.Events
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
             foreach (PersistentCall call in mPersistent)
             {
-                copy.AddPersistentListener(map(call.Target), call.Method);
+                copy.AddPersistentListener(map(call.Target), call.Method, call.Arguments);
             }
             return copy;
         }
@@ -75,14 +76,17 @@ namespace UnityEngine.Events
             return mRuntime.ToArray();
         }
 
-        /// <summary>Calls the persistent listeners; a method without parameters is called without the arguments.</summary>
+        /// <summary>
+        /// Calls the persistent listeners; a method without parameters is called without the arguments,
+        /// one with a static argument with that argument.
+        /// </summary>
         protected void InvokePersistent(params object[] args)
         {
             foreach (PersistentCall call in mPersistent.ToArray())
             {
                 if (call.Target != null)
                 {
-                    object[] callArgs = call.Method.GetParameters().Length == 0 ? null : args;
+                    object[] callArgs = call.Method.GetParameters().Length == 0 ? null : call.Arguments ?? args;
                     call.Method.Invoke(call.Target, BindingFlags.DoNotWrapExceptions, null, callArgs, null);
                 }
             }

@@ -143,6 +143,11 @@ namespace Module.Battle
         GetSkillB = 1,
         GetSkillC = 2,
         GetSkillD = 3,
+        /// <summary>
+        /// The last of the types that name one player: types up to it carry one player, the
+        /// later ones two.
+        /// </summary>
+        ArtificeDead = GetSkillD,
         SkillAHit = 4,
         SkillBHit = 5,
         SkillCHit = 6,

@@ -310,5 +310,131 @@ namespace Module.Battle.System
         {
             EventMachine.SendEvent(BattleArenaEventID.EventID_UpdateRankUI, length, data);
         }
+
+        #region Network
+
+        static int kRpcRpcAttackSuccess = -1297645321;
+        static int kRpcRpcKillSuccess = 1546203867;
+        static int kRpcRpcSynchronousResult = -601532644;
+        static int kRpcRpcUpdateRankUI = 1867291048;
+
+        static BattleJudgeArena()
+        {
+            NetworkBehaviour.RegisterRpcDelegate(typeof(BattleJudgeArena), kRpcRpcAttackSuccess, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcAttackSuccess));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(BattleJudgeArena), kRpcRpcKillSuccess, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcKillSuccess));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(BattleJudgeArena), kRpcRpcSynchronousResult, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcSynchronousResult));
+            NetworkBehaviour.RegisterRpcDelegate(typeof(BattleJudgeArena), kRpcRpcUpdateRankUI, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcUpdateRankUI));
+            NetworkCRC.RegisterBehaviour("BattleJudgeArena", 0);
+        }
+
+        protected static void InvokeRpcRpcAttackSuccess(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcAttackSuccess called on server.");
+                return;
+            }
+            ((BattleJudgeArena)obj).RpcAttackSuccess((int)reader.ReadPackedUInt32(), reader.ReadSingle());
+        }
+
+        protected static void InvokeRpcRpcKillSuccess(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcKillSuccess called on server.");
+                return;
+            }
+            ((BattleJudgeArena)obj).RpcKillSuccess((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+        }
+
+        protected static void InvokeRpcRpcSynchronousResult(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcSynchronousResult called on server.");
+                return;
+            }
+            ((BattleJudgeArena)obj).RpcSynchronousResult((int)reader.ReadPackedUInt32(), reader.ReadString());
+        }
+
+        protected static void InvokeRpcRpcUpdateRankUI(NetworkBehaviour obj, NetworkReader reader)
+        {
+            if (!NetworkClient.active)
+            {
+                Debug.LogError("RPC RpcUpdateRankUI called on server.");
+                return;
+            }
+            ((BattleJudgeArena)obj).RpcUpdateRankUI((int)reader.ReadPackedUInt32(), reader.ReadString());
+        }
+
+        public void CallRpcAttackSuccess(int id, float damageDone)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcAttackSuccess called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcAttackSuccess);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32((uint)id);
+            networkWriter.Write(damageDone);
+            SendRPCInternal(networkWriter, 0, "RpcAttackSuccess");
+        }
+
+        public void CallRpcKillSuccess(int killerID, int targetID)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcKillSuccess called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcKillSuccess);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32((uint)killerID);
+            networkWriter.WritePackedUInt32((uint)targetID);
+            SendRPCInternal(networkWriter, 0, "RpcKillSuccess");
+        }
+
+        public void CallRpcSynchronousResult(int num, string data)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcSynchronousResult called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcSynchronousResult);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32((uint)num);
+            networkWriter.Write(data);
+            SendRPCInternal(networkWriter, 0, "RpcSynchronousResult");
+        }
+
+        public void CallRpcUpdateRankUI(int length, string data)
+        {
+            if (!NetworkServer.active)
+            {
+                Debug.LogError("RPC Function RpcUpdateRankUI called on client.");
+                return;
+            }
+            NetworkWriter networkWriter = new NetworkWriter();
+            networkWriter.Write((short)0);
+            networkWriter.Write((short)2);
+            networkWriter.WritePackedUInt32((uint)kRpcRpcUpdateRankUI);
+            networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+            networkWriter.WritePackedUInt32((uint)length);
+            networkWriter.Write(data);
+            SendRPCInternal(networkWriter, 0, "RpcUpdateRankUI");
+        }
+
+        #endregion
     }
 }

@@ -29,7 +29,7 @@ namespace Module.LAB.Virtual
             if (m_webView == null)
             {
                 CreateWebView(pParent);
-                if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.Normal)
+                if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.TestEnvironment)
                     LoadUrl();
                 else
                     VirtualControlManager.Instance.StartCoroutine(LoadUrlAsync());
@@ -89,22 +89,22 @@ namespace Module.LAB.Virtual
 
         private IEnumerator LoadUrlAsync()
         {
-            var request = UnityWebRequest.Get("http://robot-test.example/workbench.html");
+            var request = UnityWebRequest.Get(BRIRERELLabManager.PageURL("workbench.html"));
             request.timeout = 1;
             yield return request.SendWebRequest();
             if (request.responseCode == 200)
             {
                 var url1 = LocalWebAddress();
                 if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.DevelopmentEnvironment)
-                    url1 = "http://robot-dev.example/workbench.html";
+                    url1 = BRIRERELLabManager.PageURL("workbench.html");
                 else if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.ExperienceEnvironment)
-                    url1 = "http://robot-exp.example/workbench.html";
+                    url1 = BRIRERELLabManager.PageURL("workbench.html");
                 else if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.DevelopmentEnvironment_Kimmy)
-                    url1 = "http://robot-dev.example/dev-a/workbench.html";
+                    url1 = BRIRERELLabManager.PageURL("dev-a/workbench.html");
                 else if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.DevelopmentEnvironment_Chester)
-                    url1 = "http://robot-dev.example/dev-b/workbench.html";
+                    url1 = BRIRERELLabManager.PageURL("dev-b/workbench.html");
                 else if (BRIRERELLabManager.Instance.mLabEnvironment == LabEnvironment.DevelopmentEnvironment_Gerry)
-                    url1 = "http://robot-dev.example/dev-c/workbench.html";
+                    url1 = BRIRERELLabManager.PageURL("dev-c/workbench.html");
                 m_webView.LoadURL(url1);
             }
             else
@@ -784,8 +784,7 @@ namespace Module.LAB.Virtual
 
         private string LocalWebAddress()
         {
-            return "file://" + Path.Combine(Application.streamingAssetsPath,
-                "visual_programming/workbench.html#/");
+            return BRIRERELLabManager.PageURL("workbench.html#/");
         }
 
         private BRIRERELScratchProject GetProjectFromMessage(VirtualWebMessage message)

@@ -68,7 +68,7 @@ namespace Module.LAB.Virtual
             {
                 CreateWebView(pParent);
                 //加载web地址
-                if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.ReleaseEnvironment)
+                if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.TestEnvironment)
                 {
                     LoadUrl();
                 }
@@ -120,7 +120,7 @@ namespace Module.LAB.Virtual
 
         private IEnumerator LoadUrlAsync()
         {
-            var request = UnityWebRequest.Get("http://robot-test.example/workbench.html");
+            var request = UnityWebRequest.Get(BRIRERELLabManager.PageURL("workbench.html"));
             // The one-second timeout keeps the probe short when the test server is unreachable;
             // the local page is loaded instead.
             request.timeout = 1;
@@ -132,23 +132,23 @@ namespace Module.LAB.Virtual
                 var url = LocalWebAddress();
                 if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.DevelopmentEnvironment)
                 {
-                    url = "http://robot-dev.example/workbench.html#/guide";
+                    url = BRIRERELLabManager.PageURL("workbench.html#/guide");
                 }
                 else if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.ExperienceEnvironment)
                 {
-                    url = "http://robot-exp.example/workbench.html#/guide";
+                    url = BRIRERELLabManager.PageURL("workbench.html#/guide");
                 }
                 else if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.DevelopmentEnvironment_Kimmy)
                 {
-                    url = "http://robot-dev.example/dev-a/workbench.html#/guide";
+                    url = BRIRERELLabManager.PageURL("dev-a/workbench.html#/guide");
                 }
                 else if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.DevelopmentEnvironment_Gerry)
                 {
-                    url = "http://robot-dev.example/dev-b/workbench.html#/guide";
+                    url = BRIRERELLabManager.PageURL("dev-b/workbench.html#/guide");
                 }
                 else if (Singleton<BRIRERELLabManager>.Instance.mCourseEnvironment == LabEnvironment.DevelopmentEnvironment_Chester)
                 {
-                    url = "http://robot-dev.example/dev-c/workbench.html#/guide";
+                    url = BRIRERELLabManager.PageURL("dev-c/workbench.html#/guide");
                 }
                 m_webView.LoadURL(url);
             }
@@ -512,7 +512,7 @@ namespace Module.LAB.Virtual
                         runState = LABScriptState.Complete;
                         // The deferred run ack is sent only after a normal end: a run that
                         // started, was not stopped by the user, and is still connected.
-                        if(m_runBlockMsg.RawMessage != null && m_didEnterExecute && !m_manualStopExecute && CurrentConnectType != WebViewConnectionType.UnConnected)//只在正常执行逻辑结束后执行该逻辑。
+                        if(m_runBlockMsg.RawMessage != null && m_didEnterExecute && !m_manualStopExecute && CurrentConnectType != WebViewConnectionType.NotConnected)//只在正常执行逻辑结束后执行该逻辑。
                         {
                             ackMessageIfNeeded(m_runBlockMsg);
                             m_runBlockMsg = default(VirtualWebMessage);
@@ -683,14 +683,12 @@ namespace Module.LAB.Virtual
         
         private string LocalWebAddress()
         {
-            // The route fragment is part of the combined path, so the file URL ends in #/guide.
-            var htmlPath = global::System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/workbench.html#/guide");
-            return "file://" + htmlPath; ;
+            return BRIRERELLabManager.PageURL("workbench.html#/guide");
         }
 
         protected override void OnConnectionTypeChanged(WebViewConnectionType connectionType)
         {
-            if (connectionType == WebViewConnectionType.UnConnected)
+            if (connectionType == WebViewConnectionType.NotConnected)
             {
                 // On disconnect the pending run ack is dropped and will not be sent later.
                 m_runBlockMsg = default(VirtualWebMessage);

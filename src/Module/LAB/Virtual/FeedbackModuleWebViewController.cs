@@ -61,8 +61,7 @@ namespace Module.LAB.Virtual
         /// </summary>
         private void LoadUrl()
         {
-            var htmlPath = global::System.IO.Path.Combine(Application.streamingAssetsPath, "visual_programming/lead.html#/Feedback");
-            string url = "file://" + htmlPath;
+            string url = BRIRERELLabManager.PageURL("lead.html#/Feedback");
             m_webView.LoadURL(url);
         }
         
@@ -85,7 +84,7 @@ namespace Module.LAB.Virtual
 	        FeedbackInfo pInfo = new FeedbackInfo();
 	        pInfo.appVersion = Application.version;
 	        pInfo.deviceModule = SystemInfo.deviceModel;
-	        pInfo.firmwareVersion = Base.TOOL.BRIRERELPlayerPrefs.GetString(Common.FirmwareVersionKey);
+	        pInfo.firmwareVersion = BRIRERELPlayerPrefs.GetString(Common.FirmwareVersionKey);
 	        if (string.IsNullOrEmpty(pInfo.firmwareVersion))
 	        {
 		        // When no firmware version is stored, a zero placeholder is reported.
