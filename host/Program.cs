@@ -39,6 +39,7 @@ public static class Program
         bridge.AddComponent<BRIRERELVideoController>();
         bridge.AddComponent<BRIRERELAudioController>();
         bridge.AddComponent<BRIRERELSubscribeController>();
+        bridge.AddComponent<BRIREREL.Features.BRIRERELBulletinManager>();
         EngineLoop.Step();
     }
 }

@@ -128,9 +128,15 @@ namespace Tests
                 Key(KeyCode.Escape);
                 EngineLoop.Step();
                 Assert.Equal(Languages.GetTextByKey("menu_popup_quit_desc"), TextOf(Prompt + "/BackGround/ContentText"));
-                Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
-                Assert.True(EngineLoop.QuitRequested);
-                EngineLoop.QuitRequested = false;
+                try
+                {
+                    Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                    Assert.True(EngineLoop.QuitRequested);
+                }
+                finally
+                {
+                    EngineLoop.QuitRequested = false;
+                }
                 EngineLoop.Run(0.5f);
             });
         }

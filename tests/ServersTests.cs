@@ -112,6 +112,11 @@ namespace Tests
             EventMachine.Register(CommonEventID.Event_UIView_Toast, onToast);
             try
             {
+                if (GameObject.Find("UIViewRoot/ViewMenu") == null)
+                {
+                    EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+                    EngineLoop.Run(0.5f);
+                }
                 Singleton<AccountManager>.Instance.SetModels(new SignProfileModel { token = token, user_id = "u1" }, new DalmeriaProfileModel { name = "Ada" });
                 Click("UIViewRoot/ViewMenu/customButton");
                 GameObject.Find(Account + "/Mask/MoveRoot/CellList/NameInputField").GetComponent<InputField>().text = name;

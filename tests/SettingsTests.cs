@@ -81,9 +81,9 @@ namespace Tests
         private static void Pick(int row)
         {
             Transform content = GameObject.Find(Prompt + "/Scroll View/Viewport/Content").transform;
-            for (int i = 0; content.Find("Cell" + i) != null; i++)
+            foreach (Toggle cell in content.GetComponentsInChildren<Toggle>())
             {
-                content.Find("Cell" + i).GetComponent<Toggle>().isOn = i == row;
+                cell.isOn = cell.name == "Cell" + row;
             }
             Click(Prompt + "/SelectPanel/OKButton");
             EngineLoop.Run(0.5f);
@@ -95,7 +95,7 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 bool fpv = SettingManager.GetValue<bool>("Display", "FPVFullDisplay");
-                bool gyro = SettingManager.GetValue<bool>("Control", "Gyro");
+                bool safeMode = SettingManager.GetValue<bool>("Control", "SafeMode");
                 bool gps = SettingManager.GetValue<bool>("System", "GPS");
                 int blood = ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
                 OpenSettings();
@@ -106,7 +106,7 @@ namespace Tests
                 Set(display + "FPVBloodNode/SwitchButton", blood != 1);
                 Set(display + "HeadLightNode/Slider", 40);
                 string control = Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
-                Set(control + "GyroNode/SwitchButton", !gyro);
+                Set(control + "WaterGunModeNode/SafeModeNode/SwitchButton", !safeMode);
                 Set(control + "MoveSpeedNode/MoveNode/MoveFNode/Slider", 2);
                 string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
                 Set(system + "GPSNode/SwitchButton", !gps);
@@ -121,13 +121,13 @@ namespace Tests
                 ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
                 ConfigurationManager.LoadConfigurationFormXml();
                 Assert.Equal(!fpv, SettingManager.GetValue<bool>("Display", "FPVFullDisplay"));
-                Assert.Equal(!gyro, SettingManager.GetValue<bool>("Control", "Gyro"));
+                Assert.Equal(!safeMode, SettingManager.GetValue<bool>("Control", "SafeMode"));
                 Assert.Equal(!gps, SettingManager.GetValue<bool>("System", "GPS"));
                 Assert.Equal(2f, SettingManager.GetValue<float>("Control", "ChassisMoveFSpeed"));
                 Assert.Equal(blood == 1 ? 0 : 1, ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value"));
 
                 SettingManager.SetValue(fpv, "Display", "FPVFullDisplay");
-                SettingManager.SetValue(gyro, "Control", "Gyro");
+                SettingManager.SetValue(safeMode, "Control", "SafeMode");
                 SettingManager.SetValue(gps, "System", "GPS");
                 SettingManager.SaveSettingToXML();
                 ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
@@ -220,7 +220,7 @@ namespace Tests
                 BaseEventMachine.OnEvent onException = args => relayed.Add((int)args[0]);
                 EventMachine.Register(CommonEventID.Event_UIView_Toast, onToast);
                 EventMachine.Register(CommonEventID.Event_Exception, onException);
-                const int overheating = 0x03004002;
+                const int overheating = 0x03008002;
                 const int error = 0x0300C001;
                 try
                 {
@@ -270,8 +270,9 @@ namespace Tests
                 Assert.Equal(ConfigurationManager.GetConfigurationTable(ConfigurationType.SinglePlayer), string.Join(",", sent) + ",");
 
                 GameObject.Find(Setting + "/ReticleSettingView").SetActive(false);
-                Set(Setting + "/RightBar/DisplayScrollView/Viewport/Content/FPVBloodNode/SwitchButton", blood == 1);
                 CloseSettings();
+                ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
+                ConfigurationManager.SaveSinglePlayerSettingToXml();
             });
         }
 

@@ -74,6 +74,7 @@ namespace ServerStandIn
                 AttachAnalytics();
                 AttachActivation();
                 AttachAccount();
+                AttachGrowth();
 
                 BaseURL = "http://127.0.0.1:" + port;
                 sListener = new HttpListener();
@@ -92,6 +93,7 @@ namespace ServerStandIn
         static partial void AttachAnalytics();
         static partial void AttachActivation();
         static partial void AttachAccount();
+        static partial void AttachGrowth();
 
         public static void Stop()
         {
