@@ -16,18 +16,22 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        ServerStandIn.Servers.Start();
         Boot();
         EngineConsole.Run(Console.In, Console.Out);
     }
 
     /// <summary>
     /// The first scene's objects: the logic root, the UI root canvas and the robot bridge, with the
-    /// robot stand-in attached to the bridge's native library.
+    /// robot stand-in attached to the bridge's native library. The maker's servers are stood in for
+    /// on this machine (ROBOT_SERVER_URL).
     /// </summary>
     public static void Boot()
     {
         Robot.Attach();
-        new GameObject("LogicRoot").AddComponent<LogicRoot>();
+        GameObject logic = new GameObject("LogicRoot");
+        logic.AddComponent<LogicRoot>();
+        logic.AddComponent<AnalyticManager>();
         GameObject canvas = new GameObject("UIViewRoot", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
         canvas.AddComponent<UIViewRoot>();
 

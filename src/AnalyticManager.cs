@@ -4,8 +4,8 @@ using COMMON;
 using UnityEngine;
 
 /// <summary>
-/// Hands the analytic events sent on the event bus to the analytics. Added once the user agrees
-/// to the product-improvement plan.
+/// Hands the analytic events sent on the event bus to the analytics, which send them only once the
+/// user agrees to the product-improvement plan.
 /// </summary>
 public class AnalyticManager : MonoBehaviour
 {

@@ -155,7 +155,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ArenaStartsWithTheJudgeTableAndRanksByScoreThenKillsAtTimeOut()
+        public void ArenaReadiesTheRobotsCreditsHitsAndRanksByScoreThenKillsAtTimeOut()
         {
             MainThread.InApp(() =>
             {
@@ -167,6 +167,15 @@ namespace Tests
                 Assert.Equal(new[] { 2, 0, 1101, 1102, 4, 1101, 1102 }, Told("BRIRERELRobomasterSystemCarAndSkillID").Last()["list"].Select(v => (int)v));
                 Assert.NotEmpty(Told("BRIRERELRobomasterSystemGameStart"));
                 Assert.False(RealController.Instance.ControlLock);
+
+                // Skill A goes to the robot; a buff the robot reports reaches every player.
+                List<object[]> buffs = Capture(BattleEventID.EventID_RobotBuff);
+                EventMachine.SendEvent(BattleEventID.EventID_UI2RobotInfraredRay, 0);
+                Robot.Set("BRIRERELRobomasterSystemBuffs", "{\"Buffs\":[{\"buffID\":1502,\"fromPlayer\":" + remote.ID + ",\"fromSkill\":1101}]}");
+                EngineLoop.Step();
+                Assert.Equal(1101, (int)Told("BRIRERELRobomasterSystemLaunchMultiPlayerSkill").Last()["value"]);
+                Assert.Equal(new object[] { 1502, true, local.ID, local.TeamID, remote.ID }, buffs.Single());
+                Robot.Set("BRIRERELRobomasterSystemBuffs", "{\"Buffs\":[]}");
 
                 // This robot hits the other 16 times (its device reports the damage), 10 points each.
                 for (int i = 0; i < 16; i++)
@@ -301,22 +310,30 @@ namespace Tests
         }
 
         [Fact]
-        public void ARoomOfAnotherBattleVersionCannotBeJoined()
+        public void ARoomOfAnotherBattleVersionIsFoundButCannotBeJoined()
         {
             MainThread.InApp(() =>
             {
                 EnterBattle();
-                EventMachine.SendEvent(BattleEventID.EventID_UI2EnterRoom, "127.0.0.1", "Room", "Arena", 180000, 1200, 4, 4, true, "guid", GlobeValue.BattleVersion + 1);
+                // Another device's room on this machine, of a newer battle version, is found...
+                List<object[]> rooms = Capture(BattleEventID.EventID_UpdateRoomInfo);
+                NetworkDiscovery other = new GameObject("OtherRoom").AddComponent<NetworkDiscovery>();
+                other.broadcastData = "Room@@@Arena@@@180000@@@1200@@@4@@@4@@@True@@@guid@@@" + (GlobeValue.BattleVersion + 1) + "@@@1@@@False";
+                other.Initialize();
+                other.StartAsServer();
+                EngineLoop.RunUntil(() => rooms.Count > 0, 3f);
+                UnityEngine.Object.Destroy(other.gameObject);
+                string[] room = ((string)rooms[0][0]).Split("@@@");
+                Assert.Equal("127.0.0.1", room[0]);
+
+                // ...but joining it is refused with the prompt; this device stays in the lobby.
+                EventMachine.SendEvent(BattleEventID.EventID_UI2EnterRoom, room[0], room[1], room[2], int.Parse(room[3]), int.Parse(room[4]), int.Parse(room[5]), int.Parse(room[6]), bool.Parse(room[7]), room[8], int.Parse(room[9]));
                 EngineLoop.Run(1f);
                 Assert.Equal(Languages.GetTextByKey("battle_lobby_version_mismatch_lower"), GameObject.Find("UIViewRoot/ViewInfoShow/InfoShowNode/BackGround/ContentText").GetComponent<UnityEngine.UI.Text>().text);
                 Assert.Null(DataPool.FindChild("BattleData", "HostInfo"));
                 Assert.Null(NetworkManager.singleton.client);
                 EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewInfoShow/InfoShowNode/BackGroundCopy/Panel/OKButton\"\n"), TextWriter.Null);
-                EngineLoop.Step();
-
-                EventMachine.SendEvent(BattleEventID.EventID_UI2BackToMenu);
-                EngineLoop.Run(2f);
-                Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
+                LeaveToMenu();
             });
         }
     }

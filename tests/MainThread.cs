@@ -28,6 +28,8 @@ namespace Tests
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(data, "app"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(data, "persistent"));
             AppDomain.CurrentDomain.ProcessExit += (sender, args) => Directory.Delete(data, true);
+            // The maker's server stand-ins, on a free port, before the app starts (it fetches at start).
+            Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", ServerStandIn.Servers.Start(0));
             Thread thread = new Thread(() =>
             {
                 foreach (Action work in sWork.GetConsumingEnumerable())

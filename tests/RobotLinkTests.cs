@@ -76,10 +76,13 @@ namespace Tests
                 Assert.Equal(0, (int)speed["pitch"]);
                 Assert.Equal(300, (int)speed["yaw"]);
 
+                control.SendUnderpanMode(UnderpanMode.UnderpanModeAngularVelocity);
                 control.SendUnderpanMove(1.5f, -2f, 90f);
                 uint packed = 1u | (50u << 2) | (15u << 9) | (4500u << 16);
                 Assert.Equal(packed, (uint)Last("BRIRERELMainControllerChassisSpeedMode")["value"]);
 
+                control.ControlLock = false;
+                control.GunLockCoundown = 0;
                 control.GunLock = true;
                 control.SendFire(1);
                 Assert.Equal(0, (long)Last("BRIRERELRobomasterWaterGunWaterGunFire")["value"]);

@@ -98,8 +98,6 @@ namespace Tests
                 finally
                 {
                     SettingManager.SetValue(false, "System", "ProductImprove");
-                    Object.Destroy(Object.FindObjectOfType<AnalyticManager>());
-                    EngineLoop.Step();
                 }
             });
         }

@@ -125,7 +125,7 @@ namespace Base.AppService
 
         public bool CheckNetwork()
         {
-            return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+            return BRIRERELNetworkManager.DefaultManager().InternetReachable;
         }
 
         public string GetCurrentToken()

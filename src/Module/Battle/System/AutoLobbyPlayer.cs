@@ -50,19 +50,9 @@ namespace Module.Battle.System
             get { return mPlayerName; }
         }
 
-        public int AvatarID
-        {
-            get { return mAvatarID; }
-        }
-
         public bool IsReady
         {
             get { return mIsReady; }
-        }
-
-        public bool IsSimulator
-        {
-            get { return mIsSimulator; }
         }
 
         /// <summary>

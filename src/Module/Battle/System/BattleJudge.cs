@@ -73,17 +73,10 @@ namespace Module.Battle.System
         /// <summary>
         /// Server side: spawns the judge of the mode, which then runs the match.
         /// </summary>
-        public static BattleJudge CreateJudge(string mode)
+        public static void CreateJudge(string mode)
         {
-            GameObject prefab = Resources.Load<GameObject>("BattleJudge/Battle" + mode + "/BattleJudge" + mode);
-            if (prefab == null || prefab.GetComponent<BattleJudge>() == null)
-            {
-                Debug.LogError("battle----->CreateJudge: no judge for mode " + mode);
-                return null;
-            }
-            GameObject judge = (GameObject)Instantiate(prefab);
+            GameObject judge = (GameObject)Instantiate(Resources.Load("BattleJudge/Battle" + mode + "/BattleJudge" + mode));
             NetworkServer.Spawn(judge);
-            return judge.GetComponent<BattleJudge>();
         }
 
         public override void OnStartServer()
