@@ -14,7 +14,7 @@ using BRIREREL.CountryCode;
 using BRIREREL.Features;
 using BRIREREL.Features.Internal;
 using RobotStandIn;
-using ServerStandIns;
+using ServerStandIn;
 
 namespace Tests
 {
@@ -39,39 +39,36 @@ namespace Tests
                 Robot.Attach();
                 CoroutineTool[] tools = UnityEngine.Object.FindObjectsOfType<CoroutineTool>();
                 BRIRERELAreaCodeGetter[] getters = LOGIC.LogicRoot.Instance.GetComponents<BRIRERELAreaCodeGetter>();
-                string serverSetting = Environment.GetEnvironmentVariable("ROBOT_SERVER_URL");
-                using (CountryCodeServer server = new CountryCodeServer("JP"))
-                {
-                    Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", server.BaseURL);
-                    BRIRERELPlayerPrefs.SetString("kCountryCodeCacheKey", "US");
+                Servers.CountryCode = "JP";
+                Servers.ClearReceived();
+                BRIRERELPlayerPrefs.SetString("kCountryCodeCacheKey", "US");
 
-                    // No SIM card, no position: the cached code, then the network's.
-                    BRIRERELContryCodeContext byNetwork = new BRIRERELContryCodeContext();
-                    Assert.Equal("US", byNetwork.CountryCode);
-                    RunUntil(() => byNetwork.CountryCode == "JP");
-                    Assert.Equal("JP", byNetwork.CountryCode);
+                // No SIM card, no position: the cached code, then the network's.
+                BRIRERELContryCodeContext byNetwork = new BRIRERELContryCodeContext();
+                Assert.Equal("US", byNetwork.CountryCode);
+                RunUntil(() => byNetwork.CountryCode == "JP");
+                Assert.Equal("JP", byNetwork.CountryCode);
 
-                    // A SIM card and a position in Manchester: the SIM's code at once, then the
-                    // position's through the border data; the network's and a later position's
-                    // never beat them, nor a custom code.
-                    Robot.SimCountryCode = "DE";
-                    Input.location.isEnabledByUser = true;
-                    Input.location.lastData = new LocationInfo { latitude = 53.48f, longitude = -2.24f };
-                    BRIRERELContryCodeContext byGPS = new BRIRERELContryCodeContext();
-                    List<string> changes = new List<string>();
-                    byGPS.OnCountryCodeChanged += changes.Add;
-                    Assert.Equal("DE", byGPS.CountryCode);
-                    RunUntil(() => byGPS.CountryCode == "GB" && server.Requests == 2);
-                    byGPS.UpdateCountryCodeWithString("FR");
-                    byGPS.UpdateCountryCodeWithLocation(35.68f, 139.65f);
-                    RunUntil(() => false, 0.5);
-                    Assert.Equal(new[] { "GB", "FR" }, changes);
+                // A SIM card and a position in Manchester: the SIM's code at once, then the
+                // position's through the border data; the network's and a later position's
+                // never beat them, nor a custom code.
+                Robot.SimCountryCode = "DE";
+                Input.location.isEnabledByUser = true;
+                Input.location.lastData = new LocationInfo { latitude = 53.48f, longitude = -2.24f };
+                BRIRERELContryCodeContext byGPS = new BRIRERELContryCodeContext();
+                List<string> changes = new List<string>();
+                byGPS.OnCountryCodeChanged += changes.Add;
+                Assert.Equal("DE", byGPS.CountryCode);
+                RunUntil(() => byGPS.CountryCode == "GB" && Servers.Received(Servers.CountryCodePath).Count == 2);
+                byGPS.UpdateCountryCodeWithString("FR");
+                byGPS.UpdateCountryCodeWithLocation(35.68f, 139.65f);
+                RunUntil(() => false, 0.5);
+                Assert.Equal(new[] { "GB", "FR" }, changes);
 
-                    Robot.SimCountryCode = null;
-                    Input.location.isEnabledByUser = false;
-                    Input.location.lastData = new LocationInfo();
-                    Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", serverSetting);
-                }
+                Robot.SimCountryCode = null;
+                Input.location.isEnabledByUser = false;
+                Input.location.lastData = new LocationInfo();
+                Servers.CountryCode = null;
                 foreach (CoroutineTool tool in UnityEngine.Object.FindObjectsOfType<CoroutineTool>().Except(tools))
                 {
                     CoroutineTool.DeleteCoroutineTool(tool);

@@ -30,7 +30,7 @@ namespace COMMON
         {
             if (data != null && data.Parent != null)
             {
-                data.Parent.RemoveChild(data);
+                data.Parent.DeleteChildData(data.Key);
             }
         }
     }

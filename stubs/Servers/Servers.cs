@@ -75,6 +75,7 @@ namespace ServerStandIn
                 AttachActivation();
                 AttachAccount();
                 AttachGrowth();
+                AttachCountryCode();
 
                 BaseURL = "http://127.0.0.1:" + port;
                 sListener = new HttpListener();
@@ -94,6 +95,7 @@ namespace ServerStandIn
         static partial void AttachActivation();
         static partial void AttachAccount();
         static partial void AttachGrowth();
+        static partial void AttachCountryCode();
 
         public static void Stop()
         {

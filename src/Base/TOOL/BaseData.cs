@@ -24,6 +24,11 @@ namespace Base.TOOL
             get { return mParent == null ? Key : mParent.Path + "/" + Key; }
         }
 
+        public T Parent
+        {
+            get { return mParent; }
+        }
+
         public object Value
         {
             get { return mValue; }
