@@ -36,9 +36,9 @@ namespace LOGIC
             DontDestroyOnLoad(gameObject);
             FilesHelper.FilesCopy();
             BRIRERELThreading.Initialize();
-            mServices.Add(new SystemVersionCheck());
             mServices.Add(new Module.Setting.System.SystemSetting());
-            mServices.Add(new Module.Account.System.SystemAccount());
+            mServices.Add(new SystemVersionCheck());
+            mServices.Add(new SystemAccount());
             mServices.Add(new Module.MessageCenter.System.SystemMessageCenter());
             mServices.Add(new Module.FirmwareUpgrade.System.SystemFirmwareUpgrade());
             mServices.Add(new Module.RMConnection.System.SystemRMConnection());
