@@ -26,13 +26,6 @@ namespace Tests
         private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode";
         private const string PowerOnVersion = "01.01.0500";
 
-        private static void Click(string path)
-        {
-            StringWriter output = new StringWriter();
-            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
-            Assert.Equal("", output.ToString());
-        }
-
         private static string Lang(string key)
         {
             return Languages.GetTextByKey(key);
@@ -94,7 +87,7 @@ namespace Tests
 
         private static void OpenSystemSettings()
         {
-            Click("UIViewRoot/ViewMenu/SettingButton");
+            Ui.Click("UIViewRoot/ViewMenu/SettingButton");
             EngineLoop.Run(0.5f);
             GameObject.Find(Setting).GetComponent<Module.Setting.View.ViewSetting>().OnToggleChange((int)Module.Setting.View.ESettingViewType.SettingView_System);
             EngineLoop.Run(0.1f);
@@ -104,7 +97,7 @@ namespace Tests
         {
             if (GameObject.Find(View) != null)
             {
-                Click(View + "/ExitButton");
+                Ui.Click(View + "/ExitButton");
                 EngineLoop.Run(0.1f);
             }
         }
@@ -129,7 +122,7 @@ namespace Tests
                     Robot.Connect();
                     EngineLoop.Run(0.1f);
                     OpenSystemSettings();
-                    Click(SystemTab + "FirmwareVersionNode");
+                    Ui.Click(SystemTab + "FirmwareVersionNode");
                     test();
                 }
                 finally
@@ -224,9 +217,9 @@ namespace Tests
                         // An enforced newer release keeps the modules closed until the robot runs it.
                         Assert.Equal(-1, GlobeValue.VersionComparison);
 
-                        Click(View + "/DownButton");
+                        Ui.Click(View + "/DownButton");
                         Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_waitinstall"), 1f));
-                        Click(View + "/UpdateButton");
+                        Ui.Click(View + "/UpdateButton");
                         Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_lastversion"), 3f));
 
                         Assert.Equal(new[] { 0, 25, 50, 75, 100 }, upload);
@@ -264,12 +257,12 @@ namespace Tests
                 OnFirmwarePage(folder => Publish(folder, "01.01.0600", false), () =>
                 {
                     Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_havenewcfgdown"), 1f));
-                    Click(View + "/DownButton");
+                    Ui.Click(View + "/DownButton");
                     EngineLoop.Run(0.5f);
                     Assert.Equal(Lang("firmware_upgrade_state_havenewcfgdown"), ViewText("State"));
                     Assert.Equal(Lang("firmware_upgrade_tips_package_invalid"), ViewText("Tips"));
                     Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Firmware", Robot.FirmwareDeviceId)));
-                    Click(View + "/UpdateButton");
+                    Ui.Click(View + "/UpdateButton");
                     EngineLoop.Run(0.5f);
                     Assert.Equal("{\"value\":\"" + PowerOnVersion + "\"}", Robot.Get(Robot.FirmwareVersionKey));
                 });
@@ -292,9 +285,9 @@ namespace Tests
                     Assert.Equal("Gamepad Firmware 01.00.0200", node.Find("Name").GetComponent<Text>().text);
                     Assert.True(node.Find("Status").gameObject.activeSelf);
 
-                    Click(SystemTab + "FirmwareGamePadNode/Status");
+                    Ui.Click(SystemTab + "FirmwareGamePadNode/Status");
                     EngineLoop.Step();
-                    Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                    Ui.Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
                     Assert.True(EngineLoop.RunUntil(() => node.Find("Name").GetComponent<Text>().text == "Gamepad Firmware 01.00.0300", 1f));
                     Assert.Equal(Lang("setting_system_gamepad_firmware_lastvesion"), node.Find("newStatus").GetComponent<Text>().text);
                 }
@@ -302,7 +295,7 @@ namespace Tests
                 {
                     if (GameObject.Find(Setting) != null)
                     {
-                        Click(Setting + "/TopBar/CloseButton");
+                        Ui.Click(Setting + "/TopBar/CloseButton");
                     }
                     Robot.Set("BRIRERELRobomasterGamePadConnection", "false");
                     if (!wasConnected)

@@ -17,13 +17,6 @@ namespace Tests
     {
         private const string Tools = "UIViewRoot/ViewInnerTools(Clone)";
 
-        private static void Click(string path)
-        {
-            StringWriter output = new StringWriter();
-            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
-            Assert.Equal("", output.ToString());
-        }
-
         /// <summary>As the host's `tap` command, the given number of times, one frame each.</summary>
         private static void Tap(Vector3 point, int times)
         {
@@ -39,14 +32,9 @@ namespace Tests
             string menu = Tools + "/MenuScrollView/Viewport/Content";
             // The template toggle comes first, then one clone per page.
             Assert.Equal(name, GameObject.Find(menu).transform.GetChild(index + 1).Find("UpText").GetComponent<Text>().text);
-            Click(menu + "/Toggle(Clone)[" + index + "]");
+            Ui.Click(menu + "/Toggle(Clone)[" + index + "]");
             EngineLoop.Run(0.2f);
             return Tools + "/RightBar/" + page + "(Clone)/";
-        }
-
-        private static string TextOf(string path)
-        {
-            return GameObject.Find(path).GetComponent<Text>().text;
         }
 
         [Fact]
@@ -66,31 +54,31 @@ namespace Tests
 
                     string page = OpenPage(2, "云台", "03Gimbal");
                     Assert.False(GameObject.Find(Tools).transform.Find("RightBar/01Camera(Clone)").gameObject.activeSelf);
-                    Click(page + "Viewport/Content/ResetNode/Button");
-                    Click(page + "Viewport/Content/GimbalModeNode/Text3");
-                    Click(page + "Viewport/Content/GimbalAutoCalibration/Button");
+                    Ui.Click(page + "Viewport/Content/ResetNode/Button");
+                    Ui.Click(page + "Viewport/Content/GimbalModeNode/Text3");
+                    Ui.Click(page + "Viewport/Content/GimbalAutoCalibration/Button");
                     Robot.Set("BRIRERELGimbalCalibrationProgress", "42");
                     EngineLoop.Run(0.2f);
-                    Assert.Equal("42%", TextOf(page + "Viewport/Content/GimbalAutoCalibration/progress"));
+                    Assert.Equal("42%", Ui.TextOf(page + "Viewport/Content/GimbalAutoCalibration/progress"));
 
                     page = OpenPage(1, "底盘", "02Chassis");
-                    Click(page + "modeScrollView/Viewport/Content/SpeedRunNode/Toggle");
-                    Click(page + "TabNode/ElectronicButton");
+                    Ui.Click(page + "modeScrollView/Viewport/Content/SpeedRunNode/Toggle");
+                    Ui.Click(page + "TabNode/ElectronicButton");
                     Robot.Set("DJIESCMotorInfomation1", "{\"speed\":120,\"degree\":30.25}");
                     EngineLoop.Run(0.2f);
-                    Assert.Equal("120", TextOf(page + "electronicScrollView/Viewport/Content/motorAngular1/Text"));
+                    Assert.Equal("120", Ui.TextOf(page + "electronicScrollView/Viewport/Content/motorAngular1/Text"));
 
                     page = OpenPage(3, "发射机构", "04Gun");
-                    Click(page + "Viewport/Content/WaterFireNode/FireButton");
+                    Ui.Click(page + "Viewport/Content/WaterFireNode/FireButton");
                     EngineLoop.Run(0.1f);
-                    Click(page + "Viewport/Content/WaterFireNode/StopButton");
+                    Ui.Click(page + "Viewport/Content/WaterFireNode/StopButton");
 
                     page = OpenPage(0, "相机", "01Camera");
-                    Click(page + "Viewport/Content/CameraModeNode/RecordVideo");
-                    Click(page + "Viewport/Content/CameraActionNode/Button");
+                    Ui.Click(page + "Viewport/Content/CameraModeNode/RecordVideo");
+                    Ui.Click(page + "Viewport/Content/CameraActionNode/Button");
                     Robot.Set("BRIRERELCameraIsRecording", "true");
                     EngineLoop.Run(0.2f);
-                    Assert.StartsWith("停止录像", TextOf(page + "Viewport/Content/CameraActionNode/Button/Text"));
+                    Assert.StartsWith("停止录像", Ui.TextOf(page + "Viewport/Content/CameraActionNode/Button/Text"));
 
                     string[] told = Robot.Received.Select(c => c.Key + " " + c.Json).ToArray();
                     Assert.Contains(told, c => c.StartsWith("BRIRERELGimbalResetPosition"));

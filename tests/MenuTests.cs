@@ -19,21 +19,9 @@ namespace Tests
         /// <summary>
         /// As the host's `click` command: pointer down, up and click, then one frame.
         /// </summary>
-        private static void Click(string path)
-        {
-            StringWriter output = new StringWriter();
-            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
-            Assert.Equal("", output.ToString());
-        }
-
         private static void Key(KeyCode key)
         {
             EngineConsole.Run(new StringReader("key " + key + "\n"), TextWriter.Null);
-        }
-
-        private static string TextOf(string path)
-        {
-            return GameObject.Find(path).GetComponent<Text>().text;
         }
 
         [Theory]
@@ -43,7 +31,7 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Click("UIViewRoot/ViewMenu/" + button);
+                Ui.Click("UIViewRoot/ViewMenu/" + button);
                 EngineLoop.Run(1f);
                 Assert.Equal(module, LogicRoot.Instance.CurrentModule);
                 Assert.NotNull(GameObject.Find("UIViewRoot/" + view));
@@ -79,16 +67,16 @@ namespace Tests
                 GlobeValue.VersionComparison = -1;
                 try
                 {
-                    Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterBattle");
+                    Ui.Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterBattle");
                     EngineLoop.Run(1f);
                     Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
-                    Assert.Equal(Languages.GetTextByKey("common_popup_version_mismatch_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                    Assert.Equal(Languages.GetTextByKey("common_popup_version_mismatch_desc"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
                 }
                 finally
                 {
                     GlobeValue.VersionComparison = 0;
                 }
-                Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+                Ui.Click(Prompt + "/BackGroundCopy/Panel/OKButton");
                 EngineLoop.Run(0.5f);
                 Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
             });
@@ -102,17 +90,17 @@ namespace Tests
                 string calls = "";
                 COMMON.InfoShow.ShowPrompt("note", () => calls += "note-ok ");
                 EngineLoop.Step();
-                Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+                Ui.Click(Prompt + "/BackGroundCopy/Panel/OKButton");
                 EngineLoop.Run(0.5f);
                 Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
 
                 COMMON.InfoShow.ShowSelectPrompt("ask", () => calls += "ok ", () => calls += "cancel ");
                 EngineLoop.Step();
-                Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                Ui.Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
                 EngineLoop.Run(0.5f);
                 COMMON.InfoShow.ShowSelectPrompt("ask", () => calls += "ok ", () => calls += "cancel ");
                 EngineLoop.Step();
-                Click(Prompt + "/BackGroundCopy/SelectPanel/CancelButton");
+                Ui.Click(Prompt + "/BackGroundCopy/SelectPanel/CancelButton");
                 EngineLoop.Run(0.5f);
 
                 Assert.Equal("note-ok ok cancel ", calls);
@@ -127,10 +115,10 @@ namespace Tests
             {
                 Key(KeyCode.Escape);
                 EngineLoop.Step();
-                Assert.Equal(Languages.GetTextByKey("menu_popup_quit_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                Assert.Equal(Languages.GetTextByKey("menu_popup_quit_desc"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
                 try
                 {
-                    Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                    Ui.Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
                     Assert.True(EngineLoop.QuitRequested);
                 }
                 finally
@@ -159,7 +147,7 @@ namespace Tests
                     EventMachine.SendEvent(CommonEventID.Event_CheckFunctionVersionIsVaild, "00.05.0028", ret);
                     Assert.False(result);
                     EngineLoop.Step();
-                    Assert.Equal(Languages.GetTextByKey("common_popup_function_version_low_desc"), TextOf(Prompt + "/BackGround/ContentText"));
+                    Assert.Equal(Languages.GetTextByKey("common_popup_function_version_low_desc"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
                 }
                 finally
                 {
@@ -178,8 +166,8 @@ namespace Tests
                 Toast.MakeMessage("hello", ToastSheme.Normal);
                 Toast.MakeResidentMessage("stay");
                 EngineLoop.Step();
-                Assert.Equal("hello", TextOf("UIViewRoot/ViewToast/Toast"));
-                Assert.Equal("stay", TextOf("UIViewRoot/ViewToast/ResidentToast"));
+                Assert.Equal("hello", Ui.TextOf("UIViewRoot/ViewToast/Toast"));
+                Assert.Equal("stay", Ui.TextOf("UIViewRoot/ViewToast/ResidentToast"));
 
                 EngineLoop.Run(2.5f);
                 Assert.Null(GameObject.Find("UIViewRoot/ViewToast/Toast"));
@@ -200,7 +188,7 @@ namespace Tests
                 try
                 {
                     account.SetModels(new SignProfileModel { token = "t", user_id = "u" }, new DalmeriaProfileModel { name = "Ada" });
-                    Assert.Equal("Ada", TextOf("UIViewRoot/ViewMenu/customButton/Text"));
+                    Assert.Equal("Ada", Ui.TextOf("UIViewRoot/ViewMenu/customButton/Text"));
 
                     account.LoadModelsFromFile();
                     Assert.True(account.CheckIsLogin());

@@ -24,19 +24,6 @@ namespace Tests
         private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode";
         private const string Account = "UIViewRoot/ViewAccount";
 
-        private static void Click(string path)
-        {
-            StringWriter output = new StringWriter();
-            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), output);
-            Assert.Equal("", output.ToString());
-        }
-
-        private static string TextOf(string path)
-        {
-            GameObject shown = GameObject.Find(path);
-            return shown != null ? shown.GetComponent<Text>().text : null;
-        }
-
         [Fact]
         public void BulletinsOfTheUserLanguageAreCountedUntilRead()
         {
@@ -52,13 +39,13 @@ namespace Tests
                 EngineLoop.Step();
                 try
                 {
-                    Assert.Equal("2", TextOf(badge));
+                    Assert.Equal("2", Ui.TextOf(badge));
                     Languages.SetCurrentLanguageType(BRIRERELLanguageType.zh);
-                    Assert.Equal("1", TextOf(badge));
+                    Assert.Equal("1", Ui.TextOf(badge));
                     Languages.SetCurrentLanguageType(BRIRERELLanguageType.en);
 
                     BRIRERELBulletinManager.DefaultManager().SetHasRead(english[0]);
-                    Assert.Equal("1", TextOf(badge));
+                    Assert.Equal("1", Ui.TextOf(badge));
                 }
                 finally
                 {
@@ -83,7 +70,7 @@ namespace Tests
 
                     EventMachine.SendEvent(CommonEventID.Event_PrivicayRequest);
                     EngineLoop.Step();
-                    Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
+                    Ui.Click(Prompt + "/BackGroundCopy/SelectPanel/OKButton");
                     EventMachine.SendEvent(CommonEventID.Event_AnalyticEventWithDict, "rm_app_setting_usage", usage);
                     EngineLoop.Step();
                     Assert.Contains("rm_app_setting_usage", Servers.AnalyticsEvents());
@@ -116,9 +103,9 @@ namespace Tests
                     EngineLoop.Run(0.5f);
                 }
                 Singleton<AccountManager>.Instance.SetModels(new SignProfileModel { token = token, user_id = "u1" }, new DalmeriaProfileModel { name = "Ada" });
-                Click("UIViewRoot/ViewMenu/customButton");
+                Ui.Click("UIViewRoot/ViewMenu/customButton");
                 GameObject.Find(Account + "/Mask/MoveRoot/CellList/NameInputField").GetComponent<InputField>().text = name;
-                Click(Account + "/SaveButton");
+                Ui.Click(Account + "/SaveButton");
                 EngineLoop.Step();
             }
             finally
@@ -165,7 +152,7 @@ namespace Tests
                 {
                     Assert.Equal(new[] { Languages.GetTextByKey("account_changeinfo_sucess_toast") }, SaveNameAs("token-good", "Bob"));
                     Assert.Equal("Bob", Servers.Received(Servers.UpdateUserInfoPath).Last().Form["nick_name"]);
-                    Assert.Equal("Bob", TextOf("UIViewRoot/ViewMenu/customButton/Text"));
+                    Assert.Equal("Bob", Ui.TextOf("UIViewRoot/ViewMenu/customButton/Text"));
                 }
                 finally
                 {
@@ -186,8 +173,8 @@ namespace Tests
                 {
                     Servers.ExpireToken("token-expired");
                     SaveNameAs("token-expired", "Bob");
-                    Assert.Equal(Languages.GetTextByKey("account_invaildtoken_popup_title"), TextOf(Prompt + "/BackGround/ContentText"));
-                    Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+                    Assert.Equal(Languages.GetTextByKey("account_invaildtoken_popup_title"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
+                    Ui.Click(Prompt + "/BackGroundCopy/Panel/OKButton");
                     EngineLoop.Step();
 
                     Assert.True(loggedOut);

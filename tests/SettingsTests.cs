@@ -21,33 +21,16 @@ namespace Tests
         private const string Prompt = "UIViewRoot/ViewInfoShow/InfoShowNode/MultiSelect";
         private const string FullWorkingDevices = "{\"list\":[256,260,768,778,788,789,790,791,1024,5888,6145,6146,6147,6148,6149,6150]}";
 
-        private static void Command(string line)
-        {
-            StringWriter output = new StringWriter();
-            EngineConsole.Run(new StringReader(line + "\n"), output);
-            Assert.Equal("", output.ToString());
-        }
-
-        private static void Click(string path)
-        {
-            Command("click \"" + path + "\"");
-        }
-
         private static void Set(string path, object value)
         {
-            Command("set \"" + path + "\" " + (value is bool ? ((bool)value ? "on" : "off") : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
-        }
-
-        private static string TextOf(string path)
-        {
-            return GameObject.Find(path).GetComponent<Text>().text;
+            Ui.Command("set \"" + path + "\" " + (value is bool ? ((bool)value ? "on" : "off") : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         private static void OpenSettings()
         {
             Robot.Attach();
             Robot.Connect();
-            Click("UIViewRoot/ViewMenu/SettingButton");
+            Ui.Click("UIViewRoot/ViewMenu/SettingButton");
             EngineLoop.Run(0.5f);
             Assert.NotNull(GameObject.Find(Setting));
         }
@@ -61,7 +44,7 @@ namespace Tests
 
         private static void CloseSettings()
         {
-            Click(Setting + "/TopBar/CloseButton");
+            Ui.Click(Setting + "/TopBar/CloseButton");
             EngineLoop.Run(0.5f);
             Assert.Null(GameObject.Find(Setting));
         }
@@ -85,7 +68,7 @@ namespace Tests
             {
                 cell.isOn = cell.name == "Cell" + row;
             }
-            Click(Prompt + "/SelectPanel/OKButton");
+            Ui.Click(Prompt + "/SelectPanel/OKButton");
             EngineLoop.Run(0.5f);
         }
 
@@ -145,13 +128,13 @@ namespace Tests
                 string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
                 try
                 {
-                    Click(system + "LanguageNode");
+                    Ui.Click(system + "LanguageNode");
                     Pick((int)BRIRERELLanguageType.de);
-                    Assert.Equal("Fahren", TextOf("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer/Text"));
-                    Assert.Equal("Deutsch", TextOf(system + "LanguageNode/CurrentLan"));
+                    Assert.Equal("Fahren", Ui.TextOf("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer/Text"));
+                    Assert.Equal("Deutsch", Ui.TextOf(system + "LanguageNode/CurrentLan"));
 
                     // The robot's voice list leaves out zhHant, so Japanese is its third row.
-                    Click(system + "DeviceLanguageNode");
+                    Ui.Click(system + "DeviceLanguageNode");
                     Pick(2);
                     Assert.Equal(2, (int)Told("BRIRERELRobomasterSystemSpeakerLanguage")["value"]);
                     Set(system + "DeviceAudioNode/Slider", 70);
@@ -192,9 +175,9 @@ namespace Tests
                         .Select(item => item.transform.Find("Device").GetComponent<Text>().text + ": " + item.transform.Find("Message").GetComponent<Text>().text)
                         .ToList();
                     Assert.Equal(new[] { "Chassis: [#1]Chassis error. Restart the robot.", "Blaster: Offline" }, rows);
-                    Assert.Equal("12.35", TextOf(device + "RobotDataPanel/MileageData/NumText"));
-                    Assert.Equal("Distance Driven(km)", TextOf(device + "RobotDataPanel/MileageData/TittleText"));
-                    Assert.Equal("10.00", TextOf(device + "RobotDataPanel/DrivingTimeData/NumText"));
+                    Assert.Equal("12.35", Ui.TextOf(device + "RobotDataPanel/MileageData/NumText"));
+                    Assert.Equal("Distance Driven(km)", Ui.TextOf(device + "RobotDataPanel/MileageData/TittleText"));
+                    Assert.Equal("10.00", Ui.TextOf(device + "RobotDataPanel/DrivingTimeData/NumText"));
                     CloseSettings();
                 }
                 finally
@@ -287,12 +270,12 @@ namespace Tests
                 GameObject.Find(Setting + "/RightBar/ControlScrollView").GetComponent<ViewSettingControl>().OnOpenReticleSettingView();
                 EngineLoop.Step();
                 ReticleSettingView reticle = GameObject.Find(Setting + "/ReticleSettingView").GetComponent<ReticleSettingView>();
-                Assert.Equal("0.00", TextOf(Setting + "/ReticleSettingView/bg/X"));
+                Assert.Equal("0.00", Ui.TextOf(Setting + "/ReticleSettingView/bg/X"));
 
                 reticle.OnPressD();
                 Robot.ClearReceived();
-                Click(Setting + "/ReticleSettingView/OKButton");
-                Assert.Equal("+0.01", TextOf(Setting + "/ReticleSettingView/bg/X"));
+                Ui.Click(Setting + "/ReticleSettingView/OKButton");
+                Assert.Equal("+0.01", Ui.TextOf(Setting + "/ReticleSettingView/bg/X"));
                 JToken told = Told("BRIRERELRobomasterSystemSightBeadPosition");
                 Assert.True((int)told["zoomInSightBeadPositionX"] > 5000);
                 Assert.Equal(5000, (int)told["zoomInSightBeadPositionY"]);
@@ -313,14 +296,14 @@ namespace Tests
                 try
                 {
                     string connect = Tab(ESettingViewType.SettingView_Connect, "ConnectionScrollView");
-                    Click(connect + "APPanel/WifiButton");
+                    Ui.Click(connect + "APPanel/WifiButton");
                     string wifi = Setting + "/WifiInfoView/";
                     Assert.Equal((string)JToken.Parse(ssid)["value"], GameObject.Find(wifi + "Edit/SSID").GetComponent<InputField>().text);
 
                     Robot.ClearReceived();
                     Set(wifi + "Edit/SSID", "RMEP-study");
                     Set(wifi + "Edit/Password", "87654321");
-                    Click(wifi + "Edit/SaveButton");
+                    Ui.Click(wifi + "Edit/SaveButton");
                     Assert.Equal("RMEP-study", (string)Told("BRIRERELWiFiLinkSSID")["value"]);
                     Assert.Equal("87654321", (string)Told("BRIRERELWiFiLinkPassword")["value"]);
                     Assert.Contains(Robot.Received, c => c.Key == "BRIRERELWiFiLinkReboot");
