@@ -17,6 +17,7 @@ public static class Program
     public static void Main(string[] args)
     {
         ServerStandIn.Servers.Start();
+        ServerStandIn.FirmwareServer.Start();
         Boot();
         EngineConsole.Run(Console.In, Console.Out);
     }

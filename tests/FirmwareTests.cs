@@ -112,8 +112,7 @@ namespace Tests
             string folder = Path.Combine(Path.GetTempPath(), "firmware-server-" + Guid.NewGuid().ToString("N"));
             string oldURL = Environment.GetEnvironmentVariable("ROBOT_SERVER_URL");
             bool wasConnected = Robot.IsConnected;
-            // Beside the other servers' stand-in when it runs, else on a port of its own.
-            using (FirmwareServer server = Servers.BaseURL != null ? new FirmwareServer(folder, new Uri(Servers.BaseURL).Port) : new FirmwareServer(folder))
+            using (FirmwareServer server = FirmwareServer.Start(folder))
             {
                 try
                 {

@@ -1,9 +1,8 @@
 // Stand-in for the firmware file server (the URL table's FirmwareAddress): serves the CFG files and
-// packages a test or the host puts in its folder.
+// packages in its folder (the setting's, a test's, or the shipped stand-in folder Servers/Firmware).
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 
 namespace ServerStandIn
@@ -15,6 +14,7 @@ namespace ServerStandIn
     public sealed class FirmwareServer : IDisposable
     {
         public const string FirmwarePath = "/api/firmware/";
+        public const string FolderSetting = "ROBOT_FIRMWARE_FOLDER";
 
         private readonly HttpListener mListener = new HttpListener();
         private readonly Thread mThread;
@@ -24,18 +24,24 @@ namespace ServerStandIn
         /// <summary>http://127.0.0.1:&lt;port&gt;, without a trailing slash.</summary>
         public string BaseURL { get; }
 
-        /// <summary>Serves folder's files; port 0 takes a free port.</summary>
-        public FirmwareServer(string folder, int port = 0)
+        /// <summary>
+        /// Serves folder's files (null: the ROBOT_FIRMWARE_FOLDER setting's, else the shipped
+        /// Servers/Firmware) beside the other servers' stand-in, on its base address.
+        /// </summary>
+        public static FirmwareServer Start(string folder = null)
+        {
+            folder = folder ?? Environment.GetEnvironmentVariable(FolderSetting);
+            if (string.IsNullOrEmpty(folder))
+            {
+                folder = Path.Combine(AppContext.BaseDirectory, "Servers", "Firmware");
+            }
+            return new FirmwareServer(folder, new Uri(Servers.Start()).Port);
+        }
+
+        private FirmwareServer(string folder, int port)
         {
             Folder = Path.GetFullPath(folder);
             Directory.CreateDirectory(Folder);
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
             BaseURL = "http://127.0.0.1:" + port;
             mListener.Prefixes.Add(BaseURL + FirmwarePath);
             mListener.Start();

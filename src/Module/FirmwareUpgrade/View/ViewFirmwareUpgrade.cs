@@ -7,14 +7,15 @@ using UI;
 namespace Module.FirmwareUpgrade.View
 {
     /// <summary>
-    /// Placeholder of the firmware upgrade page: shows the upgrade's state text, the version,
-    /// progress and tips that go with it, and hands its buttons to the upgrade system.
+    /// Placeholder of the firmware upgrade page: shows the robot's version, the upgrade's state text
+    /// and the version, progress and tips that go with it, and hands its buttons to the upgrade system.
     /// </summary>
     public class ViewFirmwareUpgrade : UIView
     {
         void Awake()
         {
             EventMachine.Register(FUEventID.Event_UIChangeState, OnChangeState);
+            EventMachine.Register(FUEventID.Event_ReceiveDeviceCfg, OnDeviceVersion);
             EventMachine.Register(FUEventID.Event_UILastVersionInfo, OnVersionInfo);
             EventMachine.Register(FUEventID.Event_UIUpdateWaitDownInfo, OnVersionInfo);
             EventMachine.Register(FUEventID.Event_UIUpdateWaitInstallInfo, OnVersionInfo);
@@ -32,6 +33,7 @@ namespace Module.FirmwareUpgrade.View
         void OnDestroy()
         {
             EventMachine.Unregister(FUEventID.Event_UIChangeState, OnChangeState);
+            EventMachine.Unregister(FUEventID.Event_ReceiveDeviceCfg, OnDeviceVersion);
             EventMachine.Unregister(FUEventID.Event_UILastVersionInfo, OnVersionInfo);
             EventMachine.Unregister(FUEventID.Event_UIUpdateWaitDownInfo, OnVersionInfo);
             EventMachine.Unregister(FUEventID.Event_UIUpdateWaitInstallInfo, OnVersionInfo);
@@ -45,6 +47,11 @@ namespace Module.FirmwareUpgrade.View
         {
             transform.Find("State").GetComponent<Text>().text = Languages.GetTextByKey("firmware_upgrade_state_" + args[0].ToString().ToLower());
             transform.Find("Tips").GetComponent<Text>().text = "";
+        }
+
+        void OnDeviceVersion(params object[] args)
+        {
+            transform.Find("DeviceVersion").GetComponent<Text>().text = (string)args[0];
         }
 
         void OnVersionInfo(params object[] args)
