@@ -105,7 +105,7 @@ namespace Tests
                     Texture2D qr = station.Find("Step1/IntroText/WifiInfoText/QRCodeImage").GetComponent<Image>().sprite.texture;
 
                     // The robot reads the code shown: it joins the router only with the right SSID and password.
-                    Assert.True(Robot.ScanQRCode(ReadQRCode(qr)));
+                    Assert.True(Robot.ScanQRCode(Robot.DecodeQRCode(qr)));
                     RunRealTimeUntil(() => Robot.Paired && RealController.Instance.IsConnect(), 6f);
 
                     Assert.True(Robot.Paired);
@@ -213,24 +213,6 @@ namespace Tests
                 }
             }
             return names.ToArray();
-        }
-
-        /// <summary>Reads the QR code drawn into the texture, as a camera would.</summary>
-        private static string ReadQRCode(Texture2D texture)
-        {
-            Color32[] pixels = texture.GetPixels32();
-            byte[] rgba = new byte[pixels.Length * 4];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                rgba[i * 4] = pixels[i].r;
-                rgba[i * 4 + 1] = pixels[i].g;
-                rgba[i * 4 + 2] = pixels[i].b;
-                rgba[i * 4 + 3] = pixels[i].a;
-            }
-            ZXing.LuminanceSource source = new ZXing.RGBLuminanceSource(rgba, texture.width, texture.height, ZXing.RGBLuminanceSource.BitmapFormat.RGBA32);
-            ZXing.Result result = new ZXing.QrCode.QRCodeReader().decode(new ZXing.BinaryBitmap(new ZXing.Common.HybridBinarizer(source)));
-            Assert.NotNull(result);
-            return result.Text;
         }
 
         /// <summary>Closes the connection view if open; this machine and the robot back on the robot's access point, linked.</summary>

@@ -662,13 +662,18 @@ namespace RobotStandIn
             sValues[keyName] = value;
             if (changed && key != null && sListening.Contains(keyName) && (sLinked || key.IsLinkState))
             {
-                outbox.Add(new Emission
-                {
-                    Code = RobotEventType.Code(RobotEventType.StartListening, key.Id),
-                    Text = Envelope(0, key.Id, RobotError.None, Normalize(key, value)),
-                    Tag = 0,
-                });
+                outbox.Add(Push(key, value));
             }
+        }
+
+        private static Emission Push(RobotKey key, JToken value)
+        {
+            return new Emission
+            {
+                Code = RobotEventType.Code(RobotEventType.StartListening, key.Id),
+                Text = Envelope(0, key.Id, RobotError.None, Normalize(key, value)),
+                Tag = 0,
+            };
         }
 
         private static void Answer(BridgeEvent e, RobotKey key, int error, JToken value, List<Emission> outbox)
@@ -793,11 +798,20 @@ namespace RobotStandIn
             List<Emission> outbox = new List<Emission>();
             lock (sSync)
             {
+                bool linkUp = up && !sLinked;
                 sLinked = up;
                 KeyCatalog catalog = KeyCatalog.Current;
                 foreach (string name in PowerOnState.LinkKeys)
                 {
                     Store(name, catalog != null ? catalog.ByName(name) : null, new JValue(up), outbox);
+                }
+                // A robot that comes up on the link reports the current value of every key listened to.
+                foreach (string name in linkUp ? sListening : new HashSet<string>())
+                {
+                    if (Array.IndexOf(PowerOnState.LinkKeys, name) < 0 && sValues.ContainsKey(name))
+                    {
+                        outbox.Add(Push(catalog.ByName(name), sValues[name]));
+                    }
                 }
             }
             return outbox;

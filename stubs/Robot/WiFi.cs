@@ -448,11 +448,11 @@ namespace RobotStandIn
             }
         }
 
-        /// <summary>The link comes up and the robot reports its link mode.</summary>
+        /// <summary>The robot takes its link mode and the link comes up (the robot then reports its keys).</summary>
         private static void LinkUp()
         {
-            Connect();
             Set("BRIRERELWiFiLinkMode", LinkMode());
+            Connect();
         }
 
         #endregion

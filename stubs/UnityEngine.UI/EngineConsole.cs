@@ -18,6 +18,7 @@ namespace UnityEngine
     ///   tap &lt;x&gt; &lt;y&gt;          the left mouse button goes down at that screen point (pixels from the bottom left)
     ///   wait &lt;seconds&gt;        EngineLoop.Run
     ///   page &lt;path&gt; &lt;message&gt;  the web page shown by the web view at path sends the app that message
+    ///   robot &lt;command&gt;      the robot stand-in acts by itself (Robot.RunCommand)
     ///   screen               the active objects under the scene roots, with their texts and values
     ///   quit
     /// A path names objects from a scene root, e.g. UIViewRoot/ViewMenu/Settings (quote it if a
@@ -115,6 +116,9 @@ namespace UnityEngine
                     {
                         output.WriteLine("bad seconds: " + rest.Trim());
                     }
+                    break;
+                case "robot":
+                    RobotStandIn.Robot.RunCommand(rest, output);
                     break;
                 case "screen":
                     foreach (GameObject root in EngineLoop.RootObjects)
