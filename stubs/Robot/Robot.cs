@@ -1,6 +1,7 @@
 // Stand-in for the robot: a managed robot behind the native bridge; keeps a key → value table, answers the app's commands, pushes changes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -805,8 +806,9 @@ namespace RobotStandIn
                 {
                     Store(name, catalog != null ? catalog.ByName(name) : null, new JValue(up), outbox);
                 }
-                // A robot that comes up on the link reports the current value of every key listened to.
-                foreach (string name in linkUp ? sListening : new HashSet<string>())
+                // A robot that comes up on the link reports the current value of every key listened to,
+                // its link mode first (the app reads the signal by the mode).
+                foreach (string name in linkUp ? sListening.OrderBy(n => n != "BRIRERELWiFiLinkMode").ToList() : new List<string>())
                 {
                     if (Array.IndexOf(PowerOnState.LinkKeys, name) < 0 && sValues.ContainsKey(name))
                     {
