@@ -44,8 +44,16 @@ namespace Tests
                     Assert.Equal("1", Ui.TextOf(badge));
                     Languages.SetCurrentLanguageType(BRIRERELLanguageType.en);
 
-                    BRIRERELBulletinManager.DefaultManager().SetHasRead(english[0]);
-                    Assert.Equal("1", Ui.TextOf(badge));
+                    // As the settings screen's bulletin button (ViewSetting.OnClickBulletinButton):
+                    // the bulletins shown are read.
+                    EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_Bulletin);
+                    EngineLoop.Step();
+                    Assert.Equal("Hold the fire button for a burst.", Ui.TextOf("UIViewRoot/ViewBulletin/List/tips/Content"));
+                    Assert.Equal("Welcome", Ui.TextOf("UIViewRoot/ViewBulletin/List/welcome/Title"));
+                    Assert.Equal(3, GameObject.Find("UIViewRoot/ViewBulletin/List").transform.childCount);
+                    Assert.Null(Ui.TextOf(badge));
+                    Ui.Click("UIViewRoot/ViewBulletin/CloseButton");
+                    Assert.Null(GameObject.Find("UIViewRoot/ViewBulletin"));
                 }
                 finally
                 {

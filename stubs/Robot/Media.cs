@@ -214,10 +214,13 @@ namespace RobotStandIn
             switch (e.SubType)
             {
                 case AlbumStep.Path:
+                    // The native side makes the folders it is told, so the app finds them (empty) at once.
+                    Directory.CreateDirectory(e.Text);
                     lock (sSync) { sAlbumPath = e.Text; }
                     Console.Error.WriteLine("robot: album path " + e.Text);
                     return true;
                 case AlbumStep.ThumbnailPath:
+                    Directory.CreateDirectory(e.Text);
                     lock (sSync) { sThumbnailPath = e.Text; }
                     Console.Error.WriteLine("robot: album thumbnail path " + e.Text);
                     return true;
