@@ -178,29 +178,5 @@ namespace Tests
                 Assert.Null(GameObject.Find("UIViewRoot/ViewToast/ResidentToast"));
             });
         }
-
-        [Fact]
-        public void SignedInAccountShowsOnTheMenuAndIsReadBackFromItsFile()
-        {
-            MainThread.InApp(() =>
-            {
-                AccountManager account = Singleton<AccountManager>.Instance;
-                try
-                {
-                    account.SetModels(new SignProfileModel { token = "t", user_id = "u" }, new DalmeriaProfileModel { name = "Ada" });
-                    Assert.Equal("Ada", Ui.TextOf("UIViewRoot/ViewMenu/customButton/Text"));
-
-                    account.LoadModelsFromFile();
-                    Assert.True(account.CheckIsLogin());
-                    Assert.Equal("Ada", account.GetCurrentUserName());
-                }
-                finally
-                {
-                    account.DeleteModelsInFileAndMemory();
-                }
-                account.LoadModelsFromFile();
-                Assert.False(account.CheckIsLogin());
-            });
-        }
     }
 }

@@ -143,16 +143,67 @@ namespace Tests
             });
         }
 
+        /// <summary>Leaves the menu for a module and comes back, and restarts the server stand-ins on their port: the app and the servers start again from their files.</summary>
+        private static void StartAgain()
+        {
+            int port = new System.Uri(Servers.BaseURL).Port;
+            Servers.Stop();
+            Servers.Start(port);
+            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterModule, ModuleType.MT_FirmwareUpgrade);
+            EngineLoop.Run(0.1f);
+            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+            EngineLoop.Run(0.5f);
+        }
+
         [Fact]
-        public void SavedNameShowsOnTheMenu()
+        public void SignedInProfileIsKeptByTheAppAndTheServerAcrossAStart()
         {
             MainThread.InApp(() =>
             {
+                const string menuName = "UIViewRoot/ViewMenu/customButton/Text";
+                const string cells = Account + "/Mask/MoveRoot/CellList";
+                const string avatars = Account + "/AvatarsGroup/Scroll View/Viewport/Content/";
+                AccountManager account = Singleton<AccountManager>.Instance;
                 try
                 {
-                    Assert.Equal(new[] { Languages.GetTextByKey("account_changeinfo_sucess_toast") }, SaveNameAs("token-good", "Bob"));
-                    Assert.Equal("Bob", Servers.Received(Servers.UpdateUserInfoPath).Last().Form["nick_name"]);
-                    Assert.Equal("Bob", Ui.TextOf("UIViewRoot/ViewMenu/customButton/Text"));
+                    if (GameObject.Find("UIViewRoot/ViewMenu") == null)
+                    {
+                        EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+                        EngineLoop.Run(0.5f);
+                    }
+                    Ui.Command("login b@example.test right");
+                    Ui.Command("logout");
+                    StringWriter refused = new StringWriter();
+                    EngineConsole.Run(new StringReader("login b@example.test wrong\n"), refused);
+                    Assert.Equal("login refused: 305 ucLoginErrCode_WrongAccountOrPassword\n", refused.ToString().Replace("\r", ""));
+                    Assert.False(account.CheckIsLogin());
+                    Ui.Command("login b@example.test right");
+                    Assert.Equal("b", Ui.TextOf(menuName));
+
+                    Ui.Click("UIViewRoot/ViewMenu/customButton");
+                    Ui.Command("set \"" + cells + "/NameInputField\" Bea");
+                    Ui.Click(cells + "/Avatar");
+                    Ui.Command("set \"" + avatars + "head0\" false");
+                    Ui.Command("set \"" + avatars + "head2\" true");
+                    Ui.Click(Account + "/AvatarsGroup/ConfirmButton");
+                    Ui.Click(cells + "/SexCell");
+                    Ui.Command("set \"" + Account + "/SexToggleGroup/Scroll View/Viewport/Content/female\" true");
+                    Ui.Click(Account + "/SaveButton");
+                    EngineLoop.Step();
+                    Assert.Equal("Bea", Ui.TextOf(menuName));
+                    Assert.Equal("head2", GameObject.Find("UIViewRoot/ViewMenu/customButton/Image").GetComponent<Image>().sprite.name);
+
+                    StartAgain();
+                    Assert.True(account.CheckIsLogin());
+                    Assert.Equal("Bea", Ui.TextOf(menuName));
+                    Assert.Equal(1, account.GetCurrentUserSex());
+
+                    // Signed in again, the profile comes from the account server.
+                    Ui.Command("logout");
+                    Assert.False(account.CheckIsLogin());
+                    Ui.Command("login b@example.test right");
+                    Assert.Equal("Bea", Ui.TextOf(menuName));
+                    Assert.Equal(1, account.GetCurrentUserSex());
                 }
                 finally
                 {
@@ -171,7 +222,6 @@ namespace Tests
                 EventMachine.Register(CommonEventID.Event_Logic_Logout, onLogout);
                 try
                 {
-                    Servers.ExpireToken("token-expired");
                     SaveNameAs("token-expired", "Bob");
                     Assert.Equal(Languages.GetTextByKey("account_invaildtoken_popup_title"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
                     Ui.Click(Prompt + "/BackGroundCopy/Panel/OKButton");
@@ -226,7 +276,6 @@ namespace Tests
                 try
                 {
                     Singleton<AccountManager>.Instance.SetModels(new SignProfileModel { token = "token-pad", user_id = "u1", email = "a@b.c" }, new DalmeriaProfileModel { name = "Ada" });
-                    EventMachine.SendEvent(CommonEventID.Event_Logic_LoginSucess);
                     Robot.Set("BRIRERELRobomasterGamePadFirmwareVersion", "\"01.02.0300\"");
                     Robot.Set("BRIRERELRobomasterGamePadActivationSettings", "{\"SerialNumber\":\"GP0001\",\"IsActivated\":false,\"ActivateTime\":1700000000}");
                     EngineLoop.Run(0.5f);

@@ -86,6 +86,13 @@ namespace UnityEngine
                         output.WriteLine("unknown key: " + rest.Trim());
                     }
                     break;
+                // The sign-in service stand-in: login <email> <password>, logout.
+                case "login":
+                    ServerStandIn.SignIn.Login(NextToken(ref rest), rest.Trim(), output);
+                    break;
+                case "logout":
+                    ServerStandIn.SignIn.Logout();
+                    break;
                 case "tap":
                     string[] point = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                     if (point.Length == 2 && float.TryParse(point[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)

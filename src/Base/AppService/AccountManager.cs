@@ -31,7 +31,8 @@ namespace Base.AppService
 
     /// <summary>
     /// The local cache of the signed-in account: both models live in one JSON file under
-    /// persistentDataPath; without one (or without a token) the user is logged out.
+    /// persistentDataPath; without one (or without a token) the user is logged out. A saved login
+    /// that is read back is announced as a login.
     /// </summary>
     public class AccountManager : Singleton<AccountManager>
     {
@@ -74,10 +75,15 @@ namespace Base.AppService
             }
             SignProfileModel = (models != null && models.sign != null) ? models.sign : new SignProfileModel();
             DalmeriaProfileModel = (models != null && models.profile != null) ? models.profile : new DalmeriaProfileModel();
+            if (CheckIsLogin())
+            {
+                EventMachine.SendEvent(CommonEventID.Event_Logic_LoginSucess);
+            }
         }
 
         /// <summary>
-        /// Keeps the models the account service returned and tells the app the user is logged in.
+        /// Keeps the models the account service returned and tells the app (the menu, the activation)
+        /// the user is logged in.
         /// </summary>
         public void SetModels(SignProfileModel sign, DalmeriaProfileModel profile)
         {
@@ -85,6 +91,7 @@ namespace Base.AppService
             DalmeriaProfileModel = profile ?? new DalmeriaProfileModel();
             SaveModelsToFile();
             EventMachine.SendEvent(AccountEvent.User_Login);
+            EventMachine.SendEvent(CommonEventID.Event_Logic_LoginSucess);
         }
 
         public void DeleteModelsInFileAndMemory()
