@@ -89,7 +89,7 @@ namespace Tests
         {
             Ui.Click("UIViewRoot/ViewMenu/SettingButton");
             EngineLoop.Run(0.5f);
-            GameObject.Find(Setting).GetComponent<Module.Setting.View.ViewSetting>().OnToggleChange((int)Module.Setting.View.ESettingViewType.SettingView_System);
+            Ui.Click(Setting + "/LeftBar/System");
             EngineLoop.Run(0.1f);
         }
 

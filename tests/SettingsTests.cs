@@ -35,11 +35,11 @@ namespace Tests
             Assert.NotNull(GameObject.Find(Setting));
         }
 
-        private static string Tab(ESettingViewType type, string name)
+        /// <summary>Clicks the tab in the left bar; returns the path of its page's rows.</summary>
+        private static string Tab(string tab)
         {
-            GameObject.Find(Setting).GetComponent<ViewSetting>().OnToggleChange((int)type);
-            EngineLoop.Step();
-            return Setting + "/RightBar/" + name + "/Viewport/Content/";
+            Ui.Click(Setting + "/LeftBar/" + tab);
+            return Setting + "/RightBar/" + tab + "ScrollView/Viewport/Content/";
         }
 
         private static void CloseSettings()
@@ -63,11 +63,7 @@ namespace Tests
         /// </summary>
         private static void Pick(int row)
         {
-            Transform content = GameObject.Find(Prompt + "/Scroll View/Viewport/Content").transform;
-            foreach (Toggle cell in content.GetComponentsInChildren<Toggle>())
-            {
-                cell.isOn = cell.name == "Cell" + row;
-            }
+            Ui.Click(Prompt + "/Scroll View/Viewport/Content/Cell" + row);
             Ui.Click(Prompt + "/SelectPanel/OKButton");
             EngineLoop.Run(0.5f);
         }
@@ -84,14 +80,14 @@ namespace Tests
                 OpenSettings();
                 Robot.ClearReceived();
 
-                string display = Tab(ESettingViewType.SettingView_Display, "DisplayScrollView");
+                string display = Tab("Display");
                 Set(display + "FPVFullDisplayNode/SwitchButton", !fpv);
                 Set(display + "FPVBloodNode/SwitchButton", blood != 1);
                 Set(display + "HeadLightNode/Slider", 40);
-                string control = Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
+                string control = Tab("Control");
                 Set(control + "WaterGunModeNode/SafeModeNode/SwitchButton", !safeMode);
                 Set(control + "MoveSpeedNode/MoveNode/MoveFNode/Slider", 2);
-                string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
+                string system = Tab("System");
                 Set(system + "GPSNode/SwitchButton", !gps);
                 CloseSettings();
 
@@ -125,7 +121,7 @@ namespace Tests
             {
                 OpenSettings();
                 Robot.ClearReceived();
-                string system = Tab(ESettingViewType.SettingView_System, "SystemScrollView");
+                string system = Tab("System");
                 try
                 {
                     Ui.Click(system + "LanguageNode");
@@ -237,12 +233,10 @@ namespace Tests
             {
                 int blood = ConfigurationManager.GetValue<int>("SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
                 OpenSettings();
-                Set(Tab(ESettingViewType.SettingView_Display, "DisplayScrollView") + "FPVBloodNode/SwitchButton", blood != 1);
+                Set(Tab("Display") + "FPVBloodNode/SwitchButton", blood != 1);
                 Robot.ClearReceived();
                 // Reticle calibration sends the single-player rules to the robot.
-                Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
-                GameObject.Find(Setting + "/RightBar/ControlScrollView").GetComponent<ViewSettingControl>().OnOpenReticleSettingView();
-                EngineLoop.Step();
+                Ui.Click(Tab("Control") + "ReticleSettingNode");
 
                 List<int> sent = Told("BRIRERELRobomasterSystemGameConfigList")["list"].Select(v => (int)v).ToList();
                 // Judge rules: their count, then id,value pairs; Blood calculation is 1032.
@@ -266,13 +260,11 @@ namespace Tests
             {
                 OpenSettings();
                 Robot.Set("BRIRERELRobomasterSystemSightBeadPosition", "{\"zoomInSightBeadPositionX\":5000,\"zoomInSightBeadPositionY\":5000,\"zoomOutSightBeadPositionX\":5000,\"zoomOutSightBeadPositionY\":5000}");
-                string control = Tab(ESettingViewType.SettingView_Control, "ControlScrollView");
-                GameObject.Find(Setting + "/RightBar/ControlScrollView").GetComponent<ViewSettingControl>().OnOpenReticleSettingView();
-                EngineLoop.Step();
-                ReticleSettingView reticle = GameObject.Find(Setting + "/ReticleSettingView").GetComponent<ReticleSettingView>();
+                Ui.Click(Tab("Control") + "ReticleSettingNode");
+                GameObject reticle = GameObject.Find(Setting + "/ReticleSettingView");
                 Assert.Equal("0.00", Ui.TextOf(Setting + "/ReticleSettingView/bg/X"));
 
-                reticle.OnPressD();
+                Ui.Click(Setting + "/ReticleSettingView/DButton");
                 Robot.ClearReceived();
                 Ui.Click(Setting + "/ReticleSettingView/OKButton");
                 Assert.Equal("+0.01", Ui.TextOf(Setting + "/ReticleSettingView/bg/X"));
@@ -280,7 +272,7 @@ namespace Tests
                 Assert.True((int)told["zoomInSightBeadPositionX"] > 5000);
                 Assert.Equal(5000, (int)told["zoomInSightBeadPositionY"]);
 
-                reticle.gameObject.SetActive(false);
+                reticle.SetActive(false);
                 CloseSettings();
             });
         }
@@ -295,7 +287,7 @@ namespace Tests
                 string password = Robot.Get("BRIRERELWiFiLinkPassword");
                 try
                 {
-                    string connect = Tab(ESettingViewType.SettingView_Connect, "ConnectionScrollView");
+                    string connect = Tab("Connection");
                     Ui.Click(connect + "APPanel/WifiButton");
                     string wifi = Setting + "/WifiInfoView/";
                     Assert.Equal((string)JToken.Parse(ssid)["value"], GameObject.Find(wifi + "Edit/SSID").GetComponent<InputField>().text);
