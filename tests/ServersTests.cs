@@ -31,6 +31,7 @@ namespace Tests
             {
                 const string badge = "UIViewRoot/ViewSetting/TopBar/bulletinButton/badageNumberSingle/Text";
                 // Fetched when the app started: the expired one is dropped, the newest comes first.
+                EngineLoop.Run(1f);
                 List<BRIRERELBulletin> english = BRIRERELBulletinManager.DefaultManager().GetBulletins(BRIRERELLanguageType.en);
                 Assert.Equal(new[] { "tips", "welcome" }, english.Select(b => b.GUID));
 
@@ -44,10 +45,8 @@ namespace Tests
                     Assert.Equal("1", Ui.TextOf(badge));
                     Languages.SetCurrentLanguageType(BRIRERELLanguageType.en);
 
-                    // As the settings screen's bulletin button (ViewSetting.OnClickBulletinButton):
-                    // the bulletins shown are read.
-                    EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_Bulletin);
-                    EngineLoop.Step();
+                    // The settings screen's bulletin button: the bulletins shown are read.
+                    Ui.Click("UIViewRoot/ViewSetting/TopBar/bulletinButton");
                     Assert.Equal("Hold the fire button for a burst.", Ui.TextOf("UIViewRoot/ViewBulletin/List/tips/Content"));
                     Assert.Equal("Welcome", Ui.TextOf("UIViewRoot/ViewBulletin/List/welcome/Title"));
                     Assert.Equal(3, GameObject.Find("UIViewRoot/ViewBulletin/List").transform.childCount);
