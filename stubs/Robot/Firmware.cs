@@ -135,10 +135,30 @@ namespace RobotStandIn
                 sFirmwareSteps.Enqueue(() =>
                 {
                     Console.Error.WriteLine("robot: firmware " + version + " installed, rebooting");
-                    Set(FirmwareVersionKey, new JValue(version).ToString(Newtonsoft.Json.Formatting.None));
+                    Install(FirmwareVersionKey, version);
                     SendNumberToApp(type, FirmwareStep.Reboot, 0);
                 });
             }
+        }
+
+        /// <summary>Where the robot keeps the firmware it installed (key → version), as its flash does across starts.</summary>
+        private static string FlashFile
+        {
+            get { return Path.Combine(Application.persistentDataPath, "RobotStandIn", "firmware.json"); }
+        }
+
+        internal static JObject Flashed()
+        {
+            return File.Exists(FlashFile) ? JObject.Parse(File.ReadAllText(FlashFile)) : new JObject();
+        }
+
+        private static void Install(string key, string version)
+        {
+            Set(key, new JValue(version).ToString(Newtonsoft.Json.Formatting.None));
+            JObject flash = Flashed();
+            flash[key] = version;
+            Directory.CreateDirectory(Path.GetDirectoryName(FlashFile));
+            File.WriteAllText(FlashFile, flash.ToString());
         }
 
         private static void QueueGamePadUpgrade(string path)
@@ -151,7 +171,7 @@ namespace RobotStandIn
                     bool done = version != null && IsConnected;
                     if (done)
                     {
-                        Set(GamePadFirmwareVersionKey, new JValue(version).ToString(Newtonsoft.Json.Formatting.None));
+                        Install(GamePadFirmwareVersionKey, version);
                     }
                     SendNumberToApp(RobotEventType.FirmwareUpgrade, FirmwareStep.JoyStickUpgradeEnd, done ? StatusDone : StatusFailed);
                 });

@@ -168,6 +168,11 @@ namespace RobotStandIn
             state["BRIRERELVisionDetectionEnable"] = new JObject { ["type"] = 0 };
             state["BRIRERELPerceptionMarkerEnable"] = 0;
 
+            // The firmware it installed before.
+            foreach (KeyValuePair<string, JToken> installed in Robot.Flashed())
+            {
+                state[installed.Key] = installed.Value;
+            }
             return state;
         }
     }
