@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-using Base.CONTROL;
 using BRIREREL;
 using COMMON;
 using LOGIC;
@@ -33,18 +32,11 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Robot.Attach();
-                Robot.Connect();
                 BRIRERELLocalAlbumController album = BRIRERELControllerManager.Instance().GetLocalAlbumController();
                 album.DeleteFiles(album.LoadAlbumFiles());
-                IControl control = ControllerFactory.GetControl(ConnectMode.Real);
-                control.TakePhoto();
-                control.TakePhoto();
-                control.StartRecordVideo();
-                EngineLoop.Run(2f);
-                control.StopRecordVideo();
-                EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
-                EngineLoop.Run(0.5f);
+                SinglePlayerTests.EnterSinglePlayer();
+                SinglePlayerTests.PhotoAndRecording(2, 2f);
+                SinglePlayerTests.Leave();
 
                 Ui.Click("UIViewRoot/ViewMenu/MediaLibraryButton");
                 string day;

@@ -19,6 +19,7 @@ using Base.TOOL;
 using BRIREREL;
 using COMMON;
 using LOGIC;
+using Module.InnerTools.View;
 using Module.MediaLibrary;
 using Module.SinglePlayer;
 using RecordAudio;
@@ -35,20 +36,33 @@ namespace Tests
     {
         private const string View = "UIViewRoot/ViewSinglePlayer";
 
-        private static void EnterSinglePlayer()
+        internal static void EnterSinglePlayer()
         {
             Robot.Attach();
             Robot.Connect();
-            EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer\"\n"), TextWriter.Null);
+            Ui.Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer");
             EngineLoop.Run(1f);
             Assert.Equal(ModuleType.MT_SinglePlayer, LogicRoot.Instance.CurrentModule);
         }
 
-        private static void Leave()
+        internal static void Leave()
         {
-            EventMachine.SendEvent(SPEventID.Event_UIEnd);
+            Ui.Click(View + "/BackButton");
             EngineLoop.Run(0.5f);
             Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
+        }
+
+        /// <summary>A photo, then a recording of that many seconds, from the single-player screen.</summary>
+        internal static void PhotoAndRecording(int photos, float seconds)
+        {
+            for (int i = 0; i < photos; i++)
+            {
+                Ui.Click(View + "/PhotoButton");
+            }
+            Ui.Command("set " + View + "/Record true");
+            EngineLoop.Run(seconds);
+            Ui.Command("set " + View + "/Record false");
+            EngineLoop.Step();
         }
 
         private static JToken[] Told(string key)
@@ -114,17 +128,19 @@ namespace Tests
                 Assert.True(SpinUntil(() => Told("BRIRERELMainControllerVirtualStick").Length > 0));
                 Assert.Equal(expected, (ulong)Told("BRIRERELMainControllerVirtualStick").Last()["value"]);
 
-                EventMachine.SendEvent(SPEventID.Event_UI2Pause, true);
-                EventMachine.SendEvent(SPEventID.Event_UIControl, true);
-                EventMachine.SendEvent(SPEventID.Event_UI2Pause, false);
-                EventMachine.SendEvent(SPEventID.Event_UIControl, true);
-                Assert.Equal(new[] { false, true }, Told("BRIRERELRobomasterWaterGunWaterGunFire").Select(v => (bool)v["value"]));
+                // Fire while the button is held: on when pressed, off when let go; paused, neither fires.
+                Ui.Command("set " + View + "/Pause true");
+                Ui.Click(View + "/FireButton");
+                Ui.Command("set " + View + "/Pause false");
+                Ui.Click(View + "/FireButton");
+                Assert.Equal(new[] { false, false, true, false }, Told("BRIRERELRobomasterWaterGunWaterGunFire").Select(v => (bool)v["value"]));
 
-                EventMachine.SendEvent(SPEventID.Event_UI2RobotCameraDigitalZoom, 200);
-                EventMachine.SendEvent(SPEventID.Event_UI2RobotControlClaw, 0.5f, -0.5f);
+                Ui.Command("set " + View + "/Zoom 200");
+                Ui.Command("set " + View + "/Claw 0.5");
+                Ui.Command("set " + View + "/ClawHeight -0.5");
                 EngineLoop.Run(1f);
                 Assert.Equal(200, (int)Told("BRIRERELCameraDigitalZoomFactor").Last()["value"]);
-                JToken claw = Told("BRIRERELRobomasterClawCtrl").Single();
+                JToken claw = Told("BRIRERELRobomasterClawCtrl").Last();
                 Assert.Equal(1354, (int)claw["OpenAndClose"]);
                 Assert.Equal(694, (int)claw["UpAndDown"]);
                 Leave();
@@ -186,7 +202,7 @@ namespace Tests
                 // The round goes on until it is left: the robot stays in play, shown dead.
                 Assert.Equal(ModuleType.MT_SinglePlayer, LogicRoot.Instance.CurrentModule);
 
-                EventMachine.SendEvent(SPEventID.Event_UI2Pause, true);
+                Ui.Command("set " + View + "/Pause true");
                 Assert.True(RealController.Instance.ControlLock);
                 Robot.ClearReceived();
                 Leave();
@@ -203,25 +219,25 @@ namespace Tests
             {
                 EnterSinglePlayer();
                 Robot.ClearReceived();
-                List<int> states = new List<int>();
-                BaseEventMachine.OnEvent onState = args => states.Add((int)args[0]);
-                EventMachine.Register(SPEventID.Event_RobotAutoFollowStateChange, onState);
+                const string target = "\"Rects\":[{\"X\":0.5,\"Y\":0.6,\"Width\":0.2,\"Height\":0.4}]}";
 
-                EventMachine.SendEvent(SPEventID.Event_UI2AutoFollow, true);
+                Ui.Command("set " + View + "/AutoFollow true");
+                Ui.Command("tap 960 432");
+                Robot.Set("BRIRERELVisionTrackingRunningStatus", "{\"Status\":" + (int)BRIRERELVisionRunningStatus.WaitingConfirm + ",\"ExceptionCode\":0," + target);
                 EngineLoop.Step();
-                EventMachine.SendEvent(CommonEventID.Event_UIView_Pointrect, new Vector2(0.5f, 0.4f), 1);
-                EventMachine.SendEvent(CommonEventID.Event_UIView_Pointrect, Vector2.zero, 2);
-                Robot.Set("BRIRERELVisionTrackingRunningStatus", "{\"Status\":" + (int)BRIRERELVisionRunningStatus.Running + ",\"ExceptionCode\":0,\"Rects\":[]}");
+                Ui.Click(View + "/FollowState/Lock/ConfirmButton");
+                Robot.Set("BRIRERELVisionTrackingRunningStatus", "{\"Status\":" + (int)BRIRERELVisionRunningStatus.Running + ",\"ExceptionCode\":0," + target);
                 EngineLoop.Step();
-                EventMachine.Unregister(SPEventID.Event_RobotAutoFollowStateChange, onState);
 
                 Assert.Equal((int)BRIRERELDetectionType.HumanTracking, (int)Told("BRIRERELVisionDetectionEnable").Last()["type"]);
-                Assert.Equal(0.5f, (float)Told("BRIRERELVisionUserTrackingRect").Single()["X"]);
+                JToken tapped = Told("BRIRERELVisionUserTrackingRect").Single();
+                Assert.Equal(0.5f, (float)tapped["X"]);
+                Assert.Equal(0.6f, (float)tapped["Y"], 3);
                 Assert.Equal((long)BRIRERELDetectionType.HumanTracking, (long)Told("BRIRERELVisionUserConfirm").Single()["value"]);
-                Assert.Equal(3, states.Last());
+                Assert.NotNull(GameObject.Find(View + "/FollowState/Follow"));
+                Assert.Equal(new Vector2(0.2f, 0.4f), GameObject.Find(View + "/TargetRect").GetComponent<ViewDrawRect>().mSize);
 
-                EventMachine.SendEvent(SPEventID.Event_UI2AutoFollow, false);
-                EngineLoop.Step();
+                Ui.Command("set " + View + "/AutoFollow false");
                 Assert.Equal((int)BRIRERELDetectionType.Off, (int)Told("BRIRERELVisionDetectionEnable").Last()["type"]);
                 Leave();
             });
@@ -252,17 +268,13 @@ namespace Tests
             {
                 File.WriteAllBytes(ClipFolder + clip, new byte[] { 0, 0 });
             }
-            Robot.Attach();
-            Robot.Connect();
-            EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer\"\n"), TextWriter.Null);
-            EngineLoop.Run(1f);
+            SinglePlayerTests.EnterSinglePlayer();
             Robot.ClearReceived();
         }
 
         private static void Leave()
         {
-            EventMachine.SendEvent(SPEventID.Event_UIEnd);
-            EngineLoop.Run(0.5f);
+            SinglePlayerTests.Leave();
         }
 
         private static RecordAudioPanel ThePanel()
@@ -401,10 +413,7 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Robot.Attach();
-                Robot.Connect();
-                EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer\"\n"), TextWriter.Null);
-                EngineLoop.Run(1f);
+                SinglePlayerTests.EnterSinglePlayer();
                 BRIRERELAudioController audio = BRIRERELAudioController.Instance();
                 BasicBuffer<float> samples = (BasicBuffer<float>)typeof(BRIRERELAudioController)
                     .GetField("outputAudioSamples", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
@@ -420,8 +429,7 @@ namespace Tests
                 Marshal.FreeHGlobal(data);
                 Assert.Equal(before + 480, samples.Available());
 
-                EventMachine.SendEvent(SPEventID.Event_UIEnd);
-                EngineLoop.Run(0.5f);
+                SinglePlayerTests.Leave();
             });
         }
 
@@ -466,18 +474,12 @@ namespace Tests
         {
             MainThread.InApp(() =>
             {
-                Robot.Attach();
-                Robot.Connect();
                 BRIRERELLocalAlbumController album = Album();
                 Directory.CreateDirectory(album.mThumbnailFile);
                 album.DeleteFiles(album.LoadAlbumFiles());
-                IControl control = ControllerFactory.GetControl(ConnectMode.Real);
-
-                control.TakePhoto();
-                control.StartRecordVideo();
-                EngineLoop.Run(3f);
-                control.StopRecordVideo();
-                EngineLoop.Step();
+                SinglePlayerTests.EnterSinglePlayer();
+                SinglePlayerTests.PhotoAndRecording(1, 3f);
+                SinglePlayerTests.Leave();
 
                 List<AlbumFileEntity> files = album.LoadAlbumFiles();
                 AlbumFileEntity photo = files.Single(f => f.isPicture);

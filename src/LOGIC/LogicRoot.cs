@@ -125,6 +125,8 @@ namespace LOGIC
                 }
             }
 
+            // The loading view shows while the module starts, until its view is open.
+            Loading.Enable = true;
             mHasModule = true;
             mCurrentModule = type;
             mCurrentSystem = CreateSystem(type);
@@ -137,6 +139,13 @@ namespace LOGIC
                 EventMachine.SendEvent(CommonEventID.Event_UIView_Open, type);
             }
             EventMachine.SendEvent(CommonEventID.Event_Logic_StateEnter, type);
+            StartCoroutine(CloseLoading(type));
+        }
+
+        private IEnumerator CloseLoading(ModuleType type)
+        {
+            yield return new WaitUntil(() => UIViewRoot.Instance.ViewIsExist(type));
+            Loading.Enable = false;
         }
 
         private IEnumerator EnterModuleAgain(ModuleType type)
