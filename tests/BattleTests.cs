@@ -40,11 +40,18 @@ namespace Tests
             Assert.NotNull(NatDiscovery.Instance);
         }
 
-        private static void CreateRoom(string mode, int timeMs, int teamCount)
+        private const string View = "UIViewRoot/ViewBattle/";
+
+        /// <summary>
+        /// A room of the battle type, its match that many seconds long (HP 1200, 4 seats).
+        /// </summary>
+        private static void CreateRoom(string mode, int seconds)
         {
-            EventMachine.SendEvent(BattleEventID.EventID_UI2CreateRoom, "Room", mode, timeMs, 1200, 4, teamCount, "guid", GlobeValue.BattleVersion);
+            Ui.Command("set " + View + "Lobby/Time " + seconds);
+            Ui.Click(View + "Lobby/Create" + mode);
             EngineLoop.Run(1f);
             Assert.True(NetworkServer.active);
+            Assert.Equal("Default Room  " + mode, Ui.TextOf(View + "Room/Info"));
         }
 
         private static AutoLobbyPlayer[] Seats()
@@ -67,7 +74,7 @@ namespace Tests
             AutoLobbyPlayer seat = Seats().Single(s => !s.isLocalPlayer);
             seat.CallCmdSetPlayerInfo("Second", 1);
             seat.CallCmdSetReady(true);
-            EventMachine.SendEvent(BattleEventID.EventID_UI2RoomReady, true);
+            Ui.Command("set " + View + "Room/Ready true");
             EngineLoop.Run(4f);
             Assert.Equal("BattleScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
@@ -131,19 +138,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// Leaving the room (from a battle or not) goes back to the lobby, leaving the lobby to the
-        /// menu; the network is shut down.
+        /// Leaving the room or the battle shown (panel; none in the lobby) goes back to the lobby,
+        /// leaving the lobby to the menu; the network is shut down.
         /// </summary>
-        private void LeaveToMenu()
+        private void LeaveToMenu(string panel)
         {
             foreach (var (id, handler) in mCaptures)
             {
                 EventMachine.Unregister(id, handler);
             }
-            EventMachine.SendEvent(BattleEventID.EventID_UI2EnterLobby);
+            if (panel != null)
+            {
+                Ui.Click(View + panel + "/BackButton");
+            }
             EngineLoop.Run(2f);
             Assert.False(NetworkServer.active);
-            EventMachine.SendEvent(BattleEventID.EventID_UI2BackToMenu);
+            Ui.Click(View + "Lobby/BackButton");
             EngineLoop.Run(2f);
             Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
             Assert.Null(NetworkManager.singleton);
@@ -160,7 +170,7 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 EnterBattle();
-                CreateRoom("Arena", 8000, 4);
+                CreateRoom("Arena", 8);
                 Robot.ClearReceived();
                 var (local, remote) = JoinAndStart();
                 Assert.NotEmpty(Told("BRIRERELRobomasterSystemGameConfigList"));
@@ -170,7 +180,7 @@ namespace Tests
 
                 // Skill A goes to the robot; a buff the robot reports reaches every player.
                 List<object[]> buffs = Capture(BattleEventID.EventID_RobotBuff);
-                EventMachine.SendEvent(BattleEventID.EventID_UI2RobotInfraredRay, 0);
+                Ui.Click(View + "Battle/SkillA");
                 Robot.Set("BRIRERELRobomasterSystemBuffs", "{\"Buffs\":[{\"buffID\":1502,\"fromPlayer\":" + remote.ID + ",\"fromSkill\":1101}]}");
                 EngineLoop.Step();
                 Assert.Equal(1101, (int)Told("BRIRERELRobomasterSystemLaunchMultiPlayerSkill").Last()["value"]);
@@ -193,6 +203,8 @@ namespace Tests
                 Assert.Equal((1, 1), (other.KillCount, me.DeadCount));
                 Assert.Equal(me.Score, other.Score);
                 Assert.Equal(RobotState.Dead, (RobotState)(long)Told("BRIRERELRobomasterSystemRevive").Last()["value"]);
+                Assert.StartsWith("0 / ", Ui.TextOf(View + "Battle/HP"));
+                Assert.Equal((me.Score.ToString(), "2 / 2"), (Ui.TextOf(View + "Battle/Score"), Ui.TextOf(View + "Battle/Rank")));
 
                 // Equal scores: more kills (then fewer deaths) rank before more damage.
                 EngineLoop.RunUntil(() => Result(remote.ID) != null, 10f);
@@ -205,7 +217,11 @@ namespace Tests
                 Assert.Equal("RoomScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<BattleJudge>());
                 Assert.All(Seats(), s => Assert.False(s.IsReady));
-                LeaveToMenu();
+                // The results stay over the room until closed.
+                UnityEngine.UI.Text[] results = GameObject.Find(View + "Result/Players").GetComponentsInChildren<UnityEngine.UI.Text>();
+                Assert.Contains(results, t => t.text.Contains("Name Second") && t.text.EndsWith("Rank 1"));
+                Assert.False(GameObject.Find(View + "Room/Ready").GetComponent<UnityEngine.UI.Toggle>().isOn);
+                LeaveToMenu("Room");
             });
         }
 
@@ -215,7 +231,7 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 EnterBattle();
-                CreateRoom("Race", 180000, 4);
+                CreateRoom("Race", 180);
                 var (local, remote) = JoinAndStart();
                 BattlePlayerRace me = (BattlePlayerRace)local;
                 List<object[]> ranks = Capture(BattleRaceEventID.EventID_UpdateRealTimeRankUI);
@@ -234,6 +250,7 @@ namespace Tests
                 EngineLoop.Run(0.2f);
                 Assert.Equal(1, me.CurrentCheckPointID);
                 Assert.StartsWith("Player,1,", (string)ranks.Last()[0]);
+                Assert.Equal(("1 / 2", "1 / 2"), (Ui.TextOf(View + "Battle/Race/CheckPoint"), Ui.TextOf(View + "Battle/Rank")));
 
                 // Three laps end at the start line: the first finisher starts 10 seconds for the rest.
                 for (int i = 2; i <= BattlePlayerRace.LapNum * 2; i++)
@@ -242,11 +259,12 @@ namespace Tests
                     EngineLoop.Run(0.2f);
                 }
                 Assert.True(me.IsRaceOver);
+                Assert.Equal("3 / 3", Ui.TextOf(View + "Battle/Race/Lap"));
                 EngineLoop.RunUntil(() => Result(me.ID) != null, 15f);
                 Assert.Equal(new[] { 10, 9, 8, 7, 6, 5, 4, 3, 2, 1, 0 }, countdown.Select(a => (int)a[0]));
                 Assert.Equal(1, Result(me.ID).FindChild("FinalRank").GetValue<int>());
                 Assert.Equal(-2, Result(remote.ID).FindChild("FinalRank").GetValue<int>());
-                LeaveToMenu();
+                LeaveToMenu("Battle");
             });
         }
 
@@ -256,10 +274,12 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 EnterBattle();
-                CreateRoom("Team", 60000, 2);
+                CreateRoom("Team", 60);
                 // The room's judge settings: stronghold A only, killed robots may revive.
-                EventMachine.SendEvent(BattleTeamEventID.EventID_UI2ChangeStronghold, 1);
-                EventMachine.SendEvent(BattleTeamEventID.EventID_UI2ChangeReviveEnable, true);
+                Ui.Command("set " + View + "Room/Team/StrongholdB false");
+                Ui.Command("set " + View + "Room/Team/StrongholdC false");
+                Ui.Command("set " + View + "Room/Team/StrongholdD false");
+                Ui.Command("set " + View + "Room/Team/ReviveEnable true");
                 Robot.ClearReceived();
                 var (local, remote) = JoinAndStart();
                 BattlePlayerTeam me = (BattlePlayerTeam)local;
@@ -281,13 +301,12 @@ namespace Tests
 
                 // The judge seat pauses: controls locked, clock held; then play goes on.
                 BattleJudgeTeam judge = (BattleJudgeTeam)UnityEngine.Object.FindObjectOfType<BattleJudge>();
-                EventMachine.SendEvent(BattleTeamEventID.EventID_UI2JudgePlay, false);
-                EngineLoop.Step();
+                Ui.Command("set " + View + "Battle/Team/JudgePlay false");
                 int time = judge.NetworkmTime;
                 EngineLoop.Run(2f);
                 Assert.Equal(time, judge.NetworkmTime);
                 Assert.True(RealController.Instance.ControlLock);
-                EventMachine.SendEvent(BattleTeamEventID.EventID_UI2JudgePlay, true);
+                Ui.Command("set " + View + "Battle/Team/JudgePlay true");
                 EngineLoop.Run(2f);
                 Assert.True(judge.NetworkmTime < time);
                 Assert.False(RealController.Instance.ControlLock);
@@ -301,11 +320,12 @@ namespace Tests
                     EngineLoop.Run(0.2f);
                 }
                 Assert.Equal(1f, (float)captured.Last()[4]);
+                Assert.Equal(("100  EBlue", "-"), (Ui.TextOf(View + "Battle/Team/A"), Ui.TextOf(View + "Battle/Team/B")));
                 Assert.Equal((int)ETeamType.EBlue, judge.NetworkmWinTeamID);
                 EngineLoop.RunUntil(() => DataPool.FindChild("BattleData", "JudgeData") != null, 5f);
                 Assert.Equal(1, DataPool.FindChild("BattleData", "JudgeData", "BlueStrongHoldCount").GetValue<int>());
                 Assert.Equal((int)ETeamType.EBlue, DataPool.FindChild("BattleData", "JudgeData", "WinTeam").GetValue<int>());
-                LeaveToMenu();
+                LeaveToMenu("Battle");
             });
         }
 
@@ -315,25 +335,23 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 EnterBattle();
-                // Another device's room on this machine, of a newer battle version, is found...
-                List<object[]> rooms = Capture(BattleEventID.EventID_UpdateRoomInfo);
+                // Another device's room on this machine, of a newer battle version, is listed...
                 NetworkDiscovery other = new GameObject("OtherRoom").AddComponent<NetworkDiscovery>();
                 other.broadcastData = "Room@@@Arena@@@180000@@@1200@@@4@@@4@@@True@@@guid@@@" + (GlobeValue.BattleVersion + 1) + "@@@1@@@False";
                 other.Initialize();
                 other.StartAsServer();
-                EngineLoop.RunUntil(() => rooms.Count > 0, 3f);
+                EngineLoop.RunUntil(() => GameObject.Find(View + "Lobby/Rooms/127.0.0.1") != null, 3f);
                 UnityEngine.Object.Destroy(other.gameObject);
-                string[] room = ((string)rooms[0][0]).Split("@@@");
-                Assert.Equal("127.0.0.1", room[0]);
+                Assert.Equal("Room  Arena  1 / 4", Ui.TextOf(View + "Lobby/Rooms/127.0.0.1"));
 
                 // ...but joining it is refused with the prompt; this device stays in the lobby.
-                EventMachine.SendEvent(BattleEventID.EventID_UI2EnterRoom, room[0], room[1], room[2], int.Parse(room[3]), int.Parse(room[4]), int.Parse(room[5]), int.Parse(room[6]), bool.Parse(room[7]), room[8], int.Parse(room[9]));
+                Ui.Click(View + "Lobby/Rooms/127.0.0.1");
                 EngineLoop.Run(1f);
                 Assert.Equal(Languages.GetTextByKey("battle_lobby_version_mismatch_lower"), GameObject.Find("UIViewRoot/ViewInfoShow/InfoShowNode/BackGround/ContentText").GetComponent<UnityEngine.UI.Text>().text);
                 Assert.Null(DataPool.FindChild("BattleData", "HostInfo"));
                 Assert.Null(NetworkManager.singleton.client);
-                EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewInfoShow/InfoShowNode/BackGroundCopy/Panel/OKButton\"\n"), TextWriter.Null);
-                LeaveToMenu();
+                Ui.Click("UIViewRoot/ViewInfoShow/InfoShowNode/BackGroundCopy/Panel/OKButton");
+                LeaveToMenu(null);
             });
         }
     }
