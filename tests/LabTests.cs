@@ -33,14 +33,14 @@ namespace Tests
         {
             Robot.Attach();
             Robot.Connect();
-            EngineConsole.Run(new StringReader("click \"UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterLAB\"\n"), TextWriter.Null);
+            Ui.Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterLAB");
             EngineLoop.Run(1f);
             Assert.Equal(ModuleType.MT_LAB, LogicRoot.Instance.CurrentModule);
         }
 
         private static void Leave()
         {
-            EventMachine.SendEvent(LABEventID.Event_UICloseLab);
+            Ui.Click(View + "/ProgramList/TopBar/BackButton");
             EngineLoop.Run(0.5f);
             Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
         }
@@ -48,11 +48,6 @@ namespace Tests
         private static WebViewObject Page(string name)
         {
             return GameObject.Find(View + "/" + name).GetComponent<WebViewObject>();
-        }
-
-        private static void Click(string path)
-        {
-            EngineConsole.Run(new StringReader("click \"" + path + "\"\n"), TextWriter.Null);
         }
 
         private static JObject[] Told(string key)
@@ -110,13 +105,13 @@ namespace Tests
                 EnterLab();
                 List<Transform> rows = Rows(BlockList);
                 Assert.Equal(new[] { doomed.Title, kept.Title }, rows.Take(2).Select(Title));
-                Click(View + "/ProgramList/TopBar/SwitchButton");
+                Ui.Click(View + "/ProgramList/TopBar/SwitchButton");
                 Assert.Equal(python.Title, Title(Rows(PyCodeList)[0]));
-                Click(View + "/ProgramList/TopBar/SwitchButton");
+                Ui.Click(View + "/ProgramList/TopBar/SwitchButton");
 
-                rows[0].Find("Background/EditBtn").GetComponent<Button>().onClick.Invoke();
-                Click(View + "/ProgramList/Alerts/EditPanel/Content/Delete");
-                Click(View + "/ProgramList/Alerts/DeleteAlert/Content/Confirm");
+                Ui.Click(BlockList + "/ButtonSample(Clone)[0]/Background/EditBtn");
+                Ui.Click(View + "/ProgramList/Alerts/EditPanel/Content/Delete");
+                Ui.Click(View + "/ProgramList/Alerts/DeleteAlert/Content/Confirm");
                 EngineLoop.Run(0.5f);
 
                 Assert.Equal(kept.Title, Title(Rows(BlockList)[0]));
@@ -134,12 +129,18 @@ namespace Tests
         }
 
         [Fact]
-        public void APageSaveIsWrittenSignedAndEncryptedAndATamperedFileIsRefused()
+        public void ANewProgramSavedByThePageIsWrittenSignedAndEncryptedListedReopenedAndRunOnTheRobotAndATamperedFileIsRefused()
         {
             MainThread.InApp(() =>
             {
                 EnterLab();
                 WebViewObject page = Page("CodeModuleWebView");
+                Ui.Click(View + "/ProgramList/TopBar/NewButton");
+                Assert.True(page.GetVisibility());
+                Assert.Null(GameObject.Find(View + "/ProgramList"));
+
+                page.SendMessageFromPage("saveDsp?pythonCode=print(0)&cb_id=malformed");
+                Assert.Contains("jsbridge[\"malformed\"]({\"code\":" + (int)WebAckErrorType.ArgumentIsMissing + ",\"data\":null});", page.EvaluatedJS);
                 page.SendMessageFromPage("saveDsp?pythonCode=" + Uri.EscapeDataString("print(1)\n") + "&scratchDescription=" +
                     Uri.EscapeDataString("<xml/>") + "&codeType=1&guid=&cb_id=saved");
                 EngineLoop.Step();
@@ -149,6 +150,23 @@ namespace Tests
                 Assert.Contains("jsbridge[\"saved\"]({\"code\":0,\"data\":null});", page.EvaluatedJS);
                 string file = BRIRERELLabManager.Instance.PathForProject(saved);
                 Assert.DoesNotContain("print(1)", File.ReadAllText(file));
+
+                Ui.Click(View + "/CodePage/TopBar/BackButton");
+                Assert.False(page.GetVisibility());
+                Ui.Click(View + "/ProgramList/TopBar/SwitchButton");
+                Assert.Equal(saved.Title, Title(Rows(PyCodeList)[0]));
+                Robot.ClearReceived();
+                Ui.Click(PyCodeList + "/ButtonSample(Clone)[0]");
+                Assert.Equal(saved.Title, Ui.TextOf(View + "/CodePage/TopBar/TittleText"));
+                Assert.True(page.GetVisibility());
+                Ui.Click(View + "/CodePage/TopBar/TopButtons/RunOnCarButton");
+                EngineLoop.RunUntil(() => Told("BRIRERELRobomasterSystemControlScratch").Length > 0, 3f);
+                Assert.Equal(saved.GuidNum, (string)Told("BRIRERELRobomasterSystemUploadScratch").Single()["guid"]);
+                Assert.Equal((int)BRIRERELControlScratchType.Start, (int)Told("BRIRERELRobomasterSystemControlScratch").Single()["type"]);
+                EngineLoop.Run(0.3f);
+                Ui.Click(View + "/CodePage/TopBar/TopButtons/RunOnCarButton");
+                Assert.Equal((int)BRIRERELControlScratchType.Stop, (int)Told("BRIRERELRobomasterSystemControlScratch").Last()["type"]);
+                Ui.Click(View + "/CodePage/TopBar/BackButton");
 
                 BRIRERELScratchProject loaded = new BRIRERELLabManager().GetProjectByGuid(saved.GuidNum);
                 Assert.Equal("print(1)\n", loaded.PythonCode);

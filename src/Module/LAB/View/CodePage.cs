@@ -168,6 +168,7 @@ namespace Module.LAB.View
             // args[0].
             EventMachine.Register(CommonEventID.Event_UIView_Close, OnFPVBack);
             EventMachine.Register(CommonEventID.Event_Logic_WebViewHide, OnWebviewHide);
+            EventMachine.Register(LABEventID.Event_DidUploadedScratch, OnDidUploadedScratch);
         }
 
         private void UnRegisterEvent()
@@ -179,6 +180,7 @@ namespace Module.LAB.View
             EventMachine.Unregister(CommonEventID.Event_UIView_Close, OnCloseRMSettingpanel);
             EventMachine.Unregister(CommonEventID.Event_UIView_Close, OnFPVBack);
             EventMachine.Unregister(CommonEventID.Event_Logic_WebViewHide, OnWebviewHide);
+            EventMachine.Unregister(LABEventID.Event_DidUploadedScratch, OnDidUploadedScratch);
         }
 
         /// <summary>
@@ -229,6 +231,7 @@ namespace Module.LAB.View
         {
             isFPVToolShow = true;
             EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_FPVTool);
+            EventMachine.SendEvent(LABEventID.ModuleFPVExpand, true);
             U3DSingleton<VirtualControlManager>.Instance.SetVisibility(false);
         }
 
@@ -286,6 +289,7 @@ namespace Module.LAB.View
                 // the run button is clicked.
                 needRunKey = BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum;
                 UpdateState(LABScriptState.Uploading);
+                EventMachine.SendEvent(LABEventID.Event_UploadScratch, needRunKey, null);
                 TimeoutUnavailableState(true, mUploadingTimeoutKey);
             }
             else
@@ -293,7 +297,19 @@ namespace Module.LAB.View
                 UnityEngine.Debug.Log("STOP the code on real car");
                 needRunKey = null;
                 UpdateState(LABScriptState.Stopping);
+                U3DSingleton<VirtualControlManager>.Instance.StopCode(BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum, BRIRERELLabManager.Instance.CurrentEditingProject.Sign, null);
                 TimeoutUnavailableState(true, mStoppingTimeoutKey);
+            }
+        }
+
+        /// <summary>
+        /// The program sent for running runs once the robot has it.
+        /// </summary>
+        private void OnDidUploadedScratch(params object[] args)
+        {
+            if ((bool)args[0] && (string)args[1] == needRunKey)
+            {
+                U3DSingleton<VirtualControlManager>.Instance.RunCodeWithControlType(needRunKey, BRIRERELLabManager.Instance.CurrentEditingProject.Sign, null);
             }
         }
 

@@ -69,6 +69,8 @@ namespace Module.LAB.View
                 transform.Find("BlockListPanel").gameObject.SetActive(arg0);
                 transform.Find("PyCodeListPanel").gameObject.SetActive(!arg0);
                 U3DSingleton<VirtualControlManager>.Instance.CurrentCodePageType = arg0 ? DspCodeType.Scratch : DspCodeType.Python;
+                // The list shown now may have gained programs saved while the other one showed.
+                OnUpdateSkillUI(-1);
             });
             editPanel.transform.Find("Content/Share").gameObject.SetActive(false);
         }
@@ -462,8 +464,10 @@ namespace Module.LAB.View
             transform.Find("BlockListPanel").gameObject.SetActive(true);
             transform.Find("PyCodeListPanel").gameObject.SetActive(false);
             U3DSingleton<VirtualControlManager>.Instance.CurrentCodePageType = DspCodeType.Scratch;
-            // The parent is hidden rather than this object, so the whole screen closes.
+            // The parent is hidden rather than this object, so the whole screen closes, and the lab
+            // returns to the menu.
             transform.parent.gameObject.SetActive(false);
+            EventMachine.SendEvent(LABEventID.Event_UICloseLab);
         }
     }
 }

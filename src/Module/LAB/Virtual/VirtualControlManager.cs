@@ -131,6 +131,8 @@ public class VirtualControlManager : U3DSingleton<VirtualControlManager>
         realControl.AddListener(BRIRERELKeys.BRIRERELRobomasterSystemScratchOutputInfo, OnUpdateScratchOutputInfo, this);
         EventMachine.Register(DspReceiverEvent.GetDspPath, OnReceiveDsp);
         EventMachine.Register(LABEventID.EnterProgramList, OnEnterProgramList);
+        EventMachine.Register(LABEventID.Event_OpenBlock, OnOpenBlock);
+        EventMachine.Register(LABEventID.Event_UICloseCodePage, OnCloseCodePage);
         realControl.AddListener(BRIRERELKeys.BRIRERELRobomasterGamePadBatteryPercent, onGetGamepadBatteryPercent, this);
         realControl.AddListener(BRIRERELKeys.BRIRERELRobomasterGamePadConnection, onGetGamepadConnection, this);
         BRIRERELControllerManager.Instance().GetNativeController().OnOpenFiles += OnOpenFiles;
@@ -151,6 +153,8 @@ public class VirtualControlManager : U3DSingleton<VirtualControlManager>
         realControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterSystemScratchOutputInfo, OnUpdateScratchOutputInfo, this);
         EventMachine.Unregister(DspReceiverEvent.GetDspPath, OnReceiveDsp);
         EventMachine.Unregister(LABEventID.EnterProgramList, OnEnterProgramList);
+        EventMachine.Unregister(LABEventID.Event_OpenBlock, OnOpenBlock);
+        EventMachine.Unregister(LABEventID.Event_UICloseCodePage, OnCloseCodePage);
         realControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterGamePadBatteryPercent, onGetGamepadBatteryPercent, this);
         realControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterGamePadConnection, onGetGamepadConnection, this);
         BRIRERELControllerManager.Instance().GetNativeController().OnOpenFiles -= OnOpenFiles;
@@ -234,6 +238,23 @@ public class VirtualControlManager : U3DSingleton<VirtualControlManager>
     private void OnEnterProgramList(params object[] args)
     {
         UpdateEventToExistingController(WebViewSubscribeEventType.OnEnterProgramList, args);
+    }
+    /// <summary>
+    /// The list opens the code page for the program it made current (none: a new one); the code
+    /// page's web page becomes the current page before the code page shows it.
+    /// </summary>
+    private void OnOpenBlock(params object[] args)
+    {
+        LoadWebPageWithType(WebPageType.CodePage, 0, 0, 0, 0, GetComponent<RectTransform>());
+        transform.Find("ProgramList").gameObject.SetActive(false);
+        transform.Find("CodePage").gameObject.SetActive(true);
+    }
+    private void OnCloseCodePage(params object[] args)
+    {
+        transform.Find("CodePage").gameObject.SetActive(false);
+        transform.Find("ProgramList").gameObject.SetActive(true);
+        EventMachine.SendEvent(LABEventID.EnterProgramList);
+        EventMachine.SendEvent(LABEventID.Event_UpdateScratch, -1);
     }
     
     /// <summary>
