@@ -82,7 +82,7 @@ namespace RobotStandIn
             state["BRIRERELRobomasterSystemRightHeadlightBrightness"] = 0;
             state["BRIRERELRobomasterSystemIsGameRunning"] = false;
             state["BRIRERELRobomasterSystemIsLowPowerConsumption"] = false;
-            state["BRIRERELRobomasterSystemLowPowerConsumption"] = new JObject { ["enable"] = false, ["time"] = 0 };
+            state["BRIRERELRobomasterSystemLowPowerConsumption"] = new JObject { ["enable"] = false, ["time"] = 300 };
             state["BRIRERELRobomasterSystemEnableAcceleratorSubscribe"] = false;
             state["BRIRERELRobomasterSystemEnableGyroRotationRateSubscribe"] = false;
             state["BRIRERELRobomasterSystemEnableGyroAttitudeAngleSubscribe"] = false;
