@@ -36,29 +36,29 @@ namespace Tests
                     EngineLoop.RunUntil(() => !RealController.Instance.IsConnect(), 3f);
                     Assert.False(RealController.Instance.IsConnect());
 
-                    Click(GameObject.Find("UIViewRoot/ViewMenu/RMConnectionButton").transform);
+                    Ui.Click("UIViewRoot/ViewMenu/RMConnectionButton");
                     EngineLoop.Run(0.1f);
                     Transform view = GameObject.Find(ViewPath).transform;
-                    Click(view.Find("SelectPage/APModeCell"));
+                    Ui.Click(ViewPath + "/SelectPage/APModeCell");
                     EngineLoop.Run(0.2f);
 
                     string robotAP = Robot.VisibleNetworks()[0].Name;
                     Transform content = view.Find("ModePage/APPanel/Step2/SSIDScroll/Viewport/Content");
                     Assert.Equal(new[] { "Home-Router", "Office-5G", robotAP }, ShownItems(content));
 
-                    Transform pop = view.Find("ModePage/APPanel/ConnectPop");
-                    Click(content.Find(robotAP));
-                    pop.Find("PasswordInput/InputField").GetComponent<InputField>().text = "";
-                    Click(pop.Find("PasswordInput/ComfirmBtn"));
-                    EngineLoop.RunUntil(() => pop.Find("ConnectSubPage/ComfirmBtn").GetComponent<Button>().interactable, 2f);
-                    Assert.True(pop.Find("ConnectSubPage/Failure").gameObject.activeSelf);
+                    string pop = ViewPath + "/ModePage/APPanel/ConnectPop";
+                    Ui.Click(ViewPath + "/ModePage/APPanel/Step2/SSIDScroll/Viewport/Content/" + robotAP);
+                    Ui.Command("set " + pop + "/PasswordInput/InputField ");
+                    Ui.Click(pop + "/PasswordInput/ComfirmBtn");
+                    EngineLoop.RunUntil(() => GameObject.Find(pop + "/ConnectSubPage/ComfirmBtn").GetComponent<Button>().interactable, 2f);
+                    Assert.NotNull(GameObject.Find(pop + "/ConnectSubPage/Failure"));
+                    Assert.Equal("Retry", Ui.TextOf(pop + "/ConnectSubPage/ComfirmBtn/Text"));
                     Assert.False(Robot.IsConnected);
 
                     // Retry asks for the password again.
-                    Click(pop.Find("ConnectSubPage/ComfirmBtn"));
-                    Assert.True(pop.Find("PasswordInput").gameObject.activeSelf);
-                    pop.Find("PasswordInput/InputField").GetComponent<InputField>().text = "12341234";
-                    Click(pop.Find("PasswordInput/ComfirmBtn"));
+                    Ui.Click(pop + "/ConnectSubPage/ComfirmBtn");
+                    Ui.Command("set " + pop + "/PasswordInput/InputField 12341234");
+                    Ui.Click(pop + "/PasswordInput/ComfirmBtn");
                     EngineLoop.RunUntil(() => GameObject.Find(ViewPath) == null, 3f);
 
                     Assert.Equal(robotAP, Robot.MachineSSID);
@@ -83,29 +83,32 @@ namespace Tests
                 WiFiNetwork router = Robot.Routers[0];
                 try
                 {
-                    Click(GameObject.Find("UIViewRoot/ViewMenu/RMConnectionButton").transform);
+                    Ui.Click("UIViewRoot/ViewMenu/RMConnectionButton");
                     EngineLoop.Run(0.1f);
-                    Transform view = GameObject.Find(ViewPath).transform;
-                    Click(view.Find("SelectPage/StationModeCell"));
+                    Ui.Click(ViewPath + "/SelectPage/StationModeCell");
                     EngineLoop.Run(0.2f);
 
-                    Transform station = view.Find("ModePage/StationPanel");
-                    Transform content = station.Find("Step1/IntroText/WirelessOrWire/WirelessPanel/Viewport/Content");
-                    Click(content.Find(router.Name));
-                    Transform pwdPop = station.Find("ConnectPopPassWordInput");
-                    pwdPop.Find("PasswordInput/InputField").GetComponent<InputField>().text = router.Password;
-                    Click(pwdPop.Find("PasswordInput/ComfirmBtn"));
-                    Transform connectPop = station.Find("ConnectPopConnectToWifi");
-                    EngineLoop.RunUntil(() => connectPop.Find("ConnectSubPage/Success").gameObject.activeSelf, 2f);
+                    string station = ViewPath + "/ModePage/StationPanel";
+                    string pwdPop = station + "/ConnectPopPassWordInput/PasswordInput";
+                    string connectPop = station + "/ConnectPopConnectToWifi/ConnectSubPage";
+                    Ui.Click(station + "/Step1/IntroText/WirelessOrWire/WirelessPanel/Viewport/Content/" + router.Name);
+                    Ui.Command("set " + pwdPop + "/InputField wrong-pass");
+                    Ui.Click(pwdPop + "/ComfirmBtn");
+                    EngineLoop.RunUntil(() => GameObject.Find(connectPop + "/Failure") != null, 2f);
+                    Assert.Equal("Retry", Ui.TextOf(connectPop + "/ComfirmBtn/Text"));
+
+                    // Retry with the right password: the PC joins the router.
+                    Ui.Click(connectPop + "/ComfirmBtn");
+                    Ui.Command("set " + pwdPop + "/InputField " + router.Password);
+                    Ui.Click(pwdPop + "/ComfirmBtn");
+                    EngineLoop.RunUntil(() => GameObject.Find(connectPop + "/Success") != null, 2f);
                     Assert.Equal(router.Name, Robot.MachineSSID);
                     // The app notices the machine's new network within a second.
                     EngineLoop.Run(1.5f);
 
-                    Click(connectPop.Find("ConnectSubPage/ComfirmBtn"));
-                    Texture2D qr = station.Find("Step1/IntroText/WifiInfoText/QRCodeImage").GetComponent<Image>().sprite.texture;
-
                     // The robot reads the code shown: it joins the router only with the right SSID and password.
-                    Assert.True(Robot.ScanQRCode(Robot.DecodeQRCode(qr)));
+                    Ui.Click(connectPop + "/ComfirmBtn");
+                    Ui.Command("robot scan");
                     RunRealTimeUntil(() => Robot.Paired && RealController.Instance.IsConnect(), 6f);
 
                     Assert.True(Robot.Paired);
@@ -195,11 +198,6 @@ namespace Tests
                     Await(client.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None));
                 }
             });
-        }
-
-        private static void Click(Transform button)
-        {
-            button.GetComponent<Button>().onClick.Invoke();
         }
 
         private static string[] ShownItems(Transform content)

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Xunit;
 
 using COMMON;
-using Module.GamePadStatus.View;
 using RobotStandIn;
 
 namespace Tests
@@ -14,8 +13,8 @@ namespace Tests
     public class GamePadTests
     {
         /// <summary>
-        /// The pop-up goes at the end of its close animation, whose event calls OnCloseAnimFinish;
-        /// the engine stand-in plays no animations, so the test makes that call.
+        /// Waits until the pop-up closes by itself: its open animation's event closes it, and its close
+        /// animation's event removes it.
         /// </summary>
         private static bool ClosePopUp()
         {
@@ -24,7 +23,7 @@ namespace Tests
             {
                 return false;
             }
-            popUp.GetComponent<ViewGamePadStatus>().OnCloseAnimFinish();
+            Assert.True(EngineLoop.RunUntil(() => popUp == null, 5f));
             EngineLoop.Run(0.5f);
             return true;
         }

@@ -326,11 +326,12 @@ namespace Tests
                 EngineLoop.Run(2.5f);
                 Assert.Equal(EAudioItemStatus.ENormal, panel.MGlobalAudioItemStatus);
 
-                EventMachine.SendEvent(CommonEventID.Event_PlayRecordAudio, 0, true);
+                string loop = Panel + "/Root/AudioMsgPanel/Left/ScrollView/Viewport/Content/RecordAudioItem(Clone)[0]/LoopBtn";
+                Ui.Click(loop);
                 Assert.Equal(0, (int)Told("BRIRERELRobomasterSystemPlaySound").Last()["PlayTimes"]);
                 Assert.Equal(EAudioItemStatus.EPlayLooping, panel.MGlobalAudioItemStatus);
                 Assert.Equal(id, Robot.PlayingClip);
-                EventMachine.SendEvent(CommonEventID.Event_PlayRecordAudio, 0, true);
+                Ui.Click(loop);
                 Assert.Equal(0u, Robot.PlayingClip);
                 Leave();
             });
@@ -384,7 +385,8 @@ namespace Tests
             MainThread.InApp(() =>
             {
                 EnterWithClips("100_1.opus");
-                ThePanel().OnPlayLoopAudio();
+                OpenList();
+                Ui.Click(Panel + "/Root/AudioMsgPanel/PopBtn");
                 Assert.Empty(Told("BRIRERELRobomasterSystemPlaySound"));
                 Leave();
             });

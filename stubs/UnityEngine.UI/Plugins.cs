@@ -1,5 +1,6 @@
-// Stand-in for UI plug-ins the app names: UI Extensions' UILineRenderer, LoopScrollRect, RockVR's VideoCaptureCtrl, Firebase Crashlytics (values kept, nothing drawn or sent).
+// Stand-in for UI plug-ins the app names: UI Extensions' UILineRenderer, LoopScrollRect (makes its cells), RockVR's VideoCaptureCtrl, Firebase Crashlytics (values kept, nothing drawn or sent).
 using System;
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI.Extensions
@@ -26,7 +27,11 @@ namespace UnityEngine.UI.Extensions
 
 namespace UnityEngine.UI
 {
-    /// <summary>A scroll list that recycles its cells; here it keeps the count and the first shown cell.</summary>
+    /// <summary>
+    /// A scroll list that recycles its cells; here it keeps the count and the first shown cell, and a
+    /// refill makes totalCount cells under content from the cell prefab named by prefabName (kept for
+    /// later refills, the ones over the count inactive), sending each its index (ScrollCellIndex).
+    /// </summary>
     public class LoopScrollRect : UIBehaviour
     {
         public enum MovementType
@@ -38,6 +43,9 @@ namespace UnityEngine.UI
 
         public int totalCount;
         public RectTransform content;
+        public string prefabName;
+
+        private readonly List<GameObject> mCells = new List<GameObject>();
 
         [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
 
@@ -52,6 +60,18 @@ namespace UnityEngine.UI
         public void RefillCells(int offset = 0)
         {
             itemTypeStart = totalCount > 0 ? Math.Clamp(offset, 0, totalCount - 1) : 0;
+            for (int i = 0; !string.IsNullOrEmpty(prefabName) && i < Math.Max(totalCount, mCells.Count); i++)
+            {
+                if (i == mCells.Count)
+                {
+                    mCells.Add(Instantiate(Resources.Load<GameObject>(prefabName), content, false));
+                }
+                mCells[i].SetActive(i < totalCount);
+                if (i < totalCount)
+                {
+                    mCells[i].SendToBehaviours("ScrollCellIndex", i);
+                }
+            }
         }
 
         /// <summary>(sic) the plug-in's own spelling.</summary>

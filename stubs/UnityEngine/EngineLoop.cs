@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the frame loop (fixed step), Time, Invoke timers and deferred Destroy.
+// Stand-in for the Unity engine: the frame loop (fixed step), Time, Invoke timers, animation events and deferred Destroy.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +61,7 @@ namespace UnityEngine
                 LifeCycle.Broadcast("Update");
                 Coroutines.Run(Coroutines.Pass.Update);
                 RunTimers();
+                Animator.Advance();
                 try
                 {
                     OnFrame?.Invoke();

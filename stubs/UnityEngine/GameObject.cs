@@ -142,15 +142,25 @@ namespace UnityEngine
             return mComponents.OfType<T>().ToArray();
         }
 
+        /// <summary>On placeholder content a missing component is made on the child named after its type, as Find makes a missing child.</summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             T found = Descendants(includeInactive).SelectMany(g => g.mComponents.OfType<T>()).FirstOrDefault();
-            return found != null || !mPlaceholder ? found : GetComponent<T>();
+            return found != null || !mPlaceholder ? found : transform.FindChild(typeof(T).Name, true).GetComponent<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return Descendants(includeInactive).SelectMany(g => g.mComponents.OfType<T>()).ToArray();
+        }
+
+        /// <summary>Calls the method of that name on each of the object's behaviours that has it, as SendMessage does.</summary>
+        internal void SendToBehaviours(string method, params object[] args)
+        {
+            foreach (MonoBehaviour mb in mComponents.OfType<MonoBehaviour>().ToArray())
+            {
+                LifeCycle.Send(mb, method, args);
+            }
         }
 
         /// <summary>This object and its descendants, depth first (inactive ones only when asked).</summary>

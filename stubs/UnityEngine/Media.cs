@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: textures, sprites, materials, fonts, audio, cameras, renderers and animators (values kept, nothing drawn or played).
+// Stand-in for the Unity engine: textures, sprites, materials, fonts, audio, cameras, renderers and animators (values kept, nothing drawn or played; animators deliver their declared animation events).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -262,16 +262,54 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps the state asked for and the parameters set.</summary>
+    /// <summary>
+    /// Keeps the state asked for and the parameters set, and delivers the animation events a prefab
+    /// manifest declares for a state (nothing is animated).
+    /// </summary>
     public class Animator : Behaviour
     {
+        private static readonly List<Animator> sPlaying = new List<Animator>();
+
         private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+
+        /// <summary>The animation events: that many seconds into the state, the method is called.</summary>
+        internal readonly List<(string state, float time, string method)> mEvents = new List<(string, float, string)>();
+
+        private float mStateTime;
 
         public string currentState { get; private set; }
 
         public void Play(string stateName)
         {
             currentState = stateName;
+            mStateTime = 0f;
+            if (mEvents.Any(e => e.state == stateName) && !sPlaying.Contains(this))
+            {
+                sPlaying.Add(this);
+            }
+        }
+
+        /// <summary>
+        /// Each frame, after Update: the state of each active animator with events to come runs on, and
+        /// each event it passes calls its method by name on the animator's object, as the engine does.
+        /// </summary>
+        internal static void Advance()
+        {
+            foreach (Animator a in sPlaying.ToArray())
+            {
+                if (!a.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                string state = a.currentState;
+                float from = a.mStateTime;
+                a.mStateTime += Time.deltaTime;
+                foreach (var e in a.mEvents.Where(e => e.state == state && e.time >= from && e.time < from + Time.deltaTime).ToArray())
+                {
+                    a.gameObject.SendToBehaviours(e.method);
+                }
+            }
+            sPlaying.RemoveAll(a => IsNull(a) || !a.mEvents.Any(e => e.state == a.currentState && e.time >= a.mStateTime));
         }
 
         public void SetInteger(string name, int value)

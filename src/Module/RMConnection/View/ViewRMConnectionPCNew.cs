@@ -571,7 +571,7 @@ namespace Module.RMConnection.View {
                 .AddListener(() => {
                     pwdPop.gameObject.SetActive(false);
 
-                    CurSelctPassword = pwdPop.Find(
+                    CurSelctPassword = CurPasswordForSave = pwdPop.Find(
                             "PasswordInput/InputField")
                         .GetComponent<InputField>().text;
                     StartCoroutine(
