@@ -808,9 +808,9 @@ namespace RobotStandIn
                 }
                 // A robot that comes up on the link reports the current value of every key listened to,
                 // its link mode first (the app reads the signal by the mode).
-                foreach (string name in linkUp ? sListening.OrderBy(n => n != "BRIRERELWiFiLinkMode").ToList() : new List<string>())
+                foreach (string name in sListening.OrderBy(n => n != "BRIRERELWiFiLinkMode").ToList())
                 {
-                    if (Array.IndexOf(PowerOnState.LinkKeys, name) < 0 && sValues.ContainsKey(name))
+                    if (linkUp && Array.IndexOf(PowerOnState.LinkKeys, name) < 0 && sValues.ContainsKey(name))
                     {
                         outbox.Add(Push(catalog.ByName(name), sValues[name]));
                     }

@@ -53,12 +53,7 @@ namespace ServerStandIn
 
         private static JObject Post(string path, Dictionary<string, string> form)
         {
-            string baseURL = Environment.GetEnvironmentVariable(Servers.BaseURLSetting);
-            if (string.IsNullOrEmpty(baseURL))
-            {
-                baseURL = "http://127.0.0.1:" + Servers.DefaultPort;
-            }
-            HttpResponseMessage response = sClient.PostAsync(baseURL.TrimEnd('/') + path, new FormUrlEncodedContent(form)).Result;
+            HttpResponseMessage response = sClient.PostAsync(Servers.Start() + path, new FormUrlEncodedContent(form)).Result;
             return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
