@@ -115,6 +115,92 @@ namespace Tests
         }
 
         [Fact]
+        public void RobotSoundSwitchShowsTheRobotsStateWhenSettingsOpenAgain()
+        {
+            MainThread.InApp(() =>
+            {
+                OpenSettings();
+                string sound = Tab("Display") + "AudioNode/SwitchButton";
+                Assert.True(GameObject.Find(sound).GetComponent<ButtonSwitch>().isOn);
+                Ui.Click(sound);
+                CloseSettings();
+                Assert.False((bool)Told("BRIRERELRobomasterSystemSoundEnabled")["value"]);
+
+                OpenSettings();
+                Assert.False(GameObject.Find(Tab("Display") + "AudioNode/SwitchButton").GetComponent<ButtonSwitch>().isOn);
+                // On again, as the robot was.
+                Ui.Click(sound);
+                CloseSettings();
+            });
+        }
+
+        [Fact]
+        public void WindowModeAndItsSizeAreKeptForTheNextStart()
+        {
+            MainThread.InApp(() =>
+            {
+                string size = SettingManager.GetValue<string>("Display", "WindowSize");
+                string mode = "WindowModeNode/SwitchButton";
+                try
+                {
+                    OpenSettings();
+                    Set(Tab("Display") + mode, true);
+                    Ui.Click(Tab("Display") + "WindowModeNode/WindowSizeNode");
+                    Pick(0);
+                    CloseSettings();
+
+                    OpenSettings();
+                    Assert.True(GameObject.Find(Tab("Display") + mode).GetComponent<Toggle>().isOn);
+                    Assert.Equal("1280 * 720", Ui.TextOf(Tab("Display") + "WindowModeNode/WindowSizeNode/WindowSize"));
+                    // What the player keeps for its next start.
+                    JObject kept = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+                    Assert.Equal(new int?[] { 0, 1280, 720 }, new[] { "Screenmanager Is Fullscreen mode", "Screenmanager Resolution Width", "Screenmanager Resolution Height" }.Select(k => (int?)kept[k]));
+                }
+                finally
+                {
+                    Set(Tab("Display") + mode, false);
+                    CloseSettings();
+                    SettingManager.SetValue(size, "Display", "WindowSize");
+                    SettingManager.SaveSettingToXML();
+                }
+            });
+        }
+
+        [Fact]
+        public void ManualChannelsShowOneRowPerChannelOfTheRobotAndSendThePickedOne()
+        {
+            MainThread.InApp(() =>
+            {
+                try
+                {
+                    OpenSettings();
+                    string panel = Tab("Connection") + "WiFiSignalQualityPanel/";
+                    Ui.Click(panel + "TapToggle/Manual");
+                    EngineLoop.Run(1.5f);
+                    Transform rows = GameObject.Find(panel + "Form/Viewport/Content").transform;
+                    Assert.Equal(JToken.Parse(Robot.Get("BRIRERELWiFiLinkAvailableChannelNumbers"))["channels"].Select(c => "channel" + c),
+                        Enumerable.Range(1, rows.childCount - 1).Select(i => rows.GetChild(i).name));
+
+                    Robot.ClearReceived();
+                    Ui.Click(panel + "Form/Viewport/Content/channel6");
+                    Ui.Click("UIViewRoot/ViewInfoShow/InfoShowNode/BackGroundCopy/SelectPanel/OKButton");
+                    Assert.Equal(6, (int)Told("BRIRERELWiFiLinkCurrentChannelNumber")["value"]);
+                    Assert.Equal("2.4 GHz", Ui.TextOf(Tab("Connection") + "APPanel/WifiChannel/Text"));
+
+                    Ui.Click(panel + "TapToggle/Auto");
+                    Assert.Equal(0, (int)Told("BRIRERELWiFiLinkChannelSelectionMode")["value"]);
+                    Ui.Click("UIViewRoot/ViewInfoShow/InfoShowNode/BackGroundCopy/SelectPanel/CancelButton");
+                    CloseSettings();
+                }
+                finally
+                {
+                    Robot.Set("BRIRERELWiFiLinkCurrentChannelNumber", "149");
+                    Robot.Set("BRIRERELWiFiLinkChannelSelectionMode", "0");
+                }
+            });
+        }
+
+        [Fact]
         public void LanguageChangesTheLabelsAtOnceAndIsUsedAtTheNextStartAndTheRobotVoiceIsSet()
         {
             MainThread.InApp(() =>

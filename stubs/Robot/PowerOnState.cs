@@ -150,6 +150,7 @@ namespace RobotStandIn
             state["BRIRERELWiFiLinkPassword"] = "12341234";
             state["BRIRERELWiFiLinkChannelSelectionMode"] = 0;
             state["BRIRERELWiFiLinkCurrentChannelNumber"] = 149;
+            state["BRIRERELWiFiLinkAvailableChannelNumbers"] = new JObject { ["channels"] = new JArray(1, 6, 11, 149, 153, 157, 161, 165) };
             state["BRIRERELWiFiLinkInterference"] = 0;
             state["BRIRERELWiFiLinkDebugInfo"] = "";
             state["BRIRERELAirLinkSignalQuality"] = 100;

@@ -101,6 +101,7 @@ namespace RobotStandIn
                 if (!sFrameHooked)
                 {
                     EngineLoop.OnFrame += OnWiFiFrame;
+                    EngineLoop.OnFrame += OnSNRFrame;
                     sFrameHooked = true;
                 }
             }
@@ -453,6 +454,55 @@ namespace RobotStandIn
         {
             Set("BRIRERELWiFiLinkMode", LinkMode());
             Connect();
+        }
+
+        #endregion
+
+        #region Channel SNR
+
+        private const float SNRInterval = 1f;
+        private static float sSNRClock;
+
+        /// <summary>
+        /// Once a second while the link is up and the app has SNR pushes on: the SNR of each channel the
+        /// robot knows. It hears its own link on its current channel, at -90 dBm plus half its signal
+        /// quality, and the noise floor (-95 dBm) on the others.
+        /// </summary>
+        private static void OnSNRFrame()
+        {
+            sSNRClock -= EngineLoop.FrameTime;
+            JToken enabled = KeyValue("BRIRERELWiFiLinkSNRPushEnabled");
+            if (sSNRClock > 0 || !IsConnected || enabled == null || !(bool)enabled)
+            {
+                return;
+            }
+            sSNRClock = SNRInterval;
+            long current = (long)KeyValue("BRIRERELWiFiLinkCurrentChannelNumber");
+            long quality = (long)KeyValue("BRIRERELAirLinkSignalQuality");
+            JArray channels = new JArray();
+            foreach (JToken channel in JToken.Parse(Get("BRIRERELWiFiLinkAvailableChannelNumbers"))["channels"])
+            {
+                channels.Add(new JObject { ["channel"] = channel, ["value"] = (long)channel == current ? -90 + quality / 2 : -95 });
+            }
+            JObject snr = new JObject { ["channels"] = channels };
+            List<Emission> outbox = new List<Emission>();
+            lock (sSync)
+            {
+                sValues["BRIRERELWiFiLinkSNR"] = snr;
+                if (sListening.Contains("BRIRERELWiFiLinkSNR"))
+                {
+                    outbox.Add(Push(FindKey("BRIRERELWiFiLinkSNR"), snr));
+                }
+            }
+            Flush(outbox);
+        }
+
+        /// <summary>A single-value key's plain value (null when it has none).</summary>
+        private static JToken KeyValue(string keyName)
+        {
+            string json = Get(keyName);
+            JToken token = json != null ? JToken.Parse(json) : null;
+            return token is JObject ? token["value"] : token;
         }
 
         #endregion

@@ -95,7 +95,7 @@ namespace UnityEngine
             return FindChild(path, gameObject.mPlaceholder);
         }
 
-        /// <summary>Follows a '/' path through the children; create makes each missing child as a placeholder.</summary>
+        /// <summary>Follows a '/' path through the children; create makes each missing child of a placeholder as a placeholder.</summary>
         internal Transform FindChild(string path, bool create)
         {
             Transform t = this;
@@ -108,7 +108,7 @@ namespace UnityEngine
                 Transform next = t.mChildren.Find(c => c.name == part);
                 if (next == null)
                 {
-                    if (!create)
+                    if (!create || !t.gameObject.mPlaceholder)
                     {
                         return null;
                     }

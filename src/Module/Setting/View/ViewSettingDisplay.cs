@@ -46,6 +46,7 @@ namespace Module.Setting.View
 			mControl.PullValue(BRIRERELKeys.BRIRERELCameraAntiFlicker, OnAntiFlickerCallback);
 			mControl.PullValue(BRIRERELKeys.BRIRERELRobomasterSystemGameColorConfig, UpdateRobotColor);
 			mControl.PullValue(BRIRERELKeys.BRIRERELRobomasterSystemLeftHeadlightBrightness, UpdateRobotHeadLightBrightness);
+			mControl.PullValue(BRIRERELKeys.BRIRERELRobomasterSystemSoundEnabled, OnAudioCallback);
 
 			if(BRIRERELPlatform.Windows || BRIRERELPlatform.MacOS)
 			{
