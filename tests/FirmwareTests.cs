@@ -104,10 +104,25 @@ namespace Tests
 
         /// <summary>
         /// Runs test with the robot connected and a firmware server holding what publish puts in its
-        /// folder, on the firmware page the settings' firmware row opens; then back
-        /// to the menu, the robot at its power-on firmware and the server's release the same.
+        /// folder, on the firmware page the settings' firmware row opens.
         /// </summary>
         private static void OnFirmwarePage(Action<string> publish, Action test)
+        {
+            WithFirmwareServer(publish, () =>
+            {
+                Robot.Connect();
+                EngineLoop.Run(0.1f);
+                OpenSystemSettings();
+                Ui.Click(SystemTab + "FirmwareVersionNode");
+                test();
+            });
+        }
+
+        /// <summary>
+        /// Runs test with a firmware server holding what publish puts in its folder; then back to the
+        /// menu, the robot at its power-on firmware and the server's release the same.
+        /// </summary>
+        private static void WithFirmwareServer(Action<string> publish, Action test)
         {
             string folder = Path.Combine(Path.GetTempPath(), "firmware-server-" + Guid.NewGuid().ToString("N"));
             string oldURL = Environment.GetEnvironmentVariable("ROBOT_SERVER_URL");
@@ -118,10 +133,6 @@ namespace Tests
                 {
                     publish(folder);
                     Environment.SetEnvironmentVariable("ROBOT_SERVER_URL", server.BaseURL);
-                    Robot.Connect();
-                    EngineLoop.Run(0.1f);
-                    OpenSystemSettings();
-                    Ui.Click(SystemTab + "FirmwareVersionNode");
                     test();
                 }
                 finally
@@ -233,6 +244,41 @@ namespace Tests
                     EventMachine.Unregister(FUEventID.Event_UploadProgress, onUpload);
                     EventMachine.Unregister(FUEventID.Event_UpgradeProgress, onUpgrade);
                 }
+            });
+        }
+
+        [Fact]
+        public void EnforcedReleaseClosesDriveFromTheLinkUpUntilTheUpgradeTheSystemTabShows()
+        {
+            MainThread.InApp(() =>
+            {
+                WithFirmwareServer(folder => Publish(folder, "01.01.0600", true, true), () =>
+                {
+                    // The robot comes in reach: no visit to the firmware page.
+                    Robot.Disconnect();
+                    Robot.Connect();
+                    EngineLoop.Run(0.5f);
+                    Ui.Click("UIViewRoot/ViewMenu/Scroll View/Viewport/Content/ButtonEnterSinglePlayer");
+                    EngineLoop.Run(0.5f);
+                    Assert.Equal(Lang("common_popup_version_mismatch_desc"), Ui.TextOf(Prompt + "/BackGround/ContentText"));
+                    Ui.Click(Prompt + "/BackGroundCopy/Panel/OKButton");
+
+                    OpenSystemSettings();
+                    Assert.Equal(PowerOnVersion, Ui.TextOf(SystemTab + "FirmwareVersionNode/Text"));
+                    Ui.Click(SystemTab + "FirmwareVersionNode");
+                    Ui.Click(View + "/DownButton");
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_waitinstall"), 1f));
+                    Ui.Click(View + "/UpdateButton");
+                    Assert.True(EngineLoop.RunUntil(() => ViewText("State") == Lang("firmware_upgrade_state_lastversion"), 3f));
+                    LeavePage();
+                    OpenSystemSettings();
+                    Assert.Equal("01.01.0600", Ui.TextOf(SystemTab + "FirmwareVersionNode/Text"));
+                    Ui.Click(Setting + "/TopBar/CloseButton");
+                    EngineLoop.Run(0.5f);
+
+                    SinglePlayerTests.EnterSinglePlayer();
+                    SinglePlayerTests.Leave();
+                });
             });
         }
 

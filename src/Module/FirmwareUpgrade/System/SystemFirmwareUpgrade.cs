@@ -185,7 +185,14 @@ namespace Module.FirmwareUpgrade.System
         private void OnConnectionChange(params object[] args)
         {
             EventMachine.SendEvent(FUEventID.Event_DeviceConectChange, mControl.IsConnect());
-            QueryDeviceCfg(ReportDeviceCfg);
+            QueryDeviceCfg(ok =>
+            {
+                ReportDeviceCfg(ok);
+                if (ok)
+                {
+                    LOGIC.LogicRoot.Instance.StartCoroutine(LoadServerCfg(false));
+                }
+            });
         }
 
         #endregion
@@ -241,7 +248,7 @@ namespace Module.FirmwareUpgrade.System
                     CompareWithServer();
                     return;
                 }
-                LOGIC.LogicRoot.Instance.StartCoroutine(LoadServerCfg());
+                LOGIC.LogicRoot.Instance.StartCoroutine(LoadServerCfg(true));
             });
         }
 
@@ -264,26 +271,37 @@ namespace Module.FirmwareUpgrade.System
             return Path.Combine(Application.streamingAssetsPath, "Firmware", "GamePad") + "/";
         }
 
-        /// <summary>The server keeps the newest release of each device as &lt;deviceid&gt;.cfg.</summary>
-        private IEnumerator LoadServerCfg()
+        /// <summary>
+        /// The server keeps the newest release of each device as &lt;deviceid&gt;.cfg. Only the
+        /// page's check (forPage) shows the outcome on the page.
+        /// </summary>
+        private IEnumerator LoadServerCfg(bool forPage)
         {
             string deviceid = mDeviceRelease.deviceid;
             UnityWebRequest request = UnityWebRequest.Get(FirmwareAddress() + "/" + deviceid + ".cfg");
             yield return request.SendWebRequest();
 
-            EventMachine.SendEvent(FUEventID.Event_GetServerConnectStatus, !request.isNetworkError);
+            bool reached = !request.isNetworkError;
             FirmwareRelease release = null;
-            bool ok = !request.isNetworkError && !request.isHttpError
+            bool ok = reached && !request.isHttpError
                 && FirmwareUtils.ParserCFGByContent(request.downloadHandler.text, PackageDir(deviceid), ref release);
             request.Dispose();
+            if (ok)
+            {
+                mServerRelease = release;
+                UpdateVersionComparison();
+            }
+            if (!forPage)
+            {
+                yield break;
+            }
+            EventMachine.SendEvent(FUEventID.Event_GetServerConnectStatus, reached);
             EventMachine.SendEvent(FUEventID.Event_GetServerCfgFinish, ok ? CheckingState.CheckSuccece : CheckingState.CheckFailed);
             if (!ok)
             {
                 ChangeState(FirmwareUpgradeState.LoadCheckCfgFailed);
                 yield break;
             }
-            mServerRelease = release;
-            UpdateVersionComparison();
             CompareWithServer();
         }
 

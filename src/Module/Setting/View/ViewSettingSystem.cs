@@ -284,6 +284,7 @@ namespace Module.Setting.View
 
         private void OnFirmwareVersion(params object[] args)
         {
+            (transform.Find("Viewport/Content/FirmwareVersionNode/Text")).GetComponent<Text>().text = (string)args[0];
         }
 
         void OnIsNeedFirmwareUpgrade(params object[] args)
