@@ -129,6 +129,14 @@ namespace Tests
         }
 
         /// <summary>
+        /// The robot's camera reads the marker (at x tenths across the image).
+        /// </summary>
+        private static void See(EMarkerId marker, int x = 5)
+        {
+            Ui.Command("robot set BRIRERELVisionMarkerRunningStatus {\"Rects\":[{\"X\":0." + x + ",\"Y\":0.5,\"Width\":0.1,\"Height\":0.2,\"ID\":" + (int)marker + "}]}");
+        }
+
+        /// <summary>
         /// A player's entry in the results the judge sent at the end.
         /// </summary>
         private static Data Result(int playerID)
@@ -238,15 +246,15 @@ namespace Tests
                 List<object[]> countdown = Capture(BattleRaceEventID.EventID_FinalCountDown);
 
                 // Marker 2 before the start line does not count.
-                EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)EMarkerId.EMarkerId_2);
+                See(EMarkerId.EMarkerId_2);
                 Assert.Equal(-1, me.CurrentCheckPointID);
 
                 // The other racer crosses the start line first and leads; two checkpoints put this one ahead.
                 Remote(remote, "CmdPassCheckPoint", 0);
                 EngineLoop.Run(0.2f);
                 Assert.StartsWith("Second,0,", (string)ranks.Last()[0]);
-                EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)EMarkerId.EMarkerId_1);
-                EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)EMarkerId.EMarkerId_2);
+                See(EMarkerId.EMarkerId_1);
+                See(EMarkerId.EMarkerId_2);
                 EngineLoop.Run(0.2f);
                 Assert.Equal(1, me.CurrentCheckPointID);
                 Assert.StartsWith("Player,1,", (string)ranks.Last()[0]);
@@ -255,7 +263,7 @@ namespace Tests
                 // Three laps end at the start line: the first finisher starts 10 seconds for the rest.
                 for (int i = 2; i <= BattlePlayerRace.LapNum * 2; i++)
                 {
-                    EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)(i % 2 == 0 ? EMarkerId.EMarkerId_1 : EMarkerId.EMarkerId_2));
+                    See(i % 2 == 0 ? EMarkerId.EMarkerId_1 : EMarkerId.EMarkerId_2);
                     EngineLoop.Run(0.2f);
                 }
                 Assert.True(me.IsRaceOver);
@@ -294,7 +302,7 @@ namespace Tests
                 Assert.Equal(PlayerStateInBattle.EDead, me.LifeState);
                 EngineLoop.Run(3.5f);
                 Assert.Equal(PlayerStateInBattle.BadInjured, me.LifeState);
-                EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)EMarkerId.EMarkerId_Reviver);
+                See(EMarkerId.EMarkerId_Reviver);
                 Assert.Equal(PlayerStateInBattle.ENormal, me.LifeState);
                 Assert.Equal(RobotState.ReviveWithWudi, (RobotState)(long)Told("BRIRERELRobomasterSystemRevive").Last()["value"]);
                 Robot.Set("BRIRERELRobomasterSystemCurrentHP", "100");
@@ -311,12 +319,12 @@ namespace Tests
                 Assert.True(judge.NetworkmTime < time);
                 Assert.False(RealController.Instance.ControlLock);
 
-                // Blue stays on A (its robot reads the marker every 0.2 s): after 50 steps of 2 A is
+                // Blue stays on A (its robot reads the marker every 0.2 s, moving across the image): after 50 steps of 2 A is
                 // blue's, all strongholds in play are held and blue wins.
                 List<object[]> captured = Capture(BattleTeamEventID.EventID_HoldStrongholdResult);
                 for (int i = 0; i < 60 && judge.NetworkmWinTeamID == -1000; i++)
                 {
-                    EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, (int)EMarkerId.EMarkerId_A);
+                    See(EMarkerId.EMarkerId_A, 4 + i % 2);
                     EngineLoop.Run(0.2f);
                 }
                 Assert.Equal(1f, (float)captured.Last()[4]);

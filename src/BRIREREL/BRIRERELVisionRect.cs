@@ -4,7 +4,7 @@ namespace BRIREREL
 {
     /// <summary>
     /// A rectangle the vision module found in the video image: centre and size, as fractions of
-    /// the image.
+    /// the image; on a marker report, the id of the marker read.
     /// </summary>
     public class BRIRERELVisionRect
     {
@@ -19,5 +19,8 @@ namespace BRIREREL
 
         [JsonProperty]
         public float Height { get; set; }
+
+        [JsonProperty]
+        public int ID { get; set; }
     }
 }

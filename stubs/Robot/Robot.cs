@@ -665,6 +665,26 @@ namespace RobotStandIn
             {
                 outbox.Add(Push(key, value));
             }
+            if (keyName == "BRIRERELRobomasterSystemGameConfigList")
+            {
+                TakeMaxHP((JArray)value["list"], outbox);
+            }
+        }
+
+        /// <summary>
+        /// The game config list starts with the judge rules (their count, then id,value pairs): a maximum
+        /// HP (1004) becomes the robot's total and current HP.
+        /// </summary>
+        private static void TakeMaxHP(JArray list, List<Emission> outbox)
+        {
+            for (int i = 1; i < 1 + 2 * (int)list[0]; i += 2)
+            {
+                if ((int)list[i] == 1004)
+                {
+                    Store("BRIRERELRobomasterSystemTotalHP", FindKey("BRIRERELRobomasterSystemTotalHP"), list[i + 1], outbox);
+                    Store("BRIRERELRobomasterSystemCurrentHP", FindKey("BRIRERELRobomasterSystemCurrentHP"), list[i + 1], outbox);
+                }
+            }
         }
 
         private static Emission Push(RobotKey key, JToken value)

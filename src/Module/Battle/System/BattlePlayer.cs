@@ -770,6 +770,17 @@ namespace Module.Battle.System
         }
 
         /// <summary>
+        /// Each marker the robot read (Event_RobotCatchMarker) is reported by its id.
+        /// </summary>
+        protected void OnRobotCatchMarker(params object[] args)
+        {
+            foreach (BRIRERELVisionRect rect in (List<BRIRERELVisionRect>)args[0])
+            {
+                EventMachine.SendEvent(BattleTeamEventID.EventID_GetStrongholdMarker, rect.ID);
+            }
+        }
+
+        /// <summary>
         /// 收到自定义技能状态数据
         /// </summary>
         private void OnCustomSkillStateUpdate(params object[] args)

@@ -70,6 +70,7 @@ namespace Module.Battle.System
         {
             base.PlayerStart();
             EventMachine.Register(BattleTeamEventID.EventID_GetStrongholdMarker, OnGetMarker);
+            EventMachine.Register(CommonEventID.Event_RobotCatchMarker, OnRobotCatchMarker);
             EventMachine.SendEvent(BattleRaceEventID.EventID_InitCheckPointUI, CheckPoints.Length);
             EventMachine.SendEvent(BattleRaceEventID.EventID_InitLapNumUI, LapNum);
         }
@@ -77,6 +78,7 @@ namespace Module.Battle.System
         public override void PlayerStop()
         {
             EventMachine.Unregister(BattleTeamEventID.EventID_GetStrongholdMarker, OnGetMarker);
+            EventMachine.Unregister(CommonEventID.Event_RobotCatchMarker, OnRobotCatchMarker);
             base.PlayerStop();
         }
 

@@ -46,6 +46,7 @@ namespace Module.Battle.System
         {
             base.PlayerStart();
             EventMachine.Register(BattleTeamEventID.EventID_GetStrongholdMarker, OnGetStrongholdMarker);
+            EventMachine.Register(CommonEventID.Event_RobotCatchMarker, OnRobotCatchMarker);
         }
 
         public override void PlayerStop()
@@ -53,6 +54,7 @@ namespace Module.Battle.System
             EventMachine.Unregister(BattleEventID.EventID_RobotAttackSuccess, OnAttackSuccess);
             EventMachine.Unregister(BattleEventID.EventID_RobotKillSuccess, OnKillSuccess);
             EventMachine.Unregister(BattleTeamEventID.EventID_GetStrongholdMarker, OnGetStrongholdMarker);
+            EventMachine.Unregister(CommonEventID.Event_RobotCatchMarker, OnRobotCatchMarker);
             base.PlayerStop();
         }
 
