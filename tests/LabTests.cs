@@ -9,6 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 using Base.AppService;
+using Base.CONTROL;
 using Base.TOOL;
 using BRIREREL;
 using COMMON;
@@ -129,7 +130,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ANewProgramSavedByThePageIsWrittenSignedAndEncryptedListedReopenedAndRunOnTheRobotAndATamperedFileIsRefused()
+        public void ANewProgramSavedByThePageIsWrittenSignedAndEncryptedRunOnTheRobotListedAndReopenedAndATamperedFileIsRefused()
         {
             MainThread.InApp(() =>
             {
@@ -151,21 +152,35 @@ namespace Tests
                 string file = BRIRERELLabManager.Instance.PathForProject(saved);
                 Assert.DoesNotContain("print(1)", File.ReadAllText(file));
 
-                Ui.Click(View + "/CodePage/TopBar/BackButton");
-                Assert.False(page.GetVisibility());
-                Ui.Click(View + "/ProgramList/TopBar/SwitchButton");
-                Assert.Equal(saved.Title, Title(Rows(PyCodeList)[0]));
                 Robot.ClearReceived();
-                Ui.Click(PyCodeList + "/ButtonSample(Clone)[0]");
-                Assert.Equal(saved.Title, Ui.TextOf(View + "/CodePage/TopBar/TittleText"));
-                Assert.True(page.GetVisibility());
                 Ui.Click(View + "/CodePage/TopBar/TopButtons/RunOnCarButton");
                 EngineLoop.RunUntil(() => Told("BRIRERELRobomasterSystemControlScratch").Length > 0, 3f);
                 Assert.Equal(saved.GuidNum, (string)Told("BRIRERELRobomasterSystemUploadScratch").Single()["guid"]);
                 Assert.Equal((int)BRIRERELControlScratchType.Start, (int)Told("BRIRERELRobomasterSystemControlScratch").Single()["type"]);
                 EngineLoop.Run(0.3f);
+                Assert.Equal("Stop", Ui.TextOf(View + "/CodePage/TopBar/TopButtons/RunOnCarButton/Text"));
                 Ui.Click(View + "/CodePage/TopBar/TopButtons/RunOnCarButton");
                 Assert.Equal((int)BRIRERELControlScratchType.Stop, (int)Told("BRIRERELRobomasterSystemControlScratch").Last()["type"]);
+
+                // The FPV tool: the robot's video over the expanded FPV panel; its back returns to the page.
+                Ui.Click(View + "/CodePage/TopBar/TopButtons/FPVButton");
+                Assert.True(Robot.VideoOn);
+                Assert.False(page.GetVisibility());
+                Assert.NotNull(GameObject.Find(View + "/CodePage/FPVPanel/FirePanel"));
+                Assert.False(RealController.Instance.GunLock);
+                Ui.Click("UIViewRoot/ViewFPVTool/BackButton");
+                Assert.False(Robot.VideoOn);
+                Assert.True(page.GetVisibility());
+                Assert.Null(GameObject.Find(View + "/CodePage/FPVPanel/FirePanel"));
+                Assert.True(RealController.Instance.GunLock);
+
+                Ui.Click(View + "/CodePage/TopBar/BackButton");
+                Assert.False(page.GetVisibility());
+                Ui.Click(View + "/ProgramList/TopBar/SwitchButton");
+                Assert.Equal(saved.Title, Title(Rows(PyCodeList)[0]));
+                Ui.Click(PyCodeList + "/ButtonSample(Clone)[0]");
+                Assert.Equal(saved.Title, Ui.TextOf(View + "/CodePage/TopBar/TittleText"));
+                Assert.True(page.GetVisibility());
                 Ui.Click(View + "/CodePage/TopBar/BackButton");
 
                 BRIRERELScratchProject loaded = new BRIRERELLabManager().GetProjectByGuid(saved.GuidNum);

@@ -168,7 +168,6 @@ namespace Module.LAB.View
             // args[0].
             EventMachine.Register(CommonEventID.Event_UIView_Close, OnFPVBack);
             EventMachine.Register(CommonEventID.Event_Logic_WebViewHide, OnWebviewHide);
-            EventMachine.Register(LABEventID.Event_DidUploadedScratch, OnDidUploadedScratch);
         }
 
         private void UnRegisterEvent()
@@ -180,7 +179,6 @@ namespace Module.LAB.View
             EventMachine.Unregister(CommonEventID.Event_UIView_Close, OnCloseRMSettingpanel);
             EventMachine.Unregister(CommonEventID.Event_UIView_Close, OnFPVBack);
             EventMachine.Unregister(CommonEventID.Event_Logic_WebViewHide, OnWebviewHide);
-            EventMachine.Unregister(LABEventID.Event_DidUploadedScratch, OnDidUploadedScratch);
         }
 
         /// <summary>
@@ -231,7 +229,6 @@ namespace Module.LAB.View
         {
             isFPVToolShow = true;
             EventMachine.SendEvent(CommonEventID.Event_UIView_Open, ModuleType.MT_FPVTool);
-            EventMachine.SendEvent(LABEventID.ModuleFPVExpand, true);
             U3DSingleton<VirtualControlManager>.Instance.SetVisibility(false);
         }
 
@@ -285,11 +282,10 @@ namespace Module.LAB.View
             if (state == LABScriptState.Complete || state == LABScriptState.None)
             {
                 UnityEngine.Debug.Log("RUN the code on real car");
-                // Reads CurrentEditingProject without a null check, so a project must be open when
-                // the run button is clicked.
+                // The program opened from the list, or the one the page last saved.
                 needRunKey = BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum;
                 UpdateState(LABScriptState.Uploading);
-                EventMachine.SendEvent(LABEventID.Event_UploadScratch, needRunKey, null);
+                U3DSingleton<VirtualControlManager>.Instance.UploadAndRun(needRunKey);
                 TimeoutUnavailableState(true, mUploadingTimeoutKey);
             }
             else
@@ -299,17 +295,6 @@ namespace Module.LAB.View
                 UpdateState(LABScriptState.Stopping);
                 U3DSingleton<VirtualControlManager>.Instance.StopCode(BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum, BRIRERELLabManager.Instance.CurrentEditingProject.Sign, null);
                 TimeoutUnavailableState(true, mStoppingTimeoutKey);
-            }
-        }
-
-        /// <summary>
-        /// The program sent for running runs once the robot has it.
-        /// </summary>
-        private void OnDidUploadedScratch(params object[] args)
-        {
-            if ((bool)args[0] && (string)args[1] == needRunKey)
-            {
-                U3DSingleton<VirtualControlManager>.Instance.RunCodeWithControlType(needRunKey, BRIRERELLabManager.Instance.CurrentEditingProject.Sign, null);
             }
         }
 

@@ -87,6 +87,8 @@ namespace Module.LAB.View
             mController.RemoveListener(BRIRERELKeys.BRIRERELRobomasterWaterGunShootFrequency, OnGunFire, this);
 
             mController.GunLock = gunLock;
+            // Collapsing sends toasts to the lab's page; away from the panel they show in the toast view.
+            Toast.ToastAction = null;
         }
 
         void OnDestroy()

@@ -132,7 +132,8 @@ namespace Module.LAB.Virtual
             var guid = message.Args["guid"];
             var appMinVersion = "";
             if (message.Args.ContainsKey("appMinVersion")) appMinVersion = message.Args["appMinVersion"];
-            SaveScratchContent(pythonCode, scratchDescription, codeType, guid, appMinVersion, false, null);
+            BRIRERELLabManager.Instance.CurrentEditingProject = SaveScratchContent(pythonCode, scratchDescription,
+                codeType, guid, appMinVersion, false, null);
             ackMessageIfNeeded(message);
         }
 
@@ -622,6 +623,7 @@ namespace Module.LAB.Virtual
                 else
                 {
                     UpdateState(LABScriptState.Complete);
+                    EventMachine.SendEvent(VirtualRealControlEvent.Complete);
                     m_needRunScriptGuid = null;
                     Debug.Log("upload guid failed, set need run guid to nil");
                 }
@@ -738,6 +740,16 @@ namespace Module.LAB.Virtual
             if (needUpload) EventMachine.SendEvent(LABEventID.Event_UploadScratch, project.GuidNum, uploadCallBack);
             BRIRERELLabManager.Instance.DeleteOldNameProject(project);
             return project;
+        }
+
+        /// <summary>
+        /// The code page's run button: the program runs once the robot has it (OnScratchDidUpload).
+        /// </summary>
+        public void UploadAndRun(string guid)
+        {
+            m_needRunScriptGuid = guid;
+            UpdateState(LABScriptState.Uploading);
+            EventMachine.SendEvent(LABEventID.Event_UploadScratch, guid, null);
         }
 
         public bool StopCode(Action<bool> stopCodeCallback)

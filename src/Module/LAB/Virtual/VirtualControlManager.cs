@@ -381,6 +381,9 @@ public class VirtualControlManager : U3DSingleton<VirtualControlManager>
         realControl.SendRunScript(key,sign, true, callback);
         return true;
     }
+    public void UploadAndRun(string key){
+        codeModuleController.UploadAndRun(key);
+    }
     public bool StopCode(string key,string sign,Action<bool> callback){
         realControl.SendRunScript(key,sign,false, callback);
         return true;
