@@ -39,7 +39,7 @@ namespace Tests
                 Robot.Attach();
                 CoroutineTool[] tools = UnityEngine.Object.FindObjectsOfType<CoroutineTool>();
                 BRIRERELAreaCodeGetter[] getters = LOGIC.LogicRoot.Instance.GetComponents<BRIRERELAreaCodeGetter>();
-                Servers.CountryCode = "JP";
+                Environment.SetEnvironmentVariable(Servers.CountryCodeSetting, "JP");
                 Servers.ClearReceived();
                 BRIRERELPlayerPrefs.SetString("kCountryCodeCacheKey", "US");
 
@@ -52,7 +52,7 @@ namespace Tests
                 // A SIM card and a position in Manchester: the SIM's code at once, then the
                 // position's through the border data; the network's and a later position's
                 // never beat them, nor a custom code.
-                Robot.SimCountryCode = "DE";
+                Environment.SetEnvironmentVariable(Robot.SimCountryCodeSetting, "DE");
                 Input.location.isEnabledByUser = true;
                 Input.location.lastData = new LocationInfo { latitude = 53.48f, longitude = -2.24f };
                 BRIRERELContryCodeContext byGPS = new BRIRERELContryCodeContext();
@@ -65,10 +65,10 @@ namespace Tests
                 RunUntil(() => false, 0.5);
                 Assert.Equal(new[] { "GB", "FR" }, changes);
 
-                Robot.SimCountryCode = null;
+                Environment.SetEnvironmentVariable(Robot.SimCountryCodeSetting, null);
                 Input.location.isEnabledByUser = false;
                 Input.location.lastData = new LocationInfo();
-                Servers.CountryCode = null;
+                Environment.SetEnvironmentVariable(Servers.CountryCodeSetting, null);
                 foreach (CoroutineTool tool in UnityEngine.Object.FindObjectsOfType<CoroutineTool>().Except(tools))
                 {
                     CoroutineTool.DeleteCoroutineTool(tool);

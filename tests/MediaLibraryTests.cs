@@ -37,6 +37,9 @@ namespace Tests
                 SinglePlayerTests.EnterSinglePlayer();
                 SinglePlayerTests.PhotoAndRecording(2, 2f);
                 SinglePlayerTests.Leave();
+                // A new start: the robot powers on again with its album.
+                Robot.Reset();
+                Robot.Connect();
 
                 Ui.Click("UIViewRoot/ViewMenu/MediaLibraryButton");
                 string day;

@@ -1,5 +1,8 @@
 // Stand-in for the phone's SIM card as the native side reads it: the country code it answers the
-// app's CountryCodeFromSIM native function with (none by default, as on a machine without a SIM).
+// app's CountryCodeFromSIM native function with, the SIM_COUNTRY_CODE setting (unset: none, as on a
+// machine without a SIM).
+using System;
+
 namespace RobotStandIn
 {
     public static partial class Robot
@@ -7,14 +10,7 @@ namespace RobotStandIn
         /// <summary>The app's BRIRERELNativeFunctionKeys.CountryCodeFromSIM.</summary>
         private const uint CountryCodeFromSIMFunction = 4;
 
-        private static string sSimCountryCode;
-
-        /// <summary>The SIM card's country code (null or empty: no SIM card).</summary>
-        public static string SimCountryCode
-        {
-            get { lock (sSync) { return sSimCountryCode; } }
-            set { lock (sSync) { sSimCountryCode = value; } }
-        }
+        public const string SimCountryCodeSetting = "SIM_COUNTRY_CODE";
 
         static partial void AttachCountryCode()
         {
@@ -24,7 +20,7 @@ namespace RobotStandIn
                 {
                     return false;
                 }
-                e.ReplyString(SimCountryCode ?? "");
+                e.ReplyString(Environment.GetEnvironmentVariable(SimCountryCodeSetting) ?? "");
                 return true;
             });
         }

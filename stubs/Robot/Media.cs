@@ -1,8 +1,10 @@
 // Stand-in for the robot: its camera and microphone streams (video frames and audio blocks while the app
-// watches), the photos and recordings it hands to the app's local album, and its speaker's voice clips.
+// watches), the photos and recordings it hands to the app's local album (the photos' originals kept on its SD
+// card, <persistentDataPath>/RobotStandIn/Album/, across starts, until a format), and its speaker's voice clips.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -39,6 +41,8 @@ namespace RobotStandIn
         private const int VideoType = 2;
         private const float ClipFrameSeconds = 0.02f;
         private const uint PlayModeStop = 0;
+        private const float FormatSeconds = 1f;
+        private const long MB = 1 << 20;
 
         private static readonly byte[] sJpeg = { 0xFF, 0xD8, 0xFF, 0xD9 };
         private static readonly byte[] sMp4 = { 0, 0, 0, 16, (byte)'f', (byte)'t', (byte)'y', (byte)'p', (byte)'i', (byte)'s', (byte)'o', (byte)'m', 0, 0, 0, 0 };
@@ -55,10 +59,10 @@ namespace RobotStandIn
         private static int sAlbumIndex;
         private static float sRecordStart = -1f;
         private static int sRecordSecondsTold;
-        private static readonly Dictionary<string, byte[]> sOriginals = new Dictionary<string, byte[]>(StringComparer.Ordinal);
         private static readonly Dictionary<uint, float> sClips = new Dictionary<uint, float>();
         private static uint sPlayingClip;
         private static float sPlayingUntil = -1f;
+        private static float sFormatUntil = -1f;
         private static readonly List<string> sOriginalsAsked = new List<string>();
 
         /// <summary>True between the app's StartVideo and StopVideo.</summary>
@@ -100,10 +104,10 @@ namespace RobotStandIn
                     EngineLoop.OnFrame += OnMediaFrame;
                     sMediaFrameHooked = true;
                 }
-                // The robot's own media goes with the power-on state; the app's requests (video on,
-                // album folders) are kept as the app's listening registrations are.
+                // The robot's own media goes with the power-on state (its SD card's album stays); the app's
+                // requests (video on, album folders) are kept as the app's listening registrations are.
                 sRecordStart = -1f;
-                sOriginals.Clear();
+                sFormatUntil = -1f;
                 sClips.Clear();
                 sPlayingClip = 0;
                 sPlayingUntil = -1f;
@@ -115,6 +119,8 @@ namespace RobotStandIn
             OnEvent(RobotEventType.LocalAlbum, OnLocalAlbum);
             OnAction("BRIRERELRobomasterSystemPushFile", OnPushFile);
             OnAction("BRIRERELRobomasterSystemPlaySound", OnPlaySound);
+            OnAction("BRIRERELCameraFormatSDCard", OnFormatSDCard);
+            TellFreeSpace();
         }
 
         private static bool SetVideo(bool on)
@@ -151,6 +157,7 @@ namespace RobotStandIn
             TellRecordTime();
             SendOriginals();
             EndClip();
+            EndFormat();
         }
 
         private static void SendVideoFrame()
@@ -247,7 +254,7 @@ namespace RobotStandIn
             }
         }
 
-        /// <summary>A photo: its thumbnail goes to the app's thumbnail folder; the original stays on the robot until the app loads it.</summary>
+        /// <summary>A photo: its thumbnail goes to the app's thumbnail folder; the original stays on the robot's card until the app loads it.</summary>
         private static void TakePhoto()
         {
             string name = NextAlbumName(PhotoType, sJpeg.Length, 0);
@@ -255,10 +262,8 @@ namespace RobotStandIn
             {
                 return;
             }
-            lock (sSync)
-            {
-                sOriginals[name] = sJpeg;
-            }
+            WriteAlbumFile(SDCardAlbum, name + ".jpg", sJpeg);
+            TellFreeSpace();
             WriteAlbumFile(ThumbnailFolder(), name + ".jpg", sJpeg);
             Console.Error.WriteLine("robot: album photo " + name);
             SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchThumbnailSuceed, name);
@@ -304,17 +309,13 @@ namespace RobotStandIn
 
         private static void LoadOriginal(string name)
         {
-            byte[] data;
-            lock (sSync)
-            {
-                sOriginals.TryGetValue(name, out data);
-            }
-            if (data == null || AlbumFolder() == null)
+            string original = Path.Combine(SDCardAlbum, name + ".jpg");
+            if (!File.Exists(original) || AlbumFolder() == null)
             {
                 SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchOriginPhotoFailed, name);
                 return;
             }
-            WriteAlbumFile(AlbumFolder(), name + ".jpg", data);
+            WriteAlbumFile(AlbumFolder(), name + ".jpg", File.ReadAllBytes(original));
             SendToApp(RobotEventType.LocalAlbum, AlbumStep.FetchOriginPhotoSucceed, name);
         }
 
@@ -355,6 +356,54 @@ namespace RobotStandIn
         private static string ThumbnailFolder()
         {
             lock (sSync) { return sThumbnailPath; }
+        }
+
+        /// <summary>Where the robot's SD card keeps the photos' originals, across starts.</summary>
+        private static string SDCardAlbum
+        {
+            get { return Path.Combine(Application.persistentDataPath, "RobotStandIn", "Album"); }
+        }
+
+        /// <summary>The card's free space follows what its album holds (whole MB, rounded up).</summary>
+        private static void TellFreeSpace()
+        {
+            long used = Directory.Exists(SDCardAlbum) ? new DirectoryInfo(SDCardAlbum).GetFiles().Sum(file => file.Length) : 0;
+            long total;
+            lock (sSync)
+            {
+                total = long.Parse(PlainValue("BRIRERELCameraSDCardTotalSpaceInMB"));
+            }
+            Set("BRIRERELCameraSDCardRemaingSpaceInMB", (total - (used + MB - 1) / MB).ToString());
+        }
+
+        /// <summary>The format: formatting at once; its time later the album is gone, the space free and formatting over.</summary>
+        private static int OnFormatSDCard(string json)
+        {
+            lock (sSync)
+            {
+                sFormatUntil = Time.time + FormatSeconds;
+            }
+            Set("BRIRERELCameraSDCardIsFormatting", "true");
+            return RobotError.None;
+        }
+
+        private static void EndFormat()
+        {
+            lock (sSync)
+            {
+                if (sFormatUntil < 0f || Time.time < sFormatUntil)
+                {
+                    return;
+                }
+                sFormatUntil = -1f;
+            }
+            if (Directory.Exists(SDCardAlbum))
+            {
+                Directory.Delete(SDCardAlbum, true);
+            }
+            Console.Error.WriteLine("robot: SD card formatted");
+            TellFreeSpace();
+            Set("BRIRERELCameraSDCardIsFormatting", "false");
         }
 
         private static void WriteAlbumFile(string folder, string fileName, byte[] data)

@@ -86,6 +86,7 @@ namespace RobotStandIn
             AttachActivation();
             AttachCountryCode();
             AttachLab();
+            OnAction("BRIRERELRobomasterBatteryShutdown", OnShutdown);
         }
 
         // Each area of the robot that answers more than keys adds its handlers in its own file.
@@ -812,6 +813,14 @@ namespace RobotStandIn
                 return true;
             }
             return false;
+        }
+
+        /// <summary>Shutdown: the robot powers off, so the link drops.</summary>
+        private static int OnShutdown(string json)
+        {
+            Console.Error.WriteLine("robot: shutting down");
+            Disconnect();
+            return RobotError.None;
         }
 
         private static List<Emission> SetLink(bool up)

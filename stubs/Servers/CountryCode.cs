@@ -1,18 +1,22 @@
 // Stand-in for the maker's country-code service: answers GET <base>/api/countrycode with the country
-// it is told, as {"result":{"country_code":".."}}; on loopback the caller's country is unknown
-// until then, and the answer holds no code.
+// of the caller's address, which the SERVER_COUNTRY_CODE setting gives for this machine, as
+// {"result":{"country_code":".."}}; unset, the caller's country is unknown and the answer holds no code.
+using System;
+
 namespace ServerStandIn
 {
     public static partial class Servers
     {
         public const string CountryCodePath = "/api/countrycode";
-
-        /// <summary>The country code it answers with (none by default).</summary>
-        public static string CountryCode { get; set; }
+        public const string CountryCodeSetting = "SERVER_COUNTRY_CODE";
 
         static partial void AttachCountryCode()
         {
-            Route(CountryCodePath, call => CountryCode == null ? "{\"result\":{}}" : "{\"result\":{\"country_code\":\"" + CountryCode + "\"}}");
+            Route(CountryCodePath, call =>
+            {
+                string code = Environment.GetEnvironmentVariable(CountryCodeSetting);
+                return code == null ? "{\"result\":{}}" : "{\"result\":{\"country_code\":\"" + code + "\"}}";
+            });
         }
     }
 }
