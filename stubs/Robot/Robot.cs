@@ -86,6 +86,7 @@ namespace RobotStandIn
             AttachActivation();
             AttachCountryCode();
             AttachLab();
+            OnAction("BRIRERELRobomasterBatteryShutdown", OnShutdown);
         }
 
         // Each area of the robot that answers more than keys adds its handlers in its own file.
@@ -665,6 +666,26 @@ namespace RobotStandIn
             {
                 outbox.Add(Push(key, value));
             }
+            if (keyName == "BRIRERELRobomasterSystemGameConfigList")
+            {
+                TakeMaxHP((JArray)value["list"], outbox);
+            }
+        }
+
+        /// <summary>
+        /// The game config list starts with the judge rules (their count, then id,value pairs): a maximum
+        /// HP (1004) becomes the robot's total and current HP.
+        /// </summary>
+        private static void TakeMaxHP(JArray list, List<Emission> outbox)
+        {
+            for (int i = 1; i < 1 + 2 * (int)list[0]; i += 2)
+            {
+                if ((int)list[i] == 1004)
+                {
+                    Store("BRIRERELRobomasterSystemTotalHP", FindKey("BRIRERELRobomasterSystemTotalHP"), list[i + 1], outbox);
+                    Store("BRIRERELRobomasterSystemCurrentHP", FindKey("BRIRERELRobomasterSystemCurrentHP"), list[i + 1], outbox);
+                }
+            }
         }
 
         private static Emission Push(RobotKey key, JToken value)
@@ -792,6 +813,14 @@ namespace RobotStandIn
                 return true;
             }
             return false;
+        }
+
+        /// <summary>Shutdown: the robot powers off, so the link drops.</summary>
+        private static int OnShutdown(string json)
+        {
+            Console.Error.WriteLine("robot: shutting down");
+            Disconnect();
+            return RobotError.None;
         }
 
         private static List<Emission> SetLink(bool up)
