@@ -42,11 +42,10 @@ namespace Tests
         }
 
         /// <summary>Leaves the menu for a module and comes back, so the menu starts again.</summary>
-        private static void RestartMenu()
+        internal static void RestartMenu()
         {
-            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterModule, ModuleType.MT_FirmwareUpgrade);
-            EngineLoop.Run(0.1f);
-            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
+            Ui.Click("UIViewRoot/ViewMenu/MediaLibraryButton");
+            Ui.Click("UIViewRoot/ViewMediaLibrary/BackButton");
             EngineLoop.Run(0.1f);
         }
 

@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 using BRIREREL;
 using COMMON;
 using LOGIC;
-using RobotStandIn;
 
 namespace Tests
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-using Base.AppService;
 using Base.TOOL;
 using COMMON;
 using LOGIC;
@@ -83,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PromptButtonsRunTheirCallbackAndClose()
+        public void PromptButtonsRunTheirCallbackAndCloseAndLoadingCoversAModuleStart()
         {
             MainThread.InApp(() =>
             {
@@ -105,6 +104,17 @@ namespace Tests
 
                 Assert.Equal("note-ok ok cancel ", calls);
                 Assert.Null(GameObject.Find("UIViewRoot/ViewInfoShow"));
+
+                // The loading view is up while a module starts and goes once the module's view is open.
+                bool loading = false;
+                BaseEventMachine.OnEvent onStart = args => loading = GameObject.Find("UIViewRoot/ViewLoading") != null;
+                EventMachine.Register(CommonEventID.Event_Logic_StateEnter, onStart);
+                Ui.Click("UIViewRoot/ViewMenu/MediaLibraryButton");
+                EventMachine.Unregister(CommonEventID.Event_Logic_StateEnter, onStart);
+                Assert.True(loading);
+                Assert.Null(GameObject.Find("UIViewRoot/ViewLoading"));
+                Ui.Click("UIViewRoot/ViewMediaLibrary/BackButton");
+                EngineLoop.Run(0.5f);
             });
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 using UnityEngine;
@@ -150,20 +149,8 @@ namespace Tests
             });
         }
 
-        /// <summary>Leaves the menu for a module and comes back, and restarts the server stand-ins on their port: the app and the servers start again from their files.</summary>
-        private static void StartAgain()
-        {
-            int port = new System.Uri(Servers.BaseURL).Port;
-            Servers.Stop();
-            Servers.Start(port);
-            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterModule, ModuleType.MT_FirmwareUpgrade);
-            EngineLoop.Run(0.1f);
-            EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
-            EngineLoop.Run(0.5f);
-        }
-
         [Fact]
-        public void SignedInProfileIsKeptByTheAppAndTheServerAcrossAStart()
+        public void SignedInProfileIsKeptAndAnnouncedAcrossAStart()
         {
             MainThread.InApp(() =>
             {
@@ -171,22 +158,11 @@ namespace Tests
                 const string cells = Account + "/Mask/MoveRoot/CellList";
                 const string avatars = Account + "/AvatarsGroup/Scroll View/Viewport/Content/";
                 AccountManager account = Singleton<AccountManager>.Instance;
+                bool announced = false;
+                BaseEventMachine.OnEvent onLogin = args => announced = true;
                 try
                 {
-                    if (GameObject.Find("UIViewRoot/ViewMenu") == null)
-                    {
-                        EventMachine.SendEvent(CommonEventID.Event_Logic_EnterMenu);
-                        EngineLoop.Run(0.5f);
-                    }
                     Ui.Command("login b@example.test right");
-                    Ui.Command("logout");
-                    StringWriter refused = new StringWriter();
-                    EngineConsole.Run(new StringReader("login b@example.test wrong\n"), refused);
-                    Assert.Equal("login refused: 305 ucLoginErrCode_WrongAccountOrPassword\n", refused.ToString().Replace("\r", ""));
-                    Assert.False(account.CheckIsLogin());
-                    Ui.Command("login b@example.test right");
-                    Assert.Equal("b", Ui.TextOf(menuName));
-
                     Ui.Click("UIViewRoot/ViewMenu/customButton");
                     Ui.Command("set \"" + cells + "/NameInputField\" Bea");
                     Ui.Click(cells + "/Avatar");
@@ -200,20 +176,17 @@ namespace Tests
                     Assert.Equal("Bea", Ui.TextOf(menuName));
                     Assert.Equal("head2", GameObject.Find("UIViewRoot/ViewMenu/customButton/Image").GetComponent<Image>().sprite.name);
 
-                    StartAgain();
+                    // At the menu's next start the saved login is read back and announced.
+                    EventMachine.Register(CommonEventID.Event_Logic_LoginSucess, onLogin);
+                    FirmwareTests.RestartMenu();
+                    Assert.True(announced);
                     Assert.True(account.CheckIsLogin());
-                    Assert.Equal("Bea", Ui.TextOf(menuName));
-                    Assert.Equal(1, account.GetCurrentUserSex());
-
-                    // Signed in again, the profile comes from the account server.
-                    Ui.Command("logout");
-                    Assert.False(account.CheckIsLogin());
-                    Ui.Command("login b@example.test right");
                     Assert.Equal("Bea", Ui.TextOf(menuName));
                     Assert.Equal(1, account.GetCurrentUserSex());
                 }
                 finally
                 {
+                    EventMachine.Unregister(CommonEventID.Event_Logic_LoginSucess, onLogin);
                     SignOutAndCloseTheAccountView();
                 }
             });

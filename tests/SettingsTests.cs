@@ -347,7 +347,6 @@ namespace Tests
                 OpenSettings();
                 Robot.Set("BRIRERELRobomasterSystemSightBeadPosition", "{\"zoomInSightBeadPositionX\":5000,\"zoomInSightBeadPositionY\":5000,\"zoomOutSightBeadPositionX\":5000,\"zoomOutSightBeadPositionY\":5000}");
                 Ui.Click(Tab("Control") + "ReticleSettingNode");
-                GameObject reticle = GameObject.Find(Setting + "/ReticleSettingView");
                 Assert.Equal("0.00", Ui.TextOf(Setting + "/ReticleSettingView/bg/X"));
 
                 Ui.Click(Setting + "/ReticleSettingView/DButton");
@@ -358,7 +357,6 @@ namespace Tests
                 Assert.True((int)told["zoomInSightBeadPositionX"] > 5000);
                 Assert.Equal(5000, (int)told["zoomInSightBeadPositionY"]);
 
-                reticle.SetActive(false);
                 CloseSettings();
             });
         }

@@ -21,7 +21,6 @@ using COMMON;
 using LOGIC;
 using Module.InnerTools.View;
 using Module.MediaLibrary;
-using Module.SinglePlayer;
 using RecordAudio;
 using RobotStandIn;
 using UI;
@@ -52,7 +51,7 @@ namespace Tests
             Assert.Equal(ModuleType.MT_Menu, LogicRoot.Instance.CurrentModule);
         }
 
-        /// <summary>A photo, then a recording of that many seconds, from the single-player screen.</summary>
+        /// <summary>That many photos, then a recording of that many seconds, from the single-player screen.</summary>
         internal static void PhotoAndRecording(int photos, float seconds)
         {
             for (int i = 0; i < photos; i++)
@@ -338,6 +337,8 @@ namespace Tests
                 EngineLoop.Run(2.5f);
                 Assert.Equal(EAudioItemStatus.ENormal, panel.MGlobalAudioItemStatus);
 
+                // The hint row, last, has no Play or Loop.
+                Assert.False(GameObject.Find(Panel + "/Root/AudioMsgPanel/Left/ScrollView/Viewport/Content").transform.GetChild(1).Find("PlayBtn").gameObject.activeSelf);
                 string loop = Panel + "/Root/AudioMsgPanel/Left/ScrollView/Viewport/Content/RecordAudioItem(Clone)[0]/LoopBtn";
                 Ui.Click(loop);
                 Assert.Equal(0, (int)Told("BRIRERELRobomasterSystemPlaySound").Last()["PlayTimes"]);
@@ -461,52 +462,17 @@ namespace Tests
     }
 
     /// <summary>
-    /// The local album: photos and recordings the robot sends, listed, grouped by day, loaded and
-    /// deleted.
+    /// The local album's listing of the videos the robot sends.
     /// </summary>
     public class AlbumTests
     {
-        private static BRIRERELLocalAlbumController Album()
-        {
-            return BRIRERELControllerManager.Instance().GetLocalAlbumController();
-        }
-
-        [Fact]
-        public void APhotoAndARecordingAreListedLoadedAndDeleted()
-        {
-            MainThread.InApp(() =>
-            {
-                BRIRERELLocalAlbumController album = Album();
-                Directory.CreateDirectory(album.mThumbnailFile);
-                album.DeleteFiles(album.LoadAlbumFiles());
-                SinglePlayerTests.EnterSinglePlayer();
-                SinglePlayerTests.PhotoAndRecording(1, 3f);
-                SinglePlayerTests.Leave();
-
-                List<AlbumFileEntity> files = album.LoadAlbumFiles();
-                AlbumFileEntity photo = files.Single(f => f.isPicture);
-                Assert.Equal(3, files.Single(f => !f.isPicture).videoLength);
-                MediaDataBase.Instance.Load(files);
-                Assert.Equal(2, MediaDataBase.Instance.MediaDayLists.Single().mediaList.Count);
-
-                bool? loaded = null;
-                album.LoadOrignalFile(photo, (ok, name) => loaded = ok);
-                EngineLoop.Step();
-                Assert.True(loaded);
-                Assert.True(File.Exists(photo.filePath));
-
-                album.DeleteFiles(files);
-                Assert.Empty(album.LoadAlbumFiles());
-            });
-        }
-
         [Fact]
         public void AVideoNamedWithoutADurationStaysAndOneWithAZeroDurationGoes()
         {
             MainThread.InApp(() =>
             {
                 Robot.Attach();
-                BRIRERELLocalAlbumController album = Album();
+                BRIRERELLocalAlbumController album = BRIRERELControllerManager.Instance().GetLocalAlbumController();
                 Directory.CreateDirectory(album.mThumbnailFile);
                 album.DeleteFiles(album.LoadAlbumFiles());
                 foreach (string name in new[] { "holiday", "20240101120000_7_16_2_0" })

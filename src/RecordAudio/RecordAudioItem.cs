@@ -20,6 +20,10 @@ namespace RecordAudio
         public void ScrollCellIndex(int index)
         {
             mIndex = index;
+            // The hint row ("1_1", see RecordAudioPanel.InitView) is no clip: it has no Play or Loop.
+            bool clip = FindObjectOfType<RecordAudioPanel>().GetFileName(index) != "1_1";
+            transform.Find("PlayBtn").gameObject.SetActive(clip);
+            transform.Find("LoopBtn").gameObject.SetActive(clip);
         }
 
         public void OnClickPlay()

@@ -53,7 +53,7 @@ namespace ServerStandIn
 
         private static JObject Post(string path, Dictionary<string, string> form)
         {
-            HttpResponseMessage response = sClient.PostAsync(Servers.Start() + path, new FormUrlEncodedContent(form)).Result;
+            HttpResponseMessage response = sClient.PostAsync(Servers.BaseURL + path, new FormUrlEncodedContent(form)).Result;
             return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's input and screen: the typed-command console (click, set, key, tap, page, wait, screen, quit) the start runs.
+// Stand-in for the Unity engine's input and screen: the typed-command console (click, set, key, tap, page, wait, robot, login, logout, screen, quit) the start runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +19,8 @@ namespace UnityEngine
     ///   wait &lt;seconds&gt;        EngineLoop.Run
     ///   page &lt;path&gt; &lt;message&gt;  the web page shown by the web view at path sends the app that message
     ///   robot &lt;command&gt;      the robot stand-in acts by itself (Robot.RunCommand)
+    ///   login &lt;email&gt; &lt;password&gt;  signs in through the sign-in service stand-in (SignIn.Login)
+    ///   logout               logs out as the account page does (SignIn.Logout)
     ///   screen               the active objects under the scene roots, with their texts and values
     ///   quit
     /// A path names objects from a scene root, e.g. UIViewRoot/ViewMenu/Settings (quote it if a

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Base.TOOL;
@@ -58,8 +58,8 @@ namespace Module.MediaLibrary
 
         /// <summary>
         /// Takes the album's files (BRIRERELLocalAlbumController.LoadAlbumFiles): MediaEntities newest
-        /// first, by the time the thumbnail came (the original may not be loaded yet), and one
-        /// MediaDayList a day, newest day first.
+        /// first, by the time its name gives (yyyyMMddHHmmss_…), and one MediaDayList a day, newest
+        /// day first.
         /// </summary>
         public void Load(List<AlbumFileEntity> files)
         {
@@ -71,7 +71,7 @@ namespace Module.MediaLibrary
                 entity.filePathAndName = file.filePath;
                 entity.thumbnailPathAndName = file.thumbnailPath;
                 entity.fileName = file.fileName;
-                entity.fileCreateTime = File.GetLastWriteTime(file.thumbnailPath);
+                DateTime.TryParseExact(file.fileName.Split('_')[0], "yyyyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out entity.fileCreateTime);
                 entity.videoLength = file.videoLength;
                 MediaEntities.Add(entity);
             }
