@@ -7,6 +7,7 @@ using Xunit;
 using BRIREREL;
 using COMMON;
 using LOGIC;
+using RobotStandIn;
 
 namespace Tests
 {

@@ -20,7 +20,6 @@ using BRIREREL;
 using COMMON;
 using LOGIC;
 using Module.InnerTools.View;
-using Module.MediaLibrary;
 using RecordAudio;
 using RobotStandIn;
 using UI;
