@@ -332,7 +332,6 @@ namespace Tests
                 Assert.Equal(180000, judge[1003]);
                 Assert.Equal(ConfigurationManager.GetConfigurationTable(ConfigurationType.SinglePlayer), string.Join(",", sent) + ",");
 
-                GameObject.Find(Setting + "/ReticleSettingView").SetActive(false);
                 CloseSettings();
                 ConfigurationManager.SetValue(blood, "SinglePlayerConfigurationData", "JudgeConfiguration", "BloodCalcEnable", "value");
                 ConfigurationManager.SaveSinglePlayerSettingToXml();
