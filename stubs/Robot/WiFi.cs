@@ -471,23 +471,27 @@ namespace RobotStandIn
         private static void OnSNRFrame()
         {
             sSNRClock -= EngineLoop.FrameTime;
-            JToken enabled = KeyValue("BRIRERELWiFiLinkSNRPushEnabled");
-            if (sSNRClock > 0 || !IsConnected || enabled == null || !(bool)enabled)
+            if (sSNRClock > 0 || !IsConnected)
             {
                 return;
             }
-            sSNRClock = SNRInterval;
-            long current = (long)KeyValue("BRIRERELWiFiLinkCurrentChannelNumber");
-            long quality = (long)KeyValue("BRIRERELAirLinkSignalQuality");
-            JArray channels = new JArray();
-            foreach (JToken channel in JToken.Parse(Get("BRIRERELWiFiLinkAvailableChannelNumbers"))["channels"])
-            {
-                channels.Add(new JObject { ["channel"] = channel, ["value"] = (long)channel == current ? -90 + quality / 2 : -95 });
-            }
-            JObject snr = new JObject { ["channels"] = channels };
             List<Emission> outbox = new List<Emission>();
             lock (sSync)
             {
+                string enabled = PlainValue("BRIRERELWiFiLinkSNRPushEnabled");
+                if (enabled == null || !bool.Parse(enabled))
+                {
+                    return;
+                }
+                sSNRClock = SNRInterval;
+                long current = long.Parse(PlainValue("BRIRERELWiFiLinkCurrentChannelNumber"));
+                long quality = long.Parse(PlainValue("BRIRERELAirLinkSignalQuality"));
+                JArray channels = new JArray();
+                foreach (JToken channel in sValues["BRIRERELWiFiLinkAvailableChannelNumbers"]["channels"])
+                {
+                    channels.Add(new JObject { ["channel"] = channel, ["value"] = (long)channel == current ? -90 + quality / 2 : -95 });
+                }
+                JObject snr = new JObject { ["channels"] = channels };
                 sValues["BRIRERELWiFiLinkSNR"] = snr;
                 if (sListening.Contains("BRIRERELWiFiLinkSNR"))
                 {
@@ -495,14 +499,6 @@ namespace RobotStandIn
                 }
             }
             Flush(outbox);
-        }
-
-        /// <summary>A single-value key's plain value (null when it has none).</summary>
-        private static JToken KeyValue(string keyName)
-        {
-            string json = Get(keyName);
-            JToken token = json != null ? JToken.Parse(json) : null;
-            return token is JObject ? token["value"] : token;
         }
 
         #endregion
