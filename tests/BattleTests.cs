@@ -305,7 +305,8 @@ namespace Tests
                 See(EMarkerId.EMarkerId_Reviver);
                 Assert.Equal(PlayerStateInBattle.ENormal, me.LifeState);
                 Assert.Equal(RobotState.ReviveWithWudi, (RobotState)(long)Told("BRIRERELRobomasterSystemRevive").Last()["value"]);
-                Robot.Set("BRIRERELRobomasterSystemCurrentHP", "100");
+                EngineLoop.Step();
+                Assert.Equal("1200 / 1200", Ui.TextOf(View + "Battle/HP"));
 
                 // The judge seat pauses: controls locked, clock held; then play goes on.
                 BattleJudgeTeam judge = (BattleJudgeTeam)UnityEngine.Object.FindObjectOfType<BattleJudge>();

@@ -161,6 +161,8 @@ namespace Tests
                 Assert.Equal("Stop", Ui.TextOf(View + "/CodePage/TopBar/TopButtons/RunOnCarButton/Text"));
                 Ui.Click(View + "/CodePage/TopBar/TopButtons/RunOnCarButton");
                 Assert.Equal((int)BRIRERELControlScratchType.Stop, (int)Told("BRIRERELRobomasterSystemControlScratch").Last()["type"]);
+                EngineLoop.Run(0.5f);
+                Assert.Equal("Run", Ui.TextOf(View + "/CodePage/TopBar/TopButtons/RunOnCarButton/Text"));
 
                 // The FPV tool: the robot's video over the expanded FPV panel; its back returns to the page.
                 Ui.Click(View + "/CodePage/TopBar/TopButtons/FPVButton");

@@ -182,7 +182,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AHitShowsItsEffectAndLowersHPAndZeroHPShowsTheRobotDead()
+        public void AHitShowsItsEffectAndLowersHPZeroHPShowsTheRobotDeadAndReviveBringsTheHPBack()
         {
             MainThread.InApp(() =>
             {
@@ -199,6 +199,10 @@ namespace Tests
                 Assert.True(U3DSingleton<EffectScreen>.Instance.IsDead);
                 // The round goes on until it is left: the robot stays in play, shown dead.
                 Assert.Equal(ModuleType.MT_SinglePlayer, LogicRoot.Instance.CurrentModule);
+                Ui.Click(View + "/ReviveButton");
+                EngineLoop.Step();
+                Assert.Equal("100 / 100", HPText());
+                Assert.False(U3DSingleton<EffectScreen>.Instance.IsDead);
 
                 Ui.Command("set " + View + "/Pause true");
                 Assert.True(RealController.Instance.ControlLock);
@@ -206,7 +210,6 @@ namespace Tests
                 Leave();
                 Assert.True(RealController.Instance.GunLock);
                 Assert.Equal((long)BRIRERELSystemSafeMode.ShootForbidden, (long)Told("BRIRERELRobomasterSystemSafeMode").Last()["value"]);
-                Robot.Set("BRIRERELRobomasterSystemCurrentHP", "100");
             });
         }
 

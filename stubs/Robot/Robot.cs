@@ -87,6 +87,7 @@ namespace RobotStandIn
             AttachCountryCode();
             AttachLab();
             OnAction("BRIRERELRobomasterBatteryShutdown", OnShutdown);
+            OnAction("BRIRERELRobomasterSystemRevive", OnRevive);
         }
 
         // Each area of the robot that answers more than keys adds its handlers in its own file.
@@ -820,6 +821,23 @@ namespace RobotStandIn
         {
             Console.Error.WriteLine("robot: shutting down");
             Disconnect();
+            return RobotError.None;
+        }
+
+        /// <summary>Revive (1) or revive invincible (2): the robot is at its total HP again. Dead (0) changes no HP.</summary>
+        private static int OnRevive(string json)
+        {
+            JToken value = json != null ? JToken.Parse(json) : null;
+            int state = value is JObject ? (int)value["value"] : value != null ? (int)value : 0;
+            if (state == 1 || state == 2)
+            {
+                string total;
+                lock (sSync)
+                {
+                    total = PlainValue("BRIRERELRobomasterSystemTotalHP");
+                }
+                Set("BRIRERELRobomasterSystemCurrentHP", total);
+            }
             return RobotError.None;
         }
 
