@@ -160,8 +160,7 @@ namespace RobotStandIn
 
         private static int OnUninstallSkill(string json)
         {
-            JToken value = JToken.Parse(json);
-            int slot = value is JObject ? (int)value["value"] : (int)value;
+            int slot = ActionNumber(json);
             lock (sSync)
             {
                 sSkillSlots.Remove(slot);

@@ -760,6 +760,13 @@ namespace RobotStandIn
             }
         }
 
+        /// <summary>A single-value action's number ({"value":x} or a bare x), or 0 when it carries none.</summary>
+        private static int ActionNumber(string json)
+        {
+            JToken value = json != null ? JToken.Parse(json) : null;
+            return value is JObject ? (int)value["value"] : value != null ? (int)value : 0;
+        }
+
         private static JToken ParseJson(string json)
         {
             if (json == null)
@@ -827,8 +834,7 @@ namespace RobotStandIn
         /// <summary>Revive (1) or revive invincible (2): the robot is at its total HP again. Dead (0) changes no HP.</summary>
         private static int OnRevive(string json)
         {
-            JToken value = json != null ? JToken.Parse(json) : null;
-            int state = value is JObject ? (int)value["value"] : value != null ? (int)value : 0;
+            int state = ActionNumber(json);
             if (state == 1 || state == 2)
             {
                 string total;
