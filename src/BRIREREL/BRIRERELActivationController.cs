@@ -27,7 +27,7 @@ namespace BRIREREL
             // Called once here so a login that happened before construction still applies.
             OnLoginSucess();
 
-            // Destroy does not unregister this handler.
+            // Destroy unregisters this handler.
             EventMachine.Register(CommonEventID.Event_RobotDeviceCfg, OnGetFirmwareVersion);
         }
 
@@ -38,6 +38,7 @@ namespace BRIREREL
             mGamePadActivation.Destroy();
 
             EventMachine.Unregister(CommonEventID.Event_Logic_LoginSucess, OnLoginSucess);
+            EventMachine.Unregister(CommonEventID.Event_RobotDeviceCfg, OnGetFirmwareVersion);
         }
 
         void OnLoginSucess(params object[] args)
