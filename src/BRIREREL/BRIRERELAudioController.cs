@@ -360,8 +360,8 @@ namespace BRIREREL
         {
             byte[] result = new byte[2];  //存放结果
 
-            // Negative floats do not fit ushort, so only non-negative samples keep their value.
-            ushort value = (ushort)_float;
+            // Going through int keeps the two's-complement bits of negative samples.
+            ushort value = (ushort)(int)_float;
             byte hight = (byte)(value >> 8);
             byte low = (byte)(value & 0xff);
             // Little-endian: low byte first.
