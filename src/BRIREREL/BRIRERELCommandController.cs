@@ -473,6 +473,7 @@ namespace BRIREREL
 			// Listeners are identified by the type name of the listener object plus the callback.
 			// Two instances of the same class with the same callback count as one entry.
 			var lsn = new BRIRERELListener(listener.GetType().Name, callback);
+			lsn.Owner = listener;
 			if(!list.Contains(lsn))
 			{
 				list.Add(lsn);
@@ -502,8 +503,8 @@ namespace BRIREREL
 
 		public void StopListening(System.Object listener)
 		{
-			// This matches by type name only, so it removes every entry from any instance of that
-			// listener's class, whatever callback each one holds.
+			// This matches by the listener object itself, so it removes every entry that this
+			// instance added, whatever callback each one holds.
 			var lsn = new BRIRERELListener(listener.GetType().Name, null);
 			foreach(var keyPair in mListenerDictionary)
 			{
@@ -511,7 +512,7 @@ namespace BRIREREL
 				for(int i = 0; i < list.Count; i++)
 				{
 					BRIRERELListener item = (BRIRERELListener)list[i];
-					if (item.Name == lsn.Name)
+					if (item.Name == lsn.Name && ReferenceEquals(item.Owner, listener))
 					{
 						list.Remove(item);
 						// Stepping i back after Remove keeps the loop on the element that shifted
@@ -545,7 +546,7 @@ namespace BRIREREL
 			for(int i = 0; i < list.Count; i++)
 			{
 				BRIRERELListener item = (BRIRERELListener)list[i];
-				if (item.Name == lsn.Name)
+				if (item.Name == lsn.Name && ReferenceEquals(item.Owner, listener))
 				{
 					list.Remove(item);
 					i--;
@@ -567,6 +568,7 @@ namespace BRIREREL
 		{
 			public String Name { get; set; }
 			public Action<BRIRERELResult> Callback { get; set; }
+			public System.Object Owner { get; set; }
 
 			public BRIRERELListener(String name, Action<BRIRERELResult> callback)
 			{
