@@ -242,6 +242,7 @@ public class BRIRERELConnectionController : MonoBehaviour
     {
         mUDPServer.Stop();
         mUDPServer.MessageHandler -= OnRobotBroadcastMessage;
+        BRIRERELNetworkManager.DefaultManager().OnSSIDChanged -= OnWiFiSSIDChanged;
         
         BRIRERELCommandController.Instance().StopListening (this as System.Object);
     }
