@@ -79,6 +79,7 @@ namespace Tests
                     Robot.Set("BRIRERELCameraIsRecording", "true");
                     EngineLoop.Run(0.2f);
                     Assert.StartsWith("停止录像", Ui.TextOf(page + "Viewport/Content/CameraActionNode/Button/Text"));
+                    Ui.Command("set \"" + page + "Viewport/Content/recordVoiceNode/playSlider\" 30");
 
                     string[] told = Robot.Received.Select(c => c.Key + " " + c.Json).ToArray();
                     Assert.Contains(told, c => c.StartsWith("BRIRERELGimbalResetPosition"));
@@ -90,6 +91,7 @@ namespace Tests
                     Assert.Contains(told, c => c.StartsWith("BRIRERELRobomasterWaterGunWaterGunFire") && c.Contains("true"));
                     Assert.Contains(told, c => c.StartsWith("BRIRERELCameraMode") && c.Contains(((int)BRIRERELCameraMode.RecordVideo).ToString()));
                     Assert.Contains(told, c => c.StartsWith("BRIRERELCameraStartRecordVideo"));
+                    Assert.Contains(told, c => c.StartsWith("BRIRERELMainControllerSetRecordSetting") && c.Contains("30"));
                 }
                 finally
                 {

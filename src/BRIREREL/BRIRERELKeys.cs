@@ -171,10 +171,10 @@ namespace BRIREREL
 		[KeyProperty(0x02000009, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read | KeyAccessType.AccessType_Write)]
 			BRIRERELMainControllerRecordState,
 
-		[KeyProperty(0x0200000A, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read | KeyAccessType.AccessType_Write)]
+		[KeyProperty(0x0200000A, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read)]
 			BRIRERELMainControllerGetRecordSetting,
 
-		[KeyProperty(0x0200000B, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read)]
+		[KeyProperty(0x0200000B, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read | KeyAccessType.AccessType_Write)]
 			BRIRERELMainControllerSetRecordSetting,
 
 		[KeyProperty(0x0200000C, typeof(BRIRERELLongParamValue), KeyAccessType.AccessType_Read | KeyAccessType.AccessType_Write)]
