@@ -214,7 +214,7 @@ namespace BRIREREL
         public List<AlbumFileEntity> LoadAlbumFiles()
         {
             // Thumbnails drive the listing: a media file without a .jpg thumbnail is never listed.
-            string[] fileArray = Directory.GetFiles(mThumbnailFile);
+            string[] fileArray = Directory.Exists(mThumbnailFile) ? Directory.GetFiles(mThumbnailFile) : new string[0];
             List<AlbumFileEntity> list = new List<AlbumFileEntity>();
             
 			foreach (string filePath in fileArray)
