@@ -194,6 +194,8 @@ namespace BRIREREL
         {
             try
             {
+                if (GetType() == typeof(BRIRERELParamValue))
+                    return new JObject { { "value", mStringValue } }.ToString(Formatting.None);
                 // OptIn serialization with no JsonProperty members here, so only subclass-marked
                 // members are written.
                 return JsonConvert.SerializeObject(this, Formatting.None);
