@@ -66,12 +66,11 @@ public static class WSController
         }
         try
         {
-            // float.Parse follows the current culture, so the decimal separator depends on the
-            // machine's locale settings.
-            lv = float.Parse(vals[0]);
-            lh = float.Parse(vals[1]);
-            rv = float.Parse(vals[2]);
-            rh = float.Parse(vals[3]);
+            // The page writes a point as the decimal separator, whatever the machine's locale.
+            lv = float.Parse(vals[0], System.Globalization.CultureInfo.InvariantCulture);
+            lh = float.Parse(vals[1], System.Globalization.CultureInfo.InvariantCulture);
+            rv = float.Parse(vals[2], System.Globalization.CultureInfo.InvariantCulture);
+            rh = float.Parse(vals[3], System.Globalization.CultureInfo.InvariantCulture);
             // The timestamp moves only after all four values have parsed.
             lastMessageTime = DateTime.Now;
             // Reply format is "pitch yaw yawOpposite" plus a newline, for example "10 -45 135\n".

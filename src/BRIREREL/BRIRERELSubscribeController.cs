@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Base.CONTROL;
 using COMMON;
 
@@ -182,14 +183,14 @@ namespace BRIREREL
                 }
 
                 // Expects "x,y,z", e.g. "0.5,1.2,9.8". Fewer than three parts are ignored and
-                // extra parts are skipped. float.Parse uses the current culture's decimal
+                // extra parts are skipped. float.Parse uses the invariant culture's decimal
                 // separator.
                 string[] out_rlt = rlt.Split(',');
                 if(out_rlt.Length > 2)
                 {
-                    mCurrentAccelerometerInfo.x = float.Parse(out_rlt[0]);
-                    mCurrentAccelerometerInfo.y = float.Parse(out_rlt[1]);
-                    mCurrentAccelerometerInfo.z = float.Parse(out_rlt[2]);
+                    mCurrentAccelerometerInfo.x = float.Parse(out_rlt[0], CultureInfo.InvariantCulture);
+                    mCurrentAccelerometerInfo.y = float.Parse(out_rlt[1], CultureInfo.InvariantCulture);
+                    mCurrentAccelerometerInfo.z = float.Parse(out_rlt[2], CultureInfo.InvariantCulture);
                 }
             }
         }

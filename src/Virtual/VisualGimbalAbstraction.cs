@@ -68,7 +68,7 @@ namespace Virtual
                     }
                     break;
                 case "rotateAngle":
-                    float duration = float.Parse(msg.Args["duration"]);
+                    float duration = float.Parse(msg.Args["duration"], System.Globalization.CultureInfo.InvariantCulture);
 					int rotation = int.Parse(msg.Args["rotation"]);
                     int axisType = int.Parse(msg.Args["axis"]);
 					// Axis 0 relative turns are clamped to -60..60; other axes pass through
@@ -84,7 +84,7 @@ namespace Virtual
                     }
                     break;
                 case "absoluteAngle":
-                    float durationAbsolute = float.Parse(msg.Args["duration"]);
+                    float durationAbsolute = float.Parse(msg.Args["duration"], System.Globalization.CultureInfo.InvariantCulture);
 					int rotationAbsolute = int.Parse(msg.Args["rotation"]);
                     int axisTypeAbsolute = int.Parse(msg.Args["axis"]);
 					// Axis 0 absolute angles are clamped to -25..35.
