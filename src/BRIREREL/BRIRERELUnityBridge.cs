@@ -54,6 +54,7 @@ namespace BRIREREL
             Instance().OnRecvEventCallback(e, ptr, length, tag);
         }
         private static BRIRERELUnityBridge mInstance = null;
+        private static readonly UnityEventCallbackFunc mEventCallback = UnityEventCallback;
         public static BRIRERELUnityBridge Instance()
         {
             return mInstance;
@@ -161,7 +162,7 @@ namespace BRIREREL
                 BRIRERELUnityEventType type = (BRIRERELUnityEventType)Enum.Parse(typeof(BRIRERELUnityEventType), name);
                 evt.Reset(type, 0);
                 // Registered with SubType 0, one callback for each event type.
-                UnitySetEventCallback(evt.GetCode(), UnityEventCallback);
+                UnitySetEventCallback(evt.GetCode(), mEventCallback);
             }
         }
         private void UnregisterCallback()
