@@ -29,7 +29,9 @@ namespace BRIREREL.CountryCode
 
     void Awake()
     {
-        mStreamingAssetsPath = Application.streamingAssetsPath;
+        // Packed streaming assets can't be read as files on mobile, so there the copy that the first
+        // start makes in persistent data is read.
+        mStreamingAssetsPath = Application.isMobilePlatform ? Application.persistentDataPath : Application.streamingAssetsPath;
         mPersistentDataPath = Application.persistentDataPath;
 
         Debug.Log("CountryCode: mStreamingAssetsPath:" + Application.streamingAssetsPath);
