@@ -174,6 +174,7 @@ namespace BRIREREL.Features.Internal
 
                 if(TimeOut <= 0.0f)
                 {
+                    Input.location.Stop();
                     yield break;
                 }
             }
