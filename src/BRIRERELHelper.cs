@@ -22,7 +22,7 @@ public static class BRIRERELHelper
 
     public static DateTime DateTimeFromUTCTime(ulong utc)
     {
-        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds(utc);
+        return TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(utc));
     }
     
     public static string GetDateTimeString()

@@ -159,10 +159,9 @@ namespace COMMON
 
         private static int ConvertDateTimeInt(System.DateTime time)
         {
-            // The epoch is shifted to local time to match DateTime.Now, so the result is Unix
-            // seconds.
-            System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            return (int)(time - startTime).TotalSeconds;
+            // The local time is turned into UTC with its own offset, so the result is Unix seconds.
+            System.DateTime startTime = new System.DateTime(1970, 1, 1);
+            return (int)(time.ToUniversalTime() - startTime).TotalSeconds;
         }
     }
 
