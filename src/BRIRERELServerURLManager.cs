@@ -42,7 +42,7 @@ public class BRIRERELServerURLManager
             if(info.Extras.ContainsKey(key))
             {
                 var serverID = info.Extras[key];
-                finalURL = System.IO.Path.Combine(finalURL, serverID);
+                finalURL = (string.IsNullOrEmpty(finalURL) || finalURL.EndsWith("/")) ? finalURL + serverID : finalURL + "/" + serverID;
                 return finalURL;
             }
         }
