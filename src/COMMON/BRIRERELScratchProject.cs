@@ -357,6 +357,7 @@ namespace COMMON
 
             if (PythonCode == null || PythonCode == "")
             {
+                m_ArrayList = null;
                 return;
             }
             // The same rule as the variable list, but for names that start with "list".
