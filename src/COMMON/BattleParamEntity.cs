@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 
 namespace COMMON
 {
@@ -100,13 +101,13 @@ namespace COMMON
         public string GetSeriData()
         {
             StringBuilder strBuilder = new StringBuilder();
-            strBuilder.Append(RadomSkillCd + ",");
-            strBuilder.Append(VertigoTime + ",");
-            strBuilder.Append(BlindnessTime + ",");
-            strBuilder.Append(SpeedUpTime + ",");
-            strBuilder.Append(InvincibleTime + ",");
-            strBuilder.Append(DeadToInjured + ",");
-            strBuilder.Append(ReviveGodTime + ",");
+            strBuilder.Append(RadomSkillCd.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(VertigoTime.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(BlindnessTime.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(SpeedUpTime.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(InvincibleTime.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(DeadToInjured.ToString(CultureInfo.InvariantCulture) + ",");
+            strBuilder.Append(ReviveGodTime.ToString(CultureInfo.InvariantCulture) + ",");
             strBuilder.Append(GunSpeed + ",");
             strBuilder.Append(ChaosModeSpeed + ",");
             strBuilder.Append(KillScore + ",");
@@ -133,13 +134,13 @@ namespace COMMON
                 string[] dataArray = data.Split(',');
                 if (dataArray.Length == ParamsNum)
                 {
-                    RadomSkillCd = float.Parse(dataArray[0]);
-                    VertigoTime = float.Parse(dataArray[1]);
-                    BlindnessTime = float.Parse(dataArray[2]);
-                    SpeedUpTime = float.Parse(dataArray[3]);
-                    InvincibleTime = float.Parse(dataArray[4]);
-                    DeadToInjured = float.Parse(dataArray[5]);
-                    ReviveGodTime = float.Parse(dataArray[6]);
+                    RadomSkillCd = float.Parse(dataArray[0], CultureInfo.InvariantCulture);
+                    VertigoTime = float.Parse(dataArray[1], CultureInfo.InvariantCulture);
+                    BlindnessTime = float.Parse(dataArray[2], CultureInfo.InvariantCulture);
+                    SpeedUpTime = float.Parse(dataArray[3], CultureInfo.InvariantCulture);
+                    InvincibleTime = float.Parse(dataArray[4], CultureInfo.InvariantCulture);
+                    DeadToInjured = float.Parse(dataArray[5], CultureInfo.InvariantCulture);
+                    ReviveGodTime = float.Parse(dataArray[6], CultureInfo.InvariantCulture);
                     GunSpeed = int.Parse(dataArray[7]);
                     ChaosModeSpeed = int.Parse(dataArray[8]);
                     KillScore = int.Parse(dataArray[9]);
