@@ -646,18 +646,22 @@ namespace COMMON
         /// </summary>
         public static void LoadConfigurationFormXml() //用于初始加载的
         {
-            // The tree is built only when it is null; a tree made earlier by
-            // LoadBattleParamConfigurationFromXml has only the battle node, and later lookups for
-            // the other rule sets will then find nothing.
-            if (mRootData == null)
+            // The tree is built when it is null; a tree made earlier by
+            // LoadBattleParamConfigurationFromXml has only the battle node, so the other rule sets
+            // are added to it here.
+            if (mRootData == null || mRootData.FindChild("SinglePlayerConfigurationData") == null)
             {
-                mRootData = new ConfigurationData();
-                mRootData.Key = "ConfigurationData";
-                mRootData.Value = Application.version;
+                if (mRootData == null)
+                {
+                    mRootData = new ConfigurationData();
+                    mRootData.Key = "ConfigurationData";
+                    mRootData.Value = Application.version;
+                }
 
                 CreateSinglePlayerConfiguration(mRootData.CreatChildData("SinglePlayerConfigurationData", Application.version));
                 CreateMultiPlayerConfiguration(mRootData.CreatChildData("MultiPlayerConfigurationData", Application.version));
-                CreateBattleParamConfiguration(mRootData.CreatChildData("BattleParamConfigurationData", Application.version));
+                if (mRootData.FindChild("BattleParamConfigurationData") == null)
+                    CreateBattleParamConfiguration(mRootData.CreatChildData("BattleParamConfigurationData", Application.version));
                 CreateLABConfiguration(mRootData.CreatChildData("LABConfigurationData", Application.version));
 
             }
