@@ -134,6 +134,10 @@ namespace COMMON
             {
                 return null;
             }
+            if (mRootData == null)
+            {
+                LoadSkillsFormXML();
+            }
             DateTime nowTime = DateTime.Now;
             // Month and day are not zero-padded, e.g. month 3 gives "3", not "03".
             string titleStr = nowTime.Year.ToString() + nowTime.Month.ToString() + nowTime.Day.ToString();
