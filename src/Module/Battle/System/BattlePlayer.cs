@@ -266,6 +266,7 @@ namespace Module.Battle.System
 
             while (born.name.Contains("-used") || !born.name.Contains(IControl.GetTeamID(mTeamCount, mID) == 0 ? "Red" : "Blue"))
             {
+                yield return null;
                 born = NetworkManager.singleton.GetStartPosition();
             }
 
