@@ -473,7 +473,12 @@ namespace Module.Battle.System
                 }
 
                 // start host
-                NetworkManager.singleton.StartHost();
+                if (NetworkManager.singleton.StartHost() == null)
+                {
+                    Waitting.CloseWitting();
+                    mRoot.mStateMachine.ChangeState(State.Lobby);
+                    yield break;
+                }
                 NatDiscovery.Instance.StartBroadcast();
 
                 // The waiting dialog stays open until the host reports its network as active.
@@ -553,9 +558,9 @@ namespace Module.Battle.System
                     yield return new WaitForSeconds(0.5f);
                 }
 
-                // Reaching zero here means either no connection or no EventID_EnterRoom within the
-                // shared budget.
-                if (clock == 0)
+                // Not having entered here means either no connection or no EventID_EnterRoom within
+                // the shared budget.
+                if (!_isEnterRoom)
                 {
                     InfoShow.ShowPrompt(Languages.GetTextByKey("battle_join_room_failed_net"), null, Languages.GetTextByKey("common_popup_normal"));
                     // 房间主机失败,自动回到大厅
