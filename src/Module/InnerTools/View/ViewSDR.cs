@@ -21,13 +21,21 @@ namespace Module.InnerTools.View
         /// While dragging, only the label and FreqChannel change, so no command goes out for each
         /// intermediate value.
         /// </summary>
-        class BRIRERELSliderEventHandler : MonoBehaviour, IEndDragHandler
+        class BRIRERELSliderEventHandler : MonoBehaviour, IEndDragHandler, IPointerUpHandler
         {
             /// <summary>
             /// Set by OnFreqPointChanged. It holds whatever channel the slider last mapped to, even
             /// if no drag has happened yet.
             /// </summary>
             public int FreqChannel { get; set; }
+
+            public void OnPointerUp(PointerEventData eventData)
+            {
+                if (!eventData.dragging)
+                {
+                    OnEndDrag(eventData);
+                }
+            }
 
             public void OnEndDrag(PointerEventData eventData)
             {
