@@ -233,6 +233,13 @@ namespace Tests
                 Assert.Contains("jsbridge.resetStepUi();", page.EvaluatedJS);
                 Assert.Equal("jsbridge.runState(" + (int)LABScriptState.Complete + ");", page.EvaluatedJS.Last(js => js.StartsWith("jsbridge.runState(")));
 
+                // A program the app does not hold is answered, and the state goes back to complete.
+                page.SendMessageFromPage("runBlock?pythonCode=" + Uri.EscapeDataString("print('hi')\n") +
+                    "&scratchDescription=" + Uri.EscapeDataString("<xml/>") + "&codeType=0&guid=gone&cb_id=runGone");
+                EngineLoop.Run(0.5f);
+                Assert.Contains(page.EvaluatedJS, js => js.StartsWith("jsbridge[\"runGone\"]("));
+                Assert.Equal("jsbridge.runState(" + (int)LABScriptState.Complete + ");", page.EvaluatedJS.Last(js => js.StartsWith("jsbridge.runState(")));
+
                 BRIRERELLabManager.Instance.DeleteProject(project);
                 Leave();
             });

@@ -170,8 +170,16 @@ namespace Module.LAB.Virtual
                             UpdateState(LABScriptState.Complete);
                         }
                     };
-                    BRIRERELLabManager.Instance.CurrentEditingProject = SaveScratchContent(pythonCode, scratchDescription,
+                    var project = SaveScratchContent(pythonCode, scratchDescription,
                         codeType, guid, appMinVersion, true, uploadCodeCallBack);
+                    if (project == null)
+                    {
+                        UpdateState(LABScriptState.Complete);
+                        AckMessage(message, new VirtualWebAckMessage(WebAckErrorType.GuidNotExist));
+                        return;
+                    }
+
+                    BRIRERELLabManager.Instance.CurrentEditingProject = project;
                     m_needRunScriptGuid = BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum;
                     var ack = new VirtualWebAckMessage(new VirtualWebAckRunBlockMessage(
                         BRIRERELLabManager.Instance.CurrentEditingProject.GuidNum));
