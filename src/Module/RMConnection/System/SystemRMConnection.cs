@@ -331,7 +331,12 @@ namespace Module.RMConnection.System
             mControl.RemoveListener(BRIRERELKeys.BRIRERELRobomasterSystemIsLowPowerConsumption, this.OnIsLowPowerConsumption, this);
 
             // GetIsConnect, GetSignalQuality, GetBatteryPowerPercent, GetWiFiMode and GetWiFiSSID
-            // registered in start have no matching Unregister here.
+            // registered in start are unregistered here as well.
+            EventMachine.Unregister(RMConnectionEvent.GetIsConnect, OnGetIsConnect);
+            EventMachine.Unregister(RMConnectionEvent.GetSignalQuality, OnGetSignalQuality);
+            EventMachine.Unregister(RMConnectionEvent.GetBatteryPowerPercent, OnGetBatteryPowerPercent);
+            EventMachine.Unregister(RMConnectionEvent.GetWiFiMode, OnGetWiFiMode);
+            EventMachine.Unregister(RMConnectionEvent.GetWiFiSSID, OnGetWiFiSSID);
             EventMachine.Unregister(RMConnectionEvent.GetBRIRERELWifiLinkSSID, OnGetBRIRERELWifiLinkSSID);
             EventMachine.Unregister(RMConnectionEvent.GetBRIRERELWifiLinkPassword, OnGetBRIRERELWifiLinkPassword);
             EventMachine.Unregister(RMConnectionEvent.GetWifiPassword, OnGetWifiPassword);
