@@ -672,7 +672,7 @@ namespace Module.Setting.View
             RefreshUI();
 
             UpdateGamePadParme(BRIRERELKeys.BRIRERELRobomasterGamePadCtrlSensitivityYaw, new BRIRERELFloatParamValue(1f));
-            UpdateGamePadParme(BRIRERELKeys.BRIRERELRobomasterGamePadCtrlSensitivityPitch, new BRIRERELFloatParamValue(1f));
+            UpdateGamePadParme(BRIRERELKeys.BRIRERELRobomasterGamePadCtrlSensitivityPitch, new BRIRERELFloatParamValue((float)40 / (float)100 * mGimbalSensitivityFactor));
 
         }
 
