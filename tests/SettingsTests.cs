@@ -135,6 +135,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ARedRobotShowsTheRedColourAndNotAGreyOne()
+        {
+            MainThread.InApp(() =>
+            {
+                Robot.Attach();
+                Robot.Set("BRIRERELRobomasterSystemGameColorConfig", "{\"R\":255,\"G\":0,\"B\":0}");
+                OpenSettings();
+                TapToggle colour = GameObject.Find(Tab("Display") + "RobotColorNode/TapToggle").GetComponent<TapToggle>();
+                EngineLoop.Run(0.2f);
+                Assert.True(colour.mToggleList[0].isOn);
+                CloseSettings();
+            });
+        }
+
+        [Fact]
         public void WindowModeAndItsSizeAreKeptForTheNextStart()
         {
             MainThread.InApp(() =>

@@ -206,14 +206,15 @@ namespace Module.Setting.View
 			for(int i = (mColorArray.Length - 1); i >= 0; i--)
 			{
 				//颜色不为灰阶
-				if(colorH != 0)
+				if(!(color.r == color.g && color.g == color.b))
 				{
 					// The hue difference is capped at 180. It is not wrapped around the circle, so
 					// hues of 350 and 10 count as 180 apart.
 					float temp = Mathf.Abs( colorH - GetH(mColorArray[i].r,mColorArray[i].g,mColorArray[i].b) );
 					if(temp > 180) temp = 180;
 					Debug.Log("minDelta:" + delta + " tempDelta:" + temp);
-					if(delta > temp)
+					// Grey palette entries have hue 0 too, so they are left out of the hue match.
+					if(delta > temp && !(mColorArray[i].r == mColorArray[i].g && mColorArray[i].g == mColorArray[i].b))
 					{
 						index = i;
 						delta = temp;
