@@ -191,7 +191,7 @@ namespace UI
 
                 // Wraps the render texture's native handle as an external texture so the Image
                 // sprite shows the camera output directly.
-                onUpdateTexture(renderTexture.GetNativeTexturePtr().ToInt32(), renderTexture.width, renderTexture.height);
+                onUpdateTexture(renderTexture.GetNativeTexturePtr().ToInt64(), renderTexture.width, renderTexture.height);
             }
 
             //无人机是否已经连线或者飞控模块已经初始化
