@@ -102,7 +102,9 @@ public class UISpriteAnimation : MonoBehaviour
         do
         {
             /// 暂停播放
-            if (!IsPlaying) yield return 0;
+            while (!IsPlaying) yield return 0;
+
+            if (mCurFrame >= FrameCount || mCurFrame < 0) mCurFrame = Foward ? 0 : FrameCount - 1;
 
             SetSprite(mCurFrame);
 
@@ -165,6 +167,7 @@ public class UISpriteAnimation : MonoBehaviour
         {
             StopAllCoroutines();
             StartCoroutine(Playing());
+            IsPlaying = true;
         }
     }
 
