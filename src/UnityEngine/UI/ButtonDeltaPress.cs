@@ -68,6 +68,12 @@ namespace UnityEngine.UI
 
         }
 
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            mIsPress = false;
+        }
+
         private void Update()
         {
             if (mIsPress == false) return;
