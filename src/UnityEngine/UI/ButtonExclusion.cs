@@ -29,13 +29,14 @@ namespace UnityEngine.UI
         /// Releases this button's share of the count when it is disabled mid-press, since no
         /// pointer-up will reach it then.
         /// </summary>
-        private void OnDisable()
+        protected override void OnDisable()
         {
             if (mIsTouch)
             {
                 mIsTouch = false;
                 group.PressNum--;
             }
+            base.OnDisable();
         }
         public override void OnPointerClick(PointerEventData eventData)
         {
