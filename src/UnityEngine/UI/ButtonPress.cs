@@ -94,13 +94,15 @@ namespace UnityEngine.UI
 
         }
 
-        private void OnDisable()
+        protected override void OnDisable()
         {
             // onUp is raised here as well so listeners see a release when the object goes away
             // mid-press; it can therefore run with no matching press.
             OnUp.Invoke();
 
             mPressTime = -1.0F;
+
+            base.OnDisable();
         }
 
         private void OnDestroy()
