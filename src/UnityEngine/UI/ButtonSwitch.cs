@@ -68,6 +68,8 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData pointerEventData)
         {
+            if (!IsInteractable())
+                return;
             m_IsOn = !m_IsOn;
             PlayEffect(m_IsOn);
             this.onToggle.Invoke(m_IsOn);
