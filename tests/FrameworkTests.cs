@@ -59,6 +59,24 @@ namespace Tests
         }
 
         [Fact]
+        public void AnActionFromAnotherThreadThatThrowsLeavesTheLaterOnesRunning()
+        {
+            MainThread.InApp(() =>
+            {
+                bool ran = false;
+                System.Threading.Thread worker = new System.Threading.Thread(() =>
+                {
+                    ValnoRex.BRIRERELThreading.DispatchOnMainThread(() => { throw new System.InvalidOperationException("a failing push"); });
+                    ValnoRex.BRIRERELThreading.DispatchOnMainThread(() => ran = true);
+                });
+                worker.Start();
+                worker.Join();
+                EngineLoop.Run(0.2f);
+                Assert.True(ran);
+            });
+        }
+
+        [Fact]
         public void ClockFiresOnceAfterItsTimeAndLoopClockRepeatsUntilDestroyed()
         {
             MainThread.Run(() =>

@@ -71,8 +71,15 @@ namespace ValnoRex
 
                     while (executiondQueue.Count > 0)
                     {
-                        // An exception here ends the coroutine, and later actions are never run.
-                        executiondQueue.Dequeue()();
+                        // An exception here is logged, and later actions still run.
+                        try
+                        {
+                            executiondQueue.Dequeue()();
+                        }
+                        catch (Exception e)
+                        {
+                            UnityEngine.Debug.LogException(e);
+                        }
                     }
                     yield return true;
                 }
