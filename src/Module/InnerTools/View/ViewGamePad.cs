@@ -149,7 +149,7 @@ namespace Module.InnerTools.View
             System.DateTime dateTime = System.DateTime.MinValue;
             // The UTC seconds are turned into local time at that moment, so the date is a local
             // wall-clock date; fields are not zero-padded, for example 2020-1-5 9:3:7.
-            dateTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc).AddSeconds(time));
+            dateTime = BRIRERELHelper.DateTimeFromUTCTime(time);
             return string.Format("{0}-{1}-{2} {3}:{4}:{5}", dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second);
         }
     }
