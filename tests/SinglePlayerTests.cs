@@ -348,6 +348,15 @@ namespace Tests
                 Assert.Equal(id, Robot.PlayingClip);
                 Ui.Click(loop);
                 Assert.Equal(0u, Robot.PlayingClip);
+
+                // The list closed before the robot's reply: the clip sent under its own ID stays listed.
+                Robot.HoldAnswers("BRIRERELRobomasterSystemPushFile");
+                Record(2f);
+                Ui.Click(Panel + "/Root/AudioMsgPanel/CloseBtn");
+                Robot.ReleaseAnswers();
+                EngineLoop.Run(0.2f);
+                Assert.Equal(3, panel.GetRecordItemListCount());
+                Assert.True(File.Exists(panel.GetRecordAudioItemDataByIndex(0).fileName));
                 Leave();
             });
         }

@@ -707,8 +707,9 @@ namespace RecordAudio
                 uint filedid = GetFileID(filename);
                 // With the panel open the clip is kept and listed under its own ID; with it closed
                 // the clip is only sent using the shared fixed ID mConstFileID and deleted after
-                // the transfer.
-                if (mRecordAudioMsgPanel.activeSelf)
+                // the transfer. The panel's state at sending decides, not its state at the reply.
+                bool keepClip = mRecordAudioMsgPanel.activeSelf;
+                if (keepClip)
                 {
                     mRecordAudioControl.ShowTransMask(true);
                 }
@@ -722,7 +723,7 @@ namespace RecordAudio
                 TransformSoundFile(filename, filedid, (isTransSucceded) =>
                  {
                      UnityEngine.Debug.Log("传输返回:" + isTransSucceded);
-                     if (mRecordAudioMsgPanel.activeSelf)
+                     if (keepClip)
                      {
                          // The clip is listed whether or not the transfer succeeded, so a failed
                          // send still appears and can be resent from the list.

@@ -35,8 +35,9 @@ namespace RobotStandIn
         private const int ImuFinish = 0x51;
         private const int ImuFail = 0xff;
 
-        // Gimbal calibration status: idle, finished, failed.
+        // Gimbal calibration status: idle, in progress, finished, failed.
         private const int GimbalIdle = 0;
+        private const int GimbalInProgress = 1;
         private const int GimbalFinish = 2;
         private const int GimbalFailed = 3;
 
@@ -159,6 +160,7 @@ namespace RobotStandIn
                 sCalibration.Clear();
                 sCalibrationFrames = 0;
                 bool broken = Broken("Gimbal");
+                Then(0f, () => Set(GimbalStatusKey, "{\"status\":" + GimbalInProgress + "}"));
                 if (broken && sBrokenStepHangs)
                 {
                     // The motors do not turn: no progress, no end.

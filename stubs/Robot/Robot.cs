@@ -49,6 +49,8 @@ namespace RobotStandIn
         private static readonly HashSet<string> sListening = new HashSet<string>(StringComparer.Ordinal);
         private static readonly List<RobotCommand> sReceived = new List<RobotCommand>();
         private static readonly Dictionary<string, int> sFailures = new Dictionary<string, int>(StringComparer.Ordinal);
+        private static readonly HashSet<string> sHeldKeys = new HashSet<string>(StringComparer.Ordinal);
+        private static readonly List<Emission> sHeldAnswers = new List<Emission>();
         private static readonly Dictionary<string, Func<string, int>> sActionHandlers = new Dictionary<string, Func<string, int>>(StringComparer.Ordinal);
         private static readonly Dictionary<uint, List<Func<BridgeEvent, bool>>> sEventHandlers = new Dictionary<uint, List<Func<BridgeEvent, bool>>>();
         private static readonly Dictionary<string, Func<IntPtr, JToken>> sStructDecoders = CreateStructDecoders();
@@ -128,6 +130,8 @@ namespace RobotStandIn
                 sTargetPort = 0;
                 sReceived.Clear();
                 sFailures.Clear();
+                sHeldKeys.Clear();
+                sHeldAnswers.Clear();
                 sActionHandlers.Clear();
                 sEventHandlers.Clear();
             }
@@ -249,6 +253,31 @@ namespace RobotStandIn
                     sFailures[keyName] = errorCode;
                 }
             }
+        }
+
+        /// <summary>
+        /// From now on the robot's answers to commands on this key wait for ReleaseAnswers, as a
+        /// slow transfer's answer does.
+        /// </summary>
+        public static void HoldAnswers(string keyName)
+        {
+            lock (sSync)
+            {
+                sHeldKeys.Add(keyName);
+            }
+        }
+
+        /// <summary>Sends the held answers and answers at once again.</summary>
+        public static void ReleaseAnswers()
+        {
+            List<Emission> held;
+            lock (sSync)
+            {
+                held = new List<Emission>(sHeldAnswers);
+                sHeldAnswers.Clear();
+                sHeldKeys.Clear();
+            }
+            Flush(held);
         }
 
         /// <summary>
@@ -704,7 +733,8 @@ namespace RobotStandIn
             // Tag 0 is a command nobody waits for (the app's sequence numbers start at 1).
             if (e.Tag != 0)
             {
-                outbox.Add(Reply(e, key, error, value));
+                List<Emission> to = key != null && sHeldKeys.Contains(key.Name) ? sHeldAnswers : outbox;
+                to.Add(Reply(e, key, error, value));
             }
         }
 

@@ -391,13 +391,12 @@ namespace Module.GimbalAndChassisCalibrate.View
                 return;
             }
 
-            // The status is set to finished before the reported value is read. The first status
-            // that arrives while in progress therefore ends gimbal tracking, and every later
-            // status or timeout check is ignored.
-            mGimbalCalibrateStatus = ECalibrateStatus.EFinish; //等一下底盘也停止查询
+            // Only an end status (anything but IN_PROGRESS) ends gimbal tracking; until then
+            // later statuses and the timeout check still apply.
             var gimbalCalibrationStatus = (GimbalCalibrationStatus)args[0];
             if (gimbalCalibrationStatus != GimbalCalibrationStatus.IN_PROGRESS)
             {
+                mGimbalCalibrateStatus = ECalibrateStatus.EFinish; //等一下底盘也停止查询
                 if (gimbalCalibrationStatus == GimbalCalibrationStatus.FAILED)
                 {
                     CalibrateEndStatus(ECalibrateEndStatus.eFaild);
